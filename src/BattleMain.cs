@@ -795,7 +795,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 goBackground.GetComponent<BattleBackground>().BeginShow();
                 // The list is reversed from outside-in, so the board fades in from the centre
                 // outward. Fog is then applied outside-in in a second pass.
-                listData = Stage.currentStage.mapData.GetDataOut2In();
+                List<MapData.MapUnit> listData = Stage.currentStage.mapData.GetDataOut2In();
                 listData.Reverse();
                 foreach (MapData.MapUnit mu in listData)
                 {
@@ -1102,7 +1102,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                             {
                                 // Using the exit always ends the turn. Other interactions end it
                                 // only on first use, so revisiting a used one costs no turn.
-                                if (mu.interaction.interactionId == "出口" || (mu.interaction.interactionId != "出口" && preState == Interaction.InteractionState.normal))
+                                if (mu.interaction.interactionId == "出口" || (mu.interaction.interactionId != "出口" && preState == Interaction.InteractionState.beforeinter))
                                 {
                                     TurnOver();
                                 }
@@ -1136,7 +1136,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 {
                     // A self-targeted skill is ignored when the player taps a monster. It is cast
                     // only by tapping its button a second time in BeginCastSkill.
-                    if (skillHolding.GetSkillData().skillTarget != SkillHelper.SkillTarget.self)
+                    if (skillHolding.GetSkillData().skillTarget != SkillHelper.SkillTarget.none)
                     {
                         Fight.CastSkill(heroHolding, skillHolding, mu.monster);
 
@@ -1283,7 +1283,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
 
         // Pressing the same self-target skill twice casts it. The first press only arms it and
         // shows the hint.
-        if (skill.GetSkillData().skillTarget == SkillHelper.SkillTarget.self && bSelectingTarget && hero == heroHolding && skill == skillHolding)
+        if (skill.GetSkillData().skillTarget == SkillHelper.SkillTarget.none && bSelectingTarget && hero == heroHolding && skill == skillHolding)
         {
             CastSkillHint.main.Close();
             Fight.CastSkill(hero, skill, null);
@@ -1876,7 +1876,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         }
         else if (n < 0)
         {
-            Fight.Damage(null, Team.main, (int)-Team.main.food, Color.red);
+            Fight.Damage(null, Team.main, (int)-Team.main.food, Color.red, false);
         }
     }
 

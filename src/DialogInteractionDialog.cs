@@ -35,7 +35,7 @@ public class DialogInteractionDialog : Dialog
         var spriteId = "";
         // If the interaction has no info for its current state, the dialog closes itself instead
         // of showing.
-        if (interaction.interactionState == InteractionState.before)
+        if (interaction.interactionState == Interaction.InteractionState.beforeinter)
         {
             if (!interData.interBefore)
             {

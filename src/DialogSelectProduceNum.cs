@@ -95,7 +95,7 @@ public class DialogSelectProduceNum : Dialog
     /// </summary>
     public void Show(string equipmentId, WorkLine workLine, IDialogSelectProduceNumHandler cb)
     {
-        if (workLine.workLineType != WorkLineType.WORKLINE_TYPE_PRODUCE)
+        if (workLine.workLineType != WorkLine.WorkLineType.produce)
         {
             Debug.LogError("error workline type:" + workLine.workLineType);
             return;

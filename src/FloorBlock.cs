@@ -79,7 +79,7 @@ public class FloorBlock : MonoBehaviour {
             if(mapUnit.interaction!=null && mapUnit.fogState != 0)
             {
                 goInteraction.SetActive(true);
-                if(mapUnit.interaction.interactionState == InteractionState.before)
+                if(mapUnit.interaction.interactionState == Interaction.InteractionState.beforeinter)
                 {
                     // A sprite id of "null" or empty means this interaction has no picture for its
                     // current state.

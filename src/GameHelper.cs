@@ -1317,7 +1317,7 @@ public static class GameHelper
             int fr = (int)(100 * GameData.main.fame / GetFameMax()) / 30;  // 0,1,2
             fr = 3 - fr; // 3,2,1
             int sec = 2;
-            if (tt == DialogFormTeam.TeamType.normal){
+            if (tt == DialogFormTeam.TeamType.kaihuang){
                 // 只有普通模式才会增加等级的层次
                 sec += fr;
                 for (int i = list.Count - 1; i >= 0; i--){
@@ -1359,11 +1359,11 @@ public static class GameHelper
         return "";
     }
 
-    public static Hero GenRandomHero(int stageId, DialogFormTeam.TeamType tt, string majorType){
+    public static Hero GenRandomHero(int stageId, DialogFormTeam.TeamType tt, string majorType = ""){
         int fr = (int)(100 * GameData.main.fame / GetFameMax()) / 30;  // 0,1,2
         fr = 3 - fr; // 3,2,1
         // Non-normal teams take half the fame penalty, and stage 9999 removes it.
-        if (tt != DialogFormTeam.TeamType.normal){
+        if (tt != DialogFormTeam.TeamType.kaihuang){
             fr /= 2;
         }
         if (stageId == 9999){
@@ -1416,7 +1416,7 @@ public static class GameHelper
             }
         }
         int fn = 2;
-        if (tt == DialogFormTeam.TeamType.normal){
+        if (tt == DialogFormTeam.TeamType.kaihuang){
             fn += fr / 2;
         }
         // Only the top fn levels are kept. A higher fr in normal mode widens the pool toward
@@ -1471,7 +1471,7 @@ public static class GameHelper
         string strWord = "";
         if (r > 1){
             strWord = GetRandomBornBuff();
-        } else if (r < -1 && tt == DialogFormTeam.TeamType.normal && stageId >= 5){
+        } else if (r < -1 && tt == DialogFormTeam.TeamType.kaihuang && stageId >= 5){
             strWord = GetRandomBornDeBuff();
         }
         if (strWord != ""){
@@ -1668,7 +1668,7 @@ public static class GameHelper
         // 所有展示的怪物
         List<Monster> list = new List<Monster>();
         foreach(MapData.MapUnit mu in Stage.currentStage.mapData.listData){
-            if (mu.fogState != MapData.EMapFogState.Uncovered && mu.monster != null){
+            if (mu.fogState != 0 && mu.monster != null){
                 list.Add(mu.monster);
             }
         }

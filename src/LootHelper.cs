@@ -8,7 +8,7 @@ public static class LootHelper
 	/// Every drop in the monster's tables rolls on its own and yields 1, or 2 when the extra roll
 	/// below succeeds. level and stageId are unused here.
 	/// </summary>
-	public static Dictionary<string, int> GetMonsterLoot(string monsterId, int level, string stageId, bool elite, bool boss)
+	public static Dictionary<string, int> GetMonsterLoot(string monsterId, int level, string stageId, bool elite = false, bool boss = false)
 	{
         var md = MonsterHelper.GetMonsterData(monsterId);
 		// Values are drop chances, compared against a uniform roll in [0,1).
