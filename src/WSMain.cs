@@ -658,8 +658,9 @@ public class WSMain : MonoBehaviour {
 
     }
     public void Connect() {
+        instance.Connect();
     }
     public void DisConnect() {
-
+        instance.Close();
     }
 }

@@ -127,7 +127,10 @@ namespace UnityEngine {
                 sceneRoots.Remove(go); keptRoots.Remove(go);
                 Walk(go, g => {
                     g.destroyed = true;
-                    foreach (var c in g.components) { c.destroyed = true; if (c is MonoBehaviour mb) behaviours.Remove(mb); }
+                    foreach (var c in g.components) {
+                        c.destroyed = true;
+                        if (c is MonoBehaviour mb && behaviours.Remove(mb) && mb.awoken) Run(mb, "OnDestroy");
+                    }
                 });
             } else if (obj is Component c && !(c is Transform)) {
                 c.destroyed = true;

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Builds each scene that the game loads from the project's own components, as the missing Unity
+/// scenes and prefabs did: every script on its own active object under "Canvas", and every public
+/// field that a script leaves null filled with a plain object carrying the UI parts the scripts read.
+/// No layout, positions, sizes or art.
+/// </summary>
+public static class Scenes {
+    static readonly Assembly game = typeof(GameMain).Assembly;
+
+    /// <summary>Where the field's name does not name the component that a prefab's copies carry.</summary>
+    static readonly Dictionary<string, Type[]> prefabParts = new Dictionary<string, Type[]> {
+        { "BattleMain.prefabFloorBlock", new[] { typeof(FloorBlock), typeof(FloorShowHide) } },
+        { "BattleMain.prefabLootSprite", new[] { typeof(LootItemSprite) } },
+        { "DialogBlackMarket.prefabItem", new[] { typeof(DialogBlackMarketItem) } },
+        { "DialogChangeEquipment.prefabEquipmentDetailItem", new[] { typeof(DialogSelectEquipmentDetailItem) } },
+        { "DialogFormTeam.prefabHeroDetail", new[] { typeof(HeroInfoCtrl) } },
+        { "DialogGain.prefabItem", new[] { typeof(ItemSummaryCtrl) } },
+        { "DialogMajorItem.prefabSkill", new[] { typeof(SkillCtrl) } },
+        { "DialogMajorItem.prefabWord", new[] { typeof(WordCtrl) } },
+        { "DialogMajorStore.prefabMajor", new[] { typeof(DialogMajorItem) } },
+        { "DialogQuest.prefabQuestItem", new[] { typeof(DialogQuestItem) } },
+        { "DialogSelectEquipmentDetailItem.prefabWord", new[] { typeof(WordCtrl) } },
+        { "DialogSelectEquipmentDetailItem.prefabSkill", new[] { typeof(SkillCtrl) } },
+        { "DialogSelectEquipmentDetailItem.prefabItemCtrl", new[] { typeof(ItemResCtrl) } },
+        { "DialogSelectProduceNum.prefabResItem", new[] { typeof(ItemResCtrl) } },
+        { "DialogStorage.prefabItemCtrl", new[] { typeof(ItemIconNumCtrl) } },
+        { "HeroInfoCtrl.prefabEquipSlot", new[] { typeof(EquipmentSlotCtrl) } },
+    };
+
+    /// <summary>Components that a scene object of that field carries beside the UI parts.</summary>
+    static readonly Dictionary<string, Type[]> fieldParts = new Dictionary<string, Type[]> {
+        { "OpenMain.gos0", new[] { typeof(OpenSceneItemAnimation) } },
+    };
+
+    /// <summary>Components that a scene object carries by the pattern of its field's name.</summary>
+    static readonly Dictionary<string, Type> nameParts = new Dictionary<string, Type> {
+        { "^goForm(?!UpgradeContent)", typeof(FormContent) },
+        { "^goBuildingBaseBar", typeof(BuildingBaseBar) },
+        { "Lines$", typeof(WorkLineGroup) },
+        { "^goSlider$", typeof(Slider) },
+        { "^goSlider.", typeof(ActiveSliderControler) },
+    };
+
+    /// <summary>The lengths that the scripts index; other arrays get one for each rarity.</summary>
+    static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int> {
+        { "OpenMain.gos0", 18 },
+    };
+
+    /// <summary>Named children that a script finds by path on its own object.</summary>
+    static readonly Dictionary<Type, string[]> childPaths = new Dictionary<Type, string[]> {
+        { typeof(ActiveSliderControler), new[] { "border/container", "Text" } },
+        { typeof(FloorBlock), new[] { "SpriteBg" } },
+    };
+
+    static readonly string[] buildings = { "juyuan", "lvdian", "store", "workshop", "mine", "zhiye", "blackmarket", "weapon", "armor", "jewelry", "grocery" };
+
+    static readonly Type[] townDialogs = {
+        typeof(DialogAlert), typeof(DialogBlackMarket), typeof(DialogChangeEquipment), typeof(DialogConfirm), typeof(DialogFactory),
+        typeof(DialogFormTeam), typeof(DialogGain), typeof(DialogGuide), typeof(DialogHeroDetail), typeof(DialogJuyuan), typeof(DialogLvdian),
+        typeof(DialogMajorStore), typeof(DialogMarket), typeof(DialogMine), typeof(DialogOption), typeof(DialogQuest), typeof(DialogQuestDetail),
+        typeof(DialogSelect), typeof(DialogSelectEquipmentDetail), typeof(DialogSelectNumber), typeof(DialogSelectProduceNum),
+        typeof(DialogSelectStage), typeof(DialogShop), typeof(DialogSpeedUp), typeof(DialogStorage), typeof(DialogUpgradeConfirm), typeof(DialogWorkshop),
+    };
+
+    static readonly Type[] battleDialogs = {
+        typeof(DialogGameover), typeof(DialogMonsterDetail), typeof(DialogInteractionDialog), typeof(DialogTeamDetail), typeof(DialogHeroDetail),
+        typeof(DialogGain), typeof(DialogConfirm), typeof(DialogAlert), typeof(DialogGuide),
+    };
+
+    public static void RegisterAll() {
+        SceneManager.Register("OpenScene", () => { Camera(); Build(typeof(OpenMain)); });
+        SceneManager.Register("MainScene", () => {
+            Camera().AddComponent<CameraSwitch>();
+            var canvas = Build(new[] { typeof(GameMain), typeof(PlayerGuide), typeof(QuestShining), typeof(ResourcesBar), typeof(UIAdapter),
+                typeof(SoundHelper), typeof(HeroBg), typeof(ColorHelper) }.Concat(townDialogs).ToArray());
+            foreach (var id in buildings) {
+                var clicker = Add(canvas, typeof(SpriteClicker), "building_" + id);
+                ((SpriteClicker)clicker).id = id;
+            }
+        });
+        SceneManager.Register("BattleScene", () => {
+            Camera();
+            Build(new[] { typeof(BattleMain), typeof(TeamContainer), typeof(StageTargetList), typeof(LootList), typeof(CastSkillHint),
+                typeof(TextWarning), typeof(SkillCastAnimator), typeof(SoundHelper), typeof(HeroBg), typeof(ColorHelper) }.Concat(battleDialogs).ToArray());
+        });
+        SceneManager.Register("WSTest", () => { Camera(); Build(typeof(WSMain)); });
+    }
+
+    static GameObject Camera() {
+        var cam = new GameObject("Main Camera");
+        cam.AddComponent<Camera>();
+        cam.transform.position = new Vector3(0, 0, -10);
+        return cam;
+    }
+
+    static GameObject Build(params Type[] scripts) {
+        var canvas = new GameObject("Canvas");
+        foreach (var t in scripts) Add(canvas, t, t.Name);
+        return canvas;
+    }
+
+    static Component Add(GameObject parent, Type type, string name) {
+        var go = Part(name);
+        go.transform.SetParent(parent.transform, false);
+        return Attach(go, type);
+    }
+
+    /// <summary>An object with the UI parts that the scripts read from such objects.</summary>
+    static GameObject Part(string name, bool prefab = false) {
+        var go = prefab ? Engine.NewPrefab(name) : new GameObject(name);
+        go.AddComponent<Image>();
+        go.AddComponent<Text>();
+        go.AddComponent<Button>();
+        go.AddComponent<SpriteRenderer>();
+        if (name.StartsWith("button") || name.StartsWith("goButton")) {
+            var label = new GameObject("Text");
+            label.AddComponent<Text>();
+            label.transform.SetParent(go.transform, false);
+        }
+        return go;
+    }
+
+    static Component Attach(GameObject go, Type type) {
+        var c = go.GetComponent(type) ?? go.AddComponent(type);
+        if (c is MonoBehaviour mb && type.Assembly == game) Fill(mb);
+        return c;
+    }
+
+    static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+    /// <summary>Fills each public field of the script that is still null.</summary>
+    public static void Fill(MonoBehaviour script) {
+        var type = script.GetType();
+        if (childPaths.TryGetValue(type, out var paths))
+            foreach (var path in paths) {
+                var at = script.transform;
+                foreach (var part in path.Split('/')) {
+                    var next = at.Find(part);
+                    if (next == null) { next = Part(part).transform; next.SetParent(at, false); }
+                    at = next;
+                }
+            }
+        foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+            if (f.GetValue(script) != null) continue;
+            string key = f.DeclaringType.Name + "." + f.Name;
+            var ft = f.FieldType;
+            if (ft == typeof(GameObject) && f.Name.StartsWith("prefab")) {
+                if (!prefabs.TryGetValue(key, out var prefab)) {
+                    prefab = Part(f.Name, true);
+                    prefabs[key] = prefab;
+                    foreach (var t in PrefabParts(key, f.Name)) Attach(prefab, t);
+                }
+                f.SetValue(script, prefab);
+            } else if (ft == typeof(GameObject)) {
+                f.SetValue(script, Child(script, f.Name, key));
+            } else if (typeof(Component).IsAssignableFrom(ft)) {
+                var go = Child(script, f.Name, key);
+                f.SetValue(script, Attach(go, ft));
+            } else if (ft == typeof(Sprite)) {
+                f.SetValue(script, Blank());
+            } else if (ft.IsArray) {
+                var et = ft.GetElementType();
+                int n = arrayLengths.TryGetValue(key, out var len) ? len : 6;
+                var a = Array.CreateInstance(et, n);
+                for (int i = 0; i < n; i++) {
+                    if (et == typeof(Sprite)) a.SetValue(Blank(), i);
+                    else if (et == typeof(Color)) a.SetValue(Color.white, i);
+                    else if (et == typeof(GameObject)) a.SetValue(Child(script, f.Name + i, key), i);
+                }
+                f.SetValue(script, a);
+            }
+        }
+    }
+
+    static GameObject Child(MonoBehaviour script, string name, string key) {
+        var go = Part(name);
+        go.transform.SetParent(script.transform, false);
+        var named = name.StartsWith("go") ? game.GetType(name.Substring(2)) : null;
+        foreach (var rule in nameParts) if (named == null && Regex.IsMatch(name, rule.Key)) named = rule.Value;
+        if (fieldParts.TryGetValue(key, out var parts))
+            foreach (var t in parts) Attach(go, t);
+        else if (named != null && typeof(Component).IsAssignableFrom(named))
+            Attach(go, named);
+        return go;
+    }
+
+    static IEnumerable<Type> PrefabParts(string key, string fieldName) {
+        if (prefabParts.TryGetValue(key, out var parts)) return parts;
+        var named = game.GetType(fieldName.Substring("prefab".Length));
+        return named != null && typeof(Component).IsAssignableFrom(named) ? new[] { named } : new Type[0];
+    }
+
+    static Sprite Blank() { return new Sprite { name = "blank" }; }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does, in a save folder of its own, and runs the host's commands.
+/// </summary>
+public static class Play {
+    public static readonly List<string> Log = new List<string>();
+
+    static Play() {
+        Debug.logged += (level, msg) => Log.Add(level + ": " + msg);
+    }
+
+    /// <summary>A fresh process's state: no objects, no game data, an empty save folder unless kept.</summary>
+    public static void Boot(bool keepSave = false) {
+        Engine.Reset();
+        if (!keepSave) Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        GameData.main = null;
+        GameOption.main = null;
+        typeof(GameMain).GetField("firstStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+        Log.Clear();
+        Commands.Start();
+    }
+
+    /// <summary>Boots and taps through the start screen into the town.</summary>
+    public static void Town(bool keepSave = false) {
+        Boot(keepSave);
+        Run("frames 90");
+        Run("tap");
+        Run("frames 15");
+        Assert.True("MainScene" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, string.Join("\n", Log));
+    }
+
+    /// <summary>Runs a host command; a command that fails fails the test.</summary>
+    public static string Run(string command) {
+        var answer = Commands.Run(command);
+        Assert.False(answer.StartsWith("error"), command + " -> " + answer);
+        return answer;
+    }
+
+    public static string Screen() { return Commands.Screen(); }
+
+    /// <summary>No script threw since the boot.</summary>
+    public static void NoExceptions() {
+        Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+    }
+}

@@ -1,0 +1,64 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests {
+    [Fact]
+    public void SaveIsReadBack() {
+        Play.Boot();
+        GameData.Init();
+        GameOption.Init();
+        GameData.main.money = 1234;
+        GameData.Save();
+        GameData.main = null;
+        GameData.Load();
+        Assert.Equal(1234, GameData.main.money);
+    }
+
+    [Fact]
+    public void EveryTableLoadsInAwakeOrder() {
+        Play.Boot();
+        PropHelper.Load();
+        GameData.Init();
+        WordHelper.Load();
+        ResHelper.Load();
+        EquipmentHelper.Load();
+        ResHelper.AutoMakeDrawing();
+        SkillHelper.Load();
+        MajorHelper.Load();
+        MonsterHelper.Load();
+        StageHelper.Load();
+        InteractionHelper.Load();
+        BlackMarketHelper.Load();
+        for (int i = 0; i < 40; i++) Assert.NotNull(StageHelper.GetStageData(i.ToString()));
+        Assert.NotNull(InteractionHelper.GetInteractionData("出口"));
+    }
+
+    [Fact]
+    public void TapIsIgnoredUntilIntroAndLoadingAreDone() {
+        Play.Boot();
+        Play.Run("frames 2");
+        Play.Run("tap");
+        Play.Run("frames 5");
+        Assert.Equal("OpenScene", SceneManager.GetActiveScene().name);
+        Play.Run("frames 90");
+        Play.Run("tap");
+        Play.Run("frames 15");
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void NewTownStartsFreshAndASecondRunFindsTheSave() {
+        Play.Town();
+        Assert.Equal(5000, GameData.main.money);
+        Assert.Equal(20, GameData.main.moneyAdv);
+        GameData.main.money = 777;
+        GameData.Save();
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gamesave.save")));
+        Play.Town(keepSave: true);
+        Assert.Equal(777, GameData.main.money);
+        Play.NoExceptions();
+    }
+}
