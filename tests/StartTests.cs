@@ -61,4 +61,42 @@ public class StartTests {
         Assert.Equal(777, GameData.main.money);
         Play.NoExceptions();
     }
+
+    [Fact]
+    public void TownTimeRunsTheInnAndTheResourceBuildings() {
+        Play.Town();
+        Play.Run("call DialogConfirm.ClickNo");
+        GameData.GetBuildingData("lvdian").level = 5;
+        GameData.GetBuildingData("mine").level = 1;
+        long money = GameData.main.money;
+        GameData.main.time -= 100;
+        Play.Run("frames 1");
+        Assert.InRange(GameData.main.money - money, 100, 101);
+        Assert.True(GameHelper.GetResNum("金属") > 0);
+        Assert.Contains("goJinshu: " + (int)GameHelper.GetResNum("金属"), Play.Screen());
+        GameData.main.time -= 3600;
+        Play.Run("frames 1");
+        Assert.Contains("离线期间获得", Play.Screen());
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void ClickUIOpensViewsAndClosesDialogs() {
+        Play.Town();
+        Play.Run("call DialogConfirm.ClickNo");
+        Play.Run("call GameMain.ClickUI out");
+        Play.Run("frames 60");
+        Assert.Equal(-10, Camera.main.transform.position.y, 3);
+        Play.Run("call GameMain.ClickUI quest");
+        Assert.True(DialogQuest.main.isShow);
+        Play.Run("call GameMain.ClickUI storage");
+        Assert.False(DialogQuest.main.isShow);
+        Assert.True(DialogStorage.main.isShow);
+        Play.Run("call GameMain.ClickUI nothing");
+        Assert.True(Dialog.IsAllHide());
+        Play.Run("call GameMain.ClickUI town");
+        Play.Run("frames 60");
+        Assert.Equal(0, Camera.main.transform.position.y, 3);
+        Play.NoExceptions();
+    }
 }
