@@ -23,7 +23,7 @@ public class DialogSpeedUp : Dialog
     public Color colorButtonEnable;
     public Color colorButtonDisable;
 
-    private const string _UnitId = "MINTEGRAL_UNIT_ID";
+    private const string _UnitId = "YOUR_MINTEGRAL_UNIT_ID";
 
     /// <summary>
     /// Set by Show and used without a null check in every reward path, so Show must run before any

@@ -82,7 +82,7 @@ public class GameMain : MonoBehaviour, DialogConfirm.IDialogConfirmYesHandler, D
 			// wait, so the providers are polled every 20 seconds rather than every frame. Setting
 			// timer back to -1 makes the next frame check again.
 			if (timer < 0) {
-				advReady = Advertisement.IsReady("rewardedVideo") || Mintegral.isVideoReadyToPlay("MINTEGRAL_UNIT_ID");
+				advReady = Advertisement.IsReady("rewardedVideo") || Mintegral.isVideoReadyToPlay("YOUR_MINTEGRAL_UNIT_ID");
 				if (advReady) {
 					timer = -1;
 				} else {
@@ -178,7 +178,7 @@ public class GameMain : MonoBehaviour, DialogConfirm.IDialogConfirmYesHandler, D
 
 	// 象征性问一下是否需要看广告
 	public void AskAdvertisement() {
-		if (Advertisement.IsReady("rewardedVideo") || Mintegral.isVideoReadyToPlay("MINTEGRAL_UNIT_ID")) {
+		if (Advertisement.IsReady("rewardedVideo") || Mintegral.isVideoReadyToPlay("YOUR_MINTEGRAL_UNIT_ID")) {
 			DialogConfirm.main.Show("看一段广告可以领取2黑市券,要看么?", this, "askadv");
 		} else {
 			DialogAlert.main.Show("广告还没有准备好");
@@ -195,7 +195,7 @@ public class GameMain : MonoBehaviour, DialogConfirm.IDialogConfirmYesHandler, D
 				} else {
 					Debug.Log ("UnityAdsFailed");
 				}
-            } else if (Mintegral.isVideoReadyToPlay ("MINTEGRAL_UNIT_ID")) {
+            } else if (Mintegral.isVideoReadyToPlay ("YOUR_MINTEGRAL_UNIT_ID")) {
 				MintegralManager.onRewardedVideoLoadSuccessEvent += onRewardedVideoLoadSuccessEvent;
 				MintegralManager.onRewardedVideoLoadedEvent += onRewardedVideoLoadedEvent;
 				MintegralManager.onRewardedVideoFailedEvent += onRewardedVideoFailedEvent;
@@ -203,7 +203,7 @@ public class GameMain : MonoBehaviour, DialogConfirm.IDialogConfirmYesHandler, D
 				MintegralManager.onRewardedVideoShownEvent += onRewardedVideoShownEvent;
 				MintegralManager.onRewardedVideoClickedEvent += onRewardedVideoClickedEvent;
 				MintegralManager.onRewardedVideoClosedEvent += onRewardedVideoClosedEvent;
-				Mintegral.showRewardedVideo("MINTEGRAL_UNIT_ID","rewardid","userId");
+				Mintegral.showRewardedVideo("YOUR_MINTEGRAL_UNIT_ID","rewardid","userId");
             }
 		}
 	}
