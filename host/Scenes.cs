@@ -18,7 +18,7 @@ public static class Scenes {
 
     /// <summary>Where the field's name does not name the component that a prefab's copies carry.</summary>
     static readonly Dictionary<string, Type[]> prefabParts = new Dictionary<string, Type[]> {
-        { "BattleMain.prefabFloorBlock", new[] { typeof(FloorBlock), typeof(FloorShowHide) } },
+        { "BattleMain.prefabFloorBlock", new[] { typeof(FloorBlock), typeof(FloorShowHide), typeof(MonsterAnimator) } },
         { "BattleMain.prefabLootSprite", new[] { typeof(LootItemSprite) } },
         { "DialogBlackMarket.prefabItem", new[] { typeof(DialogBlackMarketItem) } },
         { "DialogChangeEquipment.prefabEquipmentDetailItem", new[] { typeof(DialogSelectEquipmentDetailItem) } },
@@ -39,7 +39,27 @@ public static class Scenes {
     /// <summary>Components that a scene object of that field carries beside the UI parts.</summary>
     static readonly Dictionary<string, Type[]> fieldParts = new Dictionary<string, Type[]> {
         { "OpenMain.gos0", new[] { typeof(OpenSceneItemAnimation) } },
+        { "BattleMain.goBackground", new[] { typeof(BattleBackground) } },
+        { "TeamContainer.goTeamBuffContainer", new[] { typeof(BuffContainer) } },
+        { "HeroSpanCtrl.goMpSlider", new[] { typeof(ActiveSliderControler) } },
+        { "DialogHeroDetail.goHeroInfo", new[] { typeof(HeroInfoCtrl) } },
+        { "TeamContainer.goTextWarning", new Type[0] },
+        { "DialogBlackMarketItem.goTextNum", new[] { typeof(Outline) } },
+        { "WorkLineItem.goSlider", new[] { typeof(ActiveSliderControler) } },
+        { "StageButton.goSlider", new[] { typeof(ActiveSliderControler) } },
+        { "DialogFormTeam.goTeamContainer", new Type[0] },
+        { "DialogChangeEquipment.goEquipOrigin", new[] { typeof(DialogSelectEquipmentDetailItem) } },
+        { "ItemIconNumPriceCtrl.goSlider", new[] { typeof(ActiveSliderControler) } },
+        { "DialogStorage.goEquipmentInfo", new[] { typeof(DialogSelectEquipmentDetailItem) } },
     };
+
+    /// <summary>The method that a script's scroll view calls back (its ScrollRect's onValueChanged, wired in the scene).</summary>
+    static readonly Dictionary<Type, string> scrollHandlers = new Dictionary<Type, string> {
+        { typeof(DialogShop), "OnScrollValueChange" },
+    };
+
+    /// <summary>Fields that a prefab leaves empty for its script to set.</summary>
+    static readonly HashSet<string> emptyFields = new HashSet<string> { "ItemIconNumPriceCtrl.spriteItem", "FloorBlock.goEnemyValueUI" };
 
     /// <summary>Components that a scene object carries by the pattern of its field's name.</summary>
     static readonly Dictionary<string, Type> nameParts = new Dictionary<string, Type> {
@@ -48,11 +68,30 @@ public static class Scenes {
         { "Lines$", typeof(WorkLineGroup) },
         { "^goSlider$", typeof(Slider) },
         { "^goSlider.", typeof(ActiveSliderControler) },
+        { "^goProcessBar$", typeof(ActiveSliderControler) },
     };
 
     /// <summary>The lengths that the scripts index; other arrays get one for each rarity.</summary>
     static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int> {
         { "OpenMain.gos0", 18 },
+    };
+
+    /// <summary>Plain children that a script indexes on the object of that field.</summary>
+    static readonly Dictionary<string, int> childCounts = new Dictionary<string, int> {
+        { "DialogSelectStage.goButtons", 6 },
+        { "DialogFormTeam.goTeamContainer", 4 },
+        { "TeamContainer.goHeroContainer", 4 },
+    };
+
+    /// <summary>The script that each of those children carries.</summary>
+    static readonly Dictionary<string, Type> childScripts = new Dictionary<string, Type> {
+        { "TeamContainer.goHeroContainer", typeof(HeroSpanCtrl) },
+        { "DialogFormTeam.goTeamContainer", typeof(HeroImageCtrl) },
+    };
+
+    /// <summary>Where a field's object sits under its script; a step named after a UI component carries it.</summary>
+    static readonly Dictionary<string, string> fieldPaths = new Dictionary<string, string> {
+        { "DialogFormTeam.goHeroContainer", "ScrollRect/Viewport/Content" },
     };
 
     /// <summary>Named children that a script finds by path on its own object.</summary>
@@ -111,7 +150,10 @@ public static class Scenes {
     static Component Add(GameObject parent, Type type, string name) {
         var go = Part(name);
         go.transform.SetParent(parent.transform, false);
-        return Attach(go, type);
+        var c = Attach(go, type);
+        if (scrollHandlers.TryGetValue(type, out var handler))
+            go.AddComponent<ScrollView>().changed = (Action)Delegate.CreateDelegate(typeof(Action), c, handler);
+        return c;
     }
 
     /// <summary>An object with the UI parts that the scripts read from such objects.</summary>
@@ -141,17 +183,10 @@ public static class Scenes {
     public static void Fill(MonoBehaviour script) {
         var type = script.GetType();
         if (childPaths.TryGetValue(type, out var paths))
-            foreach (var path in paths) {
-                var at = script.transform;
-                foreach (var part in path.Split('/')) {
-                    var next = at.Find(part);
-                    if (next == null) { next = Part(part).transform; next.SetParent(at, false); }
-                    at = next;
-                }
-            }
+            foreach (var path in paths) Path(script.transform, path);
         foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public)) {
-            if (f.GetValue(script) != null) continue;
             string key = f.DeclaringType.Name + "." + f.Name;
+            if (f.GetValue(script) != null || emptyFields.Contains(key)) continue;
             var ft = f.FieldType;
             if (ft == typeof(GameObject) && f.Name.StartsWith("prefab")) {
                 if (!prefabs.TryGetValue(key, out var prefab)) {
@@ -183,14 +218,35 @@ public static class Scenes {
 
     static GameObject Child(MonoBehaviour script, string name, string key) {
         var go = Part(name);
-        go.transform.SetParent(script.transform, false);
-        var named = name.StartsWith("go") ? game.GetType(name.Substring(2)) : null;
+        go.transform.SetParent(Path(script.transform, fieldPaths.TryGetValue(key, out var path) ? path : ""), false);
+        for (int i = 0; childCounts.TryGetValue(key, out var count) && i < count; i++) {
+            var kid = Part(name + i);
+            kid.transform.SetParent(go.transform, false);
+            kid.transform.SetSiblingIndex(i);
+            if (childScripts.TryGetValue(key, out var kidType)) Attach(kid, kidType);
+        }
+        var named = game.GetType(name.StartsWith("go") ? name.Substring(2) : char.ToUpper(name[0]) + name.Substring(1));
         foreach (var rule in nameParts) if (named == null && Regex.IsMatch(name, rule.Key)) named = rule.Value;
         if (fieldParts.TryGetValue(key, out var parts))
             foreach (var t in parts) Attach(go, t);
         else if (named != null && typeof(Component).IsAssignableFrom(named))
             Attach(go, named);
         return go;
+    }
+
+    /// <summary>The object at the path under the root, made of plain parts where missing.</summary>
+    static Transform Path(Transform at, string path) {
+        foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries)) {
+            var next = at.Find(part);
+            if (next == null) {
+                next = Part(part).transform;
+                next.SetParent(at, false);
+                var ui = typeof(Image).Assembly.GetType("UnityEngine.UI." + part);
+                if (ui != null) Attach(next.gameObject, ui);
+            }
+            at = next;
+        }
+        return at;
     }
 
     static IEnumerable<Type> PrefabParts(string key, string fieldName) {
@@ -200,4 +256,27 @@ public static class Scenes {
     }
 
     static Sprite Blank() { return new Sprite { name = "blank" }; }
+}
+
+/// <summary>
+/// A scroll view's onValueChanged: Unity raises it after a frame's Updates when the content under
+/// the view has moved or changed size; here, when the number of objects under the script's object
+/// has changed.
+/// </summary>
+public class ScrollView : MonoBehaviour {
+    public Action changed;
+    int count = -1;
+
+    void Update() {
+        int n = Count(transform);
+        if (n == count) return;
+        count = n;
+        changed();
+    }
+
+    static int Count(Transform t) {
+        int n = t.childCount;
+        for (int i = 0; i < t.childCount; i++) n += Count(t.GetChild(i));
+        return n;
+    }
 }

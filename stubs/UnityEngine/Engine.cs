@@ -173,10 +173,11 @@ namespace UnityEngine {
             frameCount++;
             Time.deltaTime = dt;
             Time.time += dt;
-            foreach (var mb in behaviours.ToArray())
-                if (!mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) { mb.started = true; Run(mb, "Start"); }
+            StartPending();
             foreach (var mb in behaviours.ToArray())
                 if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) Run(mb, "Update");
+            // Scripts made during the Updates start within the same frame, before it is drawn.
+            StartPending();
             foreach (var co in routines.ToArray()) if (!co.done && Ready(co)) Advance(co);
             foreach (var co in routines.ToArray()) if (!co.done && co.wait is WaitForEndOfFrame) Advance(co);
             routines.RemoveAll(co => co.done);
@@ -184,6 +185,11 @@ namespace UnityEngine {
             destroyQueue.Clear();
             foreach (var o in queue) DestroyNow(o);
             if (SceneManager.pending != null) LoadPending();
+        }
+
+        static void StartPending() {
+            foreach (var mb in behaviours.ToArray())
+                if (!mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) { mb.started = true; Run(mb, "Start"); }
         }
 
         static void LoadPending() {
