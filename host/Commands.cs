@@ -43,8 +43,12 @@ public static class Commands {
                     return "ok";
                 case "call": return Call(words[1], words.Skip(2).ToArray());
                 case "click": ((IPointerClickHandler)Find(words[1])).OnPointerClick(new PointerEventData()); return "ok";
-                case "down": ((IPointerDownHandler)Find(words[1])).OnPointerDown(new PointerEventData()); return "ok";
-                case "up": ((IPointerUpHandler)Find(words[1])).OnPointerUp(new PointerEventData()); return "ok";
+                case "down":
+                    Input.touches = new[] { new Touch { phase = TouchPhase.Stationary } };
+                    ((IPointerDownHandler)Find(words[1])).OnPointerDown(new PointerEventData()); return "ok";
+                case "up":
+                    ((IPointerUpHandler)Find(words[1])).OnPointerUp(new PointerEventData());
+                    Input.touches = new Touch[0]; return "ok";
                 case "screen": return Screen();
                 default: return "unknown command: " + words[0];
             }

@@ -100,7 +100,11 @@ public static class Scenes {
         { typeof(FloorBlock), new[] { "SpriteBg" } },
     };
 
-    static readonly string[] buildings = { "juyuan", "lvdian", "store", "workshop", "mine", "zhiye", "blackmarket", "weapon", "armor", "jewelry", "grocery" };
+    /// <summary>The town's buildings: the id each SpriteClicker opens, and its label.</summary>
+    static readonly Dictionary<string, string> buildings = new Dictionary<string, string> {
+        { "juyuan", "剧院" }, { "lvdian", "旅店" }, { "store", "商店" }, { "workshop", "研究工坊" }, { "mine", "资源区" }, { "zhiye", "职业工会" },
+        { "blackmarket", "黑市" }, { "weapon", "武器铺" }, { "armor", "防具铺" }, { "jewelry", "首饰铺" }, { "grocery", "杂货铺" },
+    };
 
     static readonly Type[] townDialogs = {
         typeof(DialogAlert), typeof(DialogBlackMarket), typeof(DialogChangeEquipment), typeof(DialogConfirm), typeof(DialogFactory),
@@ -121,9 +125,10 @@ public static class Scenes {
             Camera().AddComponent<CameraSwitch>();
             var canvas = Build(new[] { typeof(GameMain), typeof(PlayerGuide), typeof(QuestShining), typeof(ResourcesBar), typeof(UIAdapter),
                 typeof(SoundHelper), typeof(HeroBg), typeof(ColorHelper) }.Concat(townDialogs).ToArray());
-            foreach (var id in buildings) {
-                var clicker = Add(canvas, typeof(SpriteClicker), "building_" + id);
-                ((SpriteClicker)clicker).id = id;
+            foreach (var b in buildings) {
+                var clicker = (SpriteClicker)Add(canvas, typeof(SpriteClicker), "building_" + b.Key);
+                clicker.id = b.Key;
+                clicker.buildingName = b.Value;
             }
         });
         SceneManager.Register("BattleScene", () => {
