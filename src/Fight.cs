@@ -409,7 +409,7 @@ public static class Fight
 		if (a != null)
 		{
 			totalWordLevel = a.GetTotalWordLevel("治疗提高");
-			num += 0.1f * num;
+			num += 0.1f * totalWordLevel;
 			totalWordLevel = a.GetTotalWordLevel("暴击");
 			float num2 = 0.1f;
 			if (totalWordLevel >= 0)
