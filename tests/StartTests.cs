@@ -36,6 +36,16 @@ public class StartTests {
     }
 
     [Fact]
+    public void BootLoadsTheTablesAndFallsBackOnMissingArt() {
+        Play.Boot();
+        Play.Run("frames 90");
+        var sprite = SpriteHelper.GetSprite(ResHelper.GetResData("金属").spriteId);
+        Assert.Equal("cancel_icon", sprite.name);
+        Assert.Contains(Play.Log, l => l.StartsWith("Error: load sprite failed, id:"));
+        Play.NoExceptions();
+    }
+
+    [Fact]
     public void TapIsIgnoredUntilIntroAndLoadingAreDone() {
         Play.Boot();
         Play.Run("frames 2");
@@ -54,6 +64,9 @@ public class StartTests {
         Play.Town();
         Assert.Equal(5000, GameData.main.money);
         Assert.Equal(20, GameData.main.moneyAdv);
+        Assert.Equal(14, GameData.main.listBuildings.Count);
+        Assert.Equal(9, GameData.main.listEquipmentInvented.Count);
+        Assert.Equal(0, GameHelper.GetResNum("金属"));
         GameData.main.money = 777;
         GameData.Save();
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gamesave.save")));
