@@ -149,7 +149,6 @@ namespace UnityEngine {
             Engine.Advance(co);
             return co;
         }
-        public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
         public void StopAllCoroutines() {
             foreach (var co in Engine.routines) if (co.owner == this) co.done = true;
         }

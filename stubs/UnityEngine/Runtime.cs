@@ -21,7 +21,6 @@ namespace UnityEngine {
     public struct Touch {
         public TouchPhase phase;
         public Vector2 position;
-        public int fingerId;
     }
 
     /// <summary>The touches are what the host set for the current frame.</summary>
@@ -118,12 +117,11 @@ namespace UnityEngine {
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
     }
 
-    public class YieldInstruction { }
-    public class WaitForSeconds : YieldInstruction {
+    public class WaitForSeconds {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForEndOfFrame : YieldInstruction { }
+    public class WaitForEndOfFrame { }
 
     public struct Ray {
         public Vector3 origin, direction;

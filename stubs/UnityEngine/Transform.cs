@@ -66,7 +66,6 @@ namespace UnityEngine {
 
     public class RectTransform : Transform {
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
         public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
     }
 }
