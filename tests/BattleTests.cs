@@ -60,10 +60,6 @@ public class BattleTests {
         return exit;
     }
 
-    static GameData Saved() {
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));
-    }
-
     [Fact]
     public void J48_DepartureBuildsTheTeamAndTheFloorsOfTheStage() {
         Battle(4);
@@ -301,8 +297,8 @@ public class BattleTests {
         Play.Run("call DialogGain.OK");
         Play.Run("frames 2");
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(0, Saved().stageDone);
-        Assert.Equal(money + 20, Saved().money);
+        Assert.Equal(0, Play.Saved().stageDone);
+        Assert.Equal(money + 20, Play.Saved().money);
         Play.NoExceptions();
     }
 
@@ -382,8 +378,8 @@ public class BattleTests {
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal(money + 50, GameData.main.money);
         Assert.Equal(4, GameHelper.GetResNum("金属"));
-        Assert.Equal(-1, Saved().stageDone);
-        Assert.Equal(money + 50, Saved().money);
+        Assert.Equal(-1, Play.Saved().stageDone);
+        Assert.Equal(money + 50, Play.Saved().money);
         Play.NoExceptions();
     }
 
@@ -424,7 +420,7 @@ public class BattleTests {
         Play.Run("call DialogGain.OK");
         Play.Run("frames 2");
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(money + 100, Saved().money);
+        Assert.Equal(money + 100, Play.Saved().money);
         Play.NoExceptions();
     }
 
@@ -449,7 +445,7 @@ public class BattleTests {
         Play.Run("frames 2");
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
         Assert.Equal(2, GameHelper.GetResNum("小人气箱"));
-        Assert.Equal(0, Saved().stageInfinite);
+        Assert.Equal(0, Play.Saved().stageInfinite);
         Play.NoExceptions();
     }
 

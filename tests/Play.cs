@@ -37,6 +37,18 @@ public static class Play {
         Assert.True("MainScene" == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, string.Join("\n", Log));
     }
 
+    /// <summary>Into the town, turning down the tutorial that a new save offers.</summary>
+    public static void TownWithoutTutorial() {
+        Town();
+        Run("call DialogConfirm.ClickNo");
+        Run("frames 1");
+    }
+
+    /// <summary>The game as the save file holds it.</summary>
+    public static GameData Saved() {
+        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));
+    }
+
     /// <summary>Runs a host command; a command that fails fails the test.</summary>
     public static string Run(string command) {
         var answer = Commands.Run(command);

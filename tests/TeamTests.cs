@@ -11,8 +11,7 @@ public class TeamTests {
 
     /// <summary>The town with one free class of each type bought and stages up to stageDone cleared.</summary>
     static void Town(int stageDone = -1) {
-        Play.Town();
-        Play.Run("call DialogConfirm.ClickNo");
+        Play.TownWithoutTutorial();
         GameData.main.listMajorBought.AddRange(Starters);
         GameData.main.stageDone = stageDone;
     }
@@ -58,10 +57,6 @@ public class TeamTests {
     /// <summary>Taps the row of that item in the gear list.</summary>
     static void Choose(string eid) {
         Play.Run("click " + Which<DialogSelectEquipmentDetailItem>(d => d.eid == eid && d.cb != null));
-    }
-
-    static GameData Saved() {
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));
     }
 
     [Fact]
@@ -173,7 +168,7 @@ public class TeamTests {
         Assert.Contains("goButtonFormTeamText: 550", Play.Screen());
         Play.Run("call DialogFormTeam.FormTeam");
         Assert.Equal(4450, GameData.main.money);
-        Assert.Equal(4450, Saved().money);
+        Assert.Equal(4450, Play.Saved().money);
         Play.Run("frames 620");
         Assert.True(Engine.Find<HeroInfoCtrl>().Count >= 4);
         Assert.Contains("goTextLevel: Lv.1", Play.Screen());
@@ -299,7 +294,7 @@ public class TeamTests {
         Assert.Contains("goText: 发现没穿全装备的冒险者 仍然要出发么?", Play.Screen());
         Play.Run("call DialogConfirm.ClickYes");
         Assert.Equal(5, GameData.main.fame);
-        Assert.Equal(5, Saved().fame);
+        Assert.Equal(5, Play.Saved().fame);
         Play.Run("frames 1");
         Assert.Equal("BattleScene", SceneManager.GetActiveScene().name);
         Assert.Equal(team, SceneTransfer.listHerosInTeam);
@@ -323,7 +318,7 @@ public class TeamTests {
         var run = Assert.Single(GameData.main.listFarmStatus);
         Assert.Equal(0, run.stageId);
         Assert.Equal(3600, run.timeTotal);
-        Assert.Single(Saved().listFarmStatus);
+        Assert.Single(Play.Saved().listFarmStatus);
         Assert.Equal(30, GameData.main.fame);
         Assert.Contains("goTextStageStatus: 扫荡中", Play.Screen());
         Assert.Contains("扫荡队伍:1/1", Play.Screen());

@@ -8,11 +8,6 @@ using Xunit;
 /// <summary>Town buildings: open them, upgrade them, speed up timers, research, produce (J5, J7–J16).</summary>
 public class TownBuildingTests {
     /// <summary>Into the town, with the tutorial offer turned down.</summary>
-    static void Town() {
-        Play.Town();
-        Play.Run("call DialogConfirm.ClickNo");
-    }
-
     static void SetLevel(string building, int level) {
         GameData.GetBuildingData(building).level = level;
         GameData.CheckAll();
@@ -22,16 +17,12 @@ public class TownBuildingTests {
         foreach (var r in new[] { "金属", "木材", "布料", "皮革", "药材", "食物" }) GameData.dictRes[r] = each;
     }
 
-    static GameData Saved() {
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));
-    }
-
     static int Res(string id) { return (int)GameData.dictRes[id]; }
 
     // J5
     [Fact]
     public void EachBuildingOpensItsDialog() {
-        Town();
+        Play.TownWithoutTutorial();
         var dialogs = new Dictionary<string, Dialog> {
             { "juyuan", DialogJuyuan.main }, { "lvdian", DialogLvdian.main }, { "store", DialogShop.main },
             { "workshop", DialogWorkshop.main }, { "mine", DialogMine.main }, { "zhiye", DialogMajorStore.main },
@@ -54,7 +45,7 @@ public class TownBuildingTests {
     // J5: the guild with nothing for sale, and the gates that keep a building shut
     [Fact]
     public void GuildWithNothingForSaleAndLockedBuildings() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.listMajorBought.AddRange(GameHelper.GetMajorsInStore());
         Play.Run("call GameMain.ClickBuilding zhiye");
         Play.Run("frames 1");
@@ -83,7 +74,7 @@ public class TownBuildingTests {
     // J7
     [Fact]
     public void UpgradeStartsTakesTheCostAndSaves() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
         Play.Run("call GameMain.ClickBuilding workshop");
@@ -98,7 +89,7 @@ public class TownBuildingTests {
         Assert.Equal(4900, GameData.main.money);
         Assert.True(GameData.GetBuildingData("workshop").startUpgradeTime >= 0);
         Assert.Contains("goTextTime: 00:01:5", Play.Screen());
-        var saved = Saved();
+        var saved = Play.Saved();
         Assert.Equal(4900, saved.money);
         Assert.True(saved.listBuildings.Find(b => b.id == "workshop").startUpgradeTime >= 0);
         Play.NoExceptions();
@@ -107,7 +98,7 @@ public class TownBuildingTests {
     // J7: a click with too little gold or too few stages does nothing; gold gone by the confirm: 钱不够
     [Fact]
     public void UpgradeIsRefusedWithoutGoldOrStage() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         Play.Run("call GameMain.ClickBuilding workshop");
         Play.Run("frames 1");
@@ -135,7 +126,7 @@ public class TownBuildingTests {
     // J8
     [Fact]
     public void FinishedUpgradeRaisesTheLevelAndAddsLines() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ClickBuilding workshop");
         Play.Run("frames 1");
         Play.Run("click UpgradeButton");
@@ -151,15 +142,15 @@ public class TownBuildingTests {
         Assert.Equal(-1, GameData.GetBuildingData("workshop").startUpgradeTime);
         Assert.Single(GameData.main.listInventLines);
         Assert.Contains("goTextStatus: 空闲中", Play.Screen());
-        Assert.Equal(1, Saved().listBuildings.Find(b => b.id == "workshop").level);
-        Assert.Single(Saved().listInventLines);
+        Assert.Equal(1, Play.Saved().listBuildings.Find(b => b.id == "workshop").level);
+        Assert.Single(Play.Saved().listInventLines);
         Play.NoExceptions();
     }
 
     // J9
     [Fact]
     public void CancelStopsTheUpgradeWithNoRefund() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
         Play.Run("call GameMain.ClickBuilding workshop");
@@ -176,13 +167,13 @@ public class TownBuildingTests {
         Assert.Equal(-1, bd.startUpgradeTime);
         Assert.Equal(1, bd.level);
         Assert.Equal(4900, GameData.main.money);
-        Assert.Equal(-1, Saved().listBuildings.Find(b => b.id == "workshop").startUpgradeTime);
+        Assert.Equal(-1, Play.Saved().listBuildings.Find(b => b.id == "workshop").startUpgradeTime);
         Play.NoExceptions();
     }
 
     /// <summary>Workshop at level 1 with its building upgrade and a 火把 research both running.</summary>
     static void TwoTimersRunning() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
         Give(100);
@@ -218,7 +209,7 @@ public class TownBuildingTests {
         Play.Run("call DialogSpeedUp.Click2");
         Assert.InRange(bd.reduceUpgradeTime, 59, 61);
         Assert.Equal(19, GameData.main.moneyAdv);
-        Assert.Equal(bd.reduceUpgradeTime, Saved().listBuildings.Find(b => b.id == "workshop").reduceUpgradeTime);
+        Assert.Equal(bd.reduceUpgradeTime, Play.Saved().listBuildings.Find(b => b.id == "workshop").reduceUpgradeTime);
 
         Play.Run("call WorkLineItem.SpeedUp");
         Play.Run("frames 1");
@@ -255,7 +246,7 @@ public class TownBuildingTests {
         Play.Run("frames 1");
         Assert.Contains("goText: 加速成功", Play.Screen());
         Assert.Equal(1200, bd.reduceUpgradeTime);
-        Assert.Equal(1200, Saved().listBuildings.Find(b => b.id == "workshop").reduceUpgradeTime);
+        Assert.Equal(1200, Play.Saved().listBuildings.Find(b => b.id == "workshop").reduceUpgradeTime);
         Play.Run("call DialogAlert.Hide");
 
         // Unity Ads went first; the next poll finds the Mintegral video.
@@ -281,7 +272,7 @@ public class TownBuildingTests {
     // J11
     [Fact]
     public void ResearchPicksAnItemForAnIdleLine() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         Give(100);
         Play.Run("call GameMain.ClickBuilding workshop");
@@ -295,14 +286,14 @@ public class TownBuildingTests {
         Assert.False(DialogSelectEquipmentDetail.main.isShow);
         Assert.Equal(eid, GameData.main.listInventLines[0].equitmentId);
         Assert.Contains("goTextWorkContent: " + EquipmentHelper.GetEquipmentData(eid).name, Play.Screen());
-        Assert.Equal(eid, Saved().listInventLines[0].equitmentId);
+        Assert.Equal(eid, Play.Saved().listInventLines[0].equitmentId);
         Play.NoExceptions();
     }
 
     // J12
     [Fact]
     public void ResearchTakesItsCostAndUnlocksTheItem() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         Give(100);
         var line = GameData.main.listInventLines[0];
@@ -316,7 +307,7 @@ public class TownBuildingTests {
         Assert.Equal(5000 - GameHelper.GetInventCost("火把"), GameData.main.money);
         foreach (var r in cost) Assert.Equal(100 - r.Value, Res(r.Key));
         Assert.Contains("goTextStatus: 研究中", Play.Screen());
-        Assert.True(Saved().listInventLines[0].startTime >= 0);
+        Assert.True(Play.Saved().listInventLines[0].startTime >= 0);
 
         line.startTime -= line.totalTime;
         Play.Run("frames 1");
@@ -324,7 +315,7 @@ public class TownBuildingTests {
         Play.Run("frames 2");
         Assert.Contains("goText: 可以制造火把了", Play.Screen());
         Assert.Contains("火把", GameData.main.listEquipmentInvented);
-        Assert.Contains("火把", Saved().listEquipmentInvented);
+        Assert.Contains("火把", Play.Saved().listEquipmentInvented);
         Assert.Equal("", line.equitmentId);
         Assert.Contains("goTextStatus: 空闲中", Play.Screen());
         Play.NoExceptions();
@@ -333,7 +324,7 @@ public class TownBuildingTests {
     // J11: an item on one line leaves the list of the other
     [Fact]
     public void AnItemInResearchIsNotOfferedToTheOtherLine() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 7);
         Assert.Equal(2, GameData.main.listInventLines.Count);
         GameData.main.listInventLines[0].equitmentId = "火把";
@@ -351,7 +342,7 @@ public class TownBuildingTests {
     // J13
     [Fact]
     public void ProductionPicksAProductAndAQuantity() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("weapon", 1);
         Give(100);
         Play.Run("call GameMain.ClickBuilding weapon");
@@ -375,14 +366,14 @@ public class TownBuildingTests {
         Assert.Equal(3, line.num);
         Assert.False(DialogSelectEquipmentDetail.main.isShow);
         Assert.Contains("goTextWorkContent: " + EquipmentHelper.GetEquipmentData(eid).name + "x3", Play.Screen());
-        Assert.Equal(3, Saved().listProduceLinesWeapon[0].num);
+        Assert.Equal(3, Play.Saved().listProduceLinesWeapon[0].num);
         Play.NoExceptions();
     }
 
     // J14
     [Fact]
     public void ProductionTakesResourcesAndStoresTheItems() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("weapon", 1);
         Give(100);
         var line = GameData.main.listProduceLinesWeapon[0];
@@ -406,7 +397,7 @@ public class TownBuildingTests {
         Assert.Contains("goTextName: 木剑", screen);
         Assert.Equal(3, GameData.dictEquipment.Where(e => e.Key.Split('-')[0] == "木剑").Sum(e => e.Value));
         Assert.Equal(3, GameData.main.listEquipmentProduceLogs.Sum(l => int.Parse(l.Split(':')[1])));
-        Assert.Contains("木剑", Saved().strEquipment);
+        Assert.Contains("木剑", Play.Saved().strEquipment);
         // The line keeps its order, ready to run again.
         Assert.Contains("goTextWorkContent: 木剑x3", screen);
         Play.NoExceptions();
@@ -415,7 +406,7 @@ public class TownBuildingTests {
     // J15: half of the production cost comes back, rounded up
     [Fact]
     public void CancellingProductionReturnsHalfTheCostRoundedUp() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("grocery", 1);
         Give(100);
         var line = GameData.main.listProduceLinesGrocery[0];
@@ -434,7 +425,7 @@ public class TownBuildingTests {
         Play.Run("frames 1");
         foreach (var r in cost) Assert.Equal(100 - r.Value + (r.Value + 1) / 2, Res(r.Key));
         Assert.Equal(-1, line.startTime);
-        Assert.Equal(-1, Saved().listProduceLinesGrocery[0].startTime);
+        Assert.Equal(-1, Play.Saved().listProduceLinesGrocery[0].startTime);
         Assert.Contains("goTextWorkContent: 治疗药1x3", Play.Screen());
 
         // A chosen order that has not started is dropped at once, with no question.
@@ -448,7 +439,7 @@ public class TownBuildingTests {
     // J15: a research gives back half of one unit's resources, rounded up, and no gold
     [Fact]
     public void CancellingResearchReturnsHalfTheResourcesAndNoGold() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         Give(100);
         var line = GameData.main.listInventLines[0];
@@ -470,7 +461,7 @@ public class TownBuildingTests {
     // J16
     [Fact]
     public void AProductionLineUpgradesAndIsCollected() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("weapon", 1);
         var line = GameData.main.listProduceLinesWeapon[0];
         Play.Run("call GameMain.ClickBuilding weapon");
@@ -486,7 +477,7 @@ public class TownBuildingTests {
         Assert.Equal(4800, GameData.main.money);
         Assert.True(line.bUpgrading);
         Assert.Contains("goTextStatus: 升级中", Play.Screen());
-        Assert.True(Saved().listProduceLinesWeapon[0].bUpgrading);
+        Assert.True(Play.Saved().listProduceLinesWeapon[0].bUpgrading);
 
         line.startTime -= line.totalTime;
         Play.Run("frames 1");
@@ -495,7 +486,7 @@ public class TownBuildingTests {
         Play.Run("frames 2");
         Assert.Equal(2, line.level);
         Assert.False(line.bUpgrading);
-        Assert.Equal(2, Saved().listProduceLinesWeapon[0].level);
+        Assert.Equal(2, Play.Saved().listProduceLinesWeapon[0].level);
         Assert.Contains("goLevel: Lv.2", Play.Screen());
         Play.NoExceptions();
     }
@@ -503,7 +494,7 @@ public class TownBuildingTests {
     // J11–J16: what a line cannot pay for is refused silently
     [Fact]
     public void LinesRefuseSilentlyWhatCannotBePaid() {
-        Town();
+        Play.TownWithoutTutorial();
         SetLevel("workshop", 1);
         SetLevel("weapon", 1);
         GameData.main.money = 1;
@@ -542,7 +533,7 @@ public class TownBuildingTests {
     // J10: a farm run takes 黑市券 but never an ad
     [Fact]
     public void AFarmRunIsSpedUpWithVouchersOnly() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.listMajorBought.AddRange(new[] { "见习骑士", "见习牧师", "见习剑士", "见习猎人" });
         GameData.main.stageDone = 0;
         var farm = new FarmStatus { stageId = 0, timeStart = GameData.main.time, timeTotal = 3600 };

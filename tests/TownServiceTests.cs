@@ -10,12 +10,6 @@ public class TownServiceTests {
     static string Saved => File.ReadAllText(SaveFile);
 
     /// <summary>Into the town with the tutorial offer turned down.</summary>
-    static void Town() {
-        Play.Town();
-        Play.Run("call DialogConfirm.ClickNo");
-        Play.Run("frames 1");
-    }
-
     static int GuidePages() {
         Play.Run("frames 1");
         return DialogGuide.main.goContainer.transform.childCount;
@@ -23,7 +17,7 @@ public class TownServiceTests {
 
     [Fact]
     public void SalaryIsPaidOnceADayAndSaved() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.stageDone = 5;
         GameData.main.stageInfinite = 19;
         Play.Run("frames 1");
@@ -49,7 +43,7 @@ public class TownServiceTests {
 
     [Fact]
     public void NoSalaryBeforeStageFourAndItsTopUps() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.stageDone = 3;
         Play.Run("frames 1");
         Assert.False(GameMain.main.goButtonSalary.activeSelf);
@@ -63,7 +57,7 @@ public class TownServiceTests {
 
     [Fact]
     public void UnityAdFinishedGivesTwoVouchers() {
-        Town();
+        Play.TownWithoutTutorial();
         Advertisement.MakeReady("rewardedVideo", ShowResult.Finished);
         Play.Run("frames 601");
         Assert.True(GameMain.main.goButtonAdvertisement.activeSelf);
@@ -81,7 +75,7 @@ public class TownServiceTests {
 
     [Fact]
     public void AdNotReadySkippedOrMintegral() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.AskAdvertisement");
         Play.Run("frames 1");
         Assert.Contains("goText: 广告还没有准备好", Play.Screen());
@@ -105,7 +99,7 @@ public class TownServiceTests {
 
     [Fact]
     public void EasterEggPaysOnceAndHidesItsButton() {
-        Town();
+        Play.TownWithoutTutorial();
         Assert.True(GameMain.main.goButtonCaidan.activeSelf);
         Play.Run("call GameMain.Caidan0");
         Assert.Contains("这是个很明显的彩蛋对不对", Play.Screen());
@@ -131,7 +125,7 @@ public class TownServiceTests {
 
     [Fact]
     public void SuperInitRunsOnce() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.SuperInit");
         Play.Run("frames 1");
         Assert.Equal(20000000, GameData.main.money);
@@ -155,7 +149,7 @@ public class TownServiceTests {
 
     [Fact]
     public void AddMoneyGrantsAndSaves() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.AddMoney");
         Play.Run("frames 1");
         Assert.Equal(1005000, GameData.main.money);
@@ -166,7 +160,7 @@ public class TownServiceTests {
 
     [Fact]
     public void OptionsAreKeptAcrossARestart() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ShowOption");
         Play.Run("call DialogOption.SwitchMusic");
         Play.Run("call DialogOption.SwitchAudio");
@@ -187,7 +181,7 @@ public class TownServiceTests {
 
     [Fact]
     public void DeleteSaveAsksThenResets() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.AddMoney");
         Play.Run("call GameMain.ShowOption");
         Play.Run("call DialogOption.DeleteSave");
@@ -210,7 +204,7 @@ public class TownServiceTests {
 
     [Fact]
     public void JumpAndRestartTheTutorial() {
-        Town();
+        Play.TownWithoutTutorial();
         Assert.Equal(0, GameData.GetFlag("need_guide"));
         Play.Run("call GameMain.ShowOption");
         Play.Run("call DialogOption.JumpGuide");
@@ -226,7 +220,7 @@ public class TownServiceTests {
 
     [Fact]
     public void GuideViewersShowTheirPages() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ShowRenqiGuide");
         Assert.Equal(5, GuidePages());
         Play.Run("call GameMain.ShowRenqiGuide");
@@ -286,7 +280,7 @@ public class TownServiceTests {
 
     [Fact]
     public void MilestonePromptsShowOnce() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.stageDone = 4;
         Play.Run("frames 1");
         Assert.Contains("每日签到功能开放了", Play.Screen());

@@ -5,12 +5,6 @@ using Xunit;
 
 /// <summary>The shop, black market, class guild, quests and storage (J17–J26).</summary>
 public class TownTradeTests {
-    static void Town() {
-        Play.Town();
-        Play.Run("call DialogConfirm.ClickNo");
-        Play.Run("frames 1");
-    }
-
     /// <summary>The host's name ("Type#i") of a live component.</summary>
     static string Ref(Component c) {
         var live = Engine.Find<Component>().Where(c.GetType().IsInstanceOfType).ToList();
@@ -36,7 +30,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J17_EquipmentPutOnSaleSellsAsTimePasses() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictEquipment["木剑"] = 3;
         OpenShop();
         Play.Run("click " + Slot<ItemIconNumPriceCtrl>(DialogShop.main.goContainerEquipment, 0));
@@ -57,7 +51,7 @@ public class TownTradeTests {
 
     [Fact]
     public void FestivalDoublesTheSellingSpeed() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.listShopSell.Add(new ItemInShopInfo { id = "木剑", num = 3, leftSellTimeEach = 160 });
         GameData.main.speedUpTime = GameData.main.time + 3600;
         Pass(100);
@@ -68,7 +62,7 @@ public class TownTradeTests {
 
     [Fact]
     public void NothingGoesOnSaleForACountOfZeroOrWhenRacksAreFull() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictEquipment["木剑"] = 3;
         OpenShop();
         string slot = "click " + Slot<ItemIconNumPriceCtrl>(DialogShop.main.goContainerEquipment, 0);
@@ -85,7 +79,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J18_GoodsAreTakenBackFromShelfAfterConfirmAndFromQueueAtOnce() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.listShopSell.Add(new ItemInShopInfo { id = "木剑", num = 2, leftSellTimeEach = 100 });
         GameData.main.listShopSell.Add(new ItemInShopInfo { id = "小刀", num = 4, leftSellTimeEach = 100 });
         OpenShop();
@@ -103,7 +97,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J19_MaterialsAreBoughtOneByOneAndAll() {
-        Town();
+        Play.TownWithoutTutorial();
         Pass(2);
         var offered = GameData.main.listShopBuy;
         Assert.Equal(5, offered.Sum(i => i.num));
@@ -133,7 +127,7 @@ public class TownTradeTests {
 
     [Fact]
     public void ShortOfMoneyBuyAllSaysSoAndOneBuyDoesNothing() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.main.listShopBuy.Clear();
         GameData.main.listShopBuy.Add(new ItemInShopInfo { id = "胶水", num = 3, isEquipment = false });
         GameData.main.money = 4;
@@ -152,7 +146,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J20_BlackMarketSwapsVouchersForGoodsAfterConfirm() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ClickBuilding blackmarket");
         Play.Run("frames 1");
         Play.Run("click " + Slot<DialogBlackMarketItem>(DialogBlackMarket.main.goContent, 0));
@@ -172,7 +166,7 @@ public class TownTradeTests {
 
     [Fact]
     public void BlackMarketShortOfMaterialsSaysSo() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ClickBuilding blackmarket");
         Play.Run("frames 1");
         Play.Run("click " + Slot<DialogBlackMarketItem>(DialogBlackMarket.main.goContent, 10));
@@ -189,7 +183,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J21_ClassGuildUnlocksALevelOneClassAtOnceAndAnotherForGold() {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ClickBuilding zhiye");
         Play.Run("frames 1");
         Play.Run("click " + MajorCard("见习骑士"));
@@ -217,7 +211,7 @@ public class TownTradeTests {
     [InlineData(0, "金币不够")]
     [InlineData(1, "黑市券不够")]
     public void ClassGuildShortOfCurrencySaysWhich(int option, string alert) {
-        Town();
+        Play.TownWithoutTutorial();
         Play.Run("call GameMain.ClickBuilding zhiye");
         Play.Run("frames 1");
         Play.Run("click " + MajorCard("盗贼"));
@@ -241,7 +235,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J22_QuestIsSubmittedForItsRewardAndFameAndReplaced() {
-        Town();
+        Play.TownWithoutTutorial();
         var quest = OpenFirstQuest();
         var need = Util.String2DictInt(quest.strNeed).Single();
         var reward = Util.String2DictInt(quest.strReward).Single();
@@ -270,7 +264,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J23_QuestIsRerolledAndExtendedForVouchers() {
-        Town();
+        Play.TownWithoutTutorial();
         var quest = OpenFirstQuest();
         int expire = quest.ExpireTime;
         Play.Run("call DialogQuestDetail.Extend");
@@ -294,7 +288,7 @@ public class TownTradeTests {
     [InlineData("GiveUp")]
     [InlineData("Extend")]
     public void QuestShortOfVouchersSaysSo(string method) {
-        Town();
+        Play.TownWithoutTutorial();
         var quest = OpenFirstQuest();
         GameData.main.moneyAdv = 1;
         Play.Run("call DialogQuestDetail." + method);
@@ -317,7 +311,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J24_StorageTabsListTheirItemsAndShowTheSelectedOne() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictEquipment["木剑"] = 2;
         GameData.dictRes["胶水"] = 3;
         GameData.dictRes["小金币箱"] = 1;
@@ -352,7 +346,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J25_PosterAddsFestivalTimeAndChestGivesItsLoot() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictRes["小冒险祭海报"] = 2;
         GameData.dictRes["优秀装备宝箱"] = 1;
         SelectBox("小冒险祭海报");
@@ -377,7 +371,7 @@ public class TownTradeTests {
     [InlineData("小金币箱", 10000, 0)]
     [InlineData("小人气箱", 0, 25)]
     public void BoxesGiveGoldOrFame(string box, int gold, int fame) {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictRes[box] = 1;
         long money = GameData.main.money;
         SelectBox(box);
@@ -390,7 +384,7 @@ public class TownTradeTests {
 
     [Fact]
     public void PosterTimeIsAddedOntoARunningFestival() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictRes["中冒险祭海报"] = 1;
         GameData.main.speedUpTime = GameData.main.time + 100;
         double end = GameData.main.speedUpTime;
@@ -402,7 +396,7 @@ public class TownTradeTests {
 
     [Fact]
     public void J26_DiscardAsksHowManyThenConfirmsAndTheyAreGone() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictEquipment["木剑"] = 2;
         OpenStorage();
         Play.Run("click " + Item("木剑"));
@@ -421,7 +415,7 @@ public class TownTradeTests {
 
     [Fact]
     public void DiscardingSomeOfAResourceKeepsTheRest() {
-        Town();
+        Play.TownWithoutTutorial();
         GameData.dictRes["胶水"] = 3;
         OpenStorage();
         Play.Run("call DialogStorage.ClickRes");
