@@ -34,13 +34,8 @@ public static class Commands {
             switch (words[0]) {
                 case "quit": return null;
                 case "frames": Frames(int.Parse(words[1])); return "ok";
-                case "tap":
-                    Input.touches = new[] { new Touch { phase = TouchPhase.Began } };
-                    Engine.Step(FrameTime);
-                    Input.touches = new[] { new Touch { phase = TouchPhase.Ended } };
-                    Engine.Step(FrameTime);
-                    Input.touches = new Touch[0];
-                    return "ok";
+                case "tap": return Press(words.Length > 1 ? words[1] : null, 0, 0, 0);
+                case "press": return Press(words[1], int.Parse(words[2]), words.Length > 4 ? int.Parse(words[3]) : 0, words.Length > 4 ? int.Parse(words[4]) : 0);
                 case "call": return Call(words[1], words.Skip(2).ToArray());
                 case "click": ((IPointerClickHandler)Find(words[1])).OnPointerClick(new PointerEventData()); return "ok";
                 case "down":
@@ -58,13 +53,32 @@ public static class Commands {
         }
     }
 
-    /// <summary>The i-th live component of a type named "Type" or "Type#i".</summary>
+    /// <summary>
+    /// One touch that begins on the target's screen point (the screen's corner without a target), stays n frames while
+    /// it moves by (dx, dy) pixels, then ends.
+    /// </summary>
+    static string Press(string target, int n, int dx, int dy) {
+        Vector3 at = target == null ? Vector3.zero : Camera.main.WorldToScreenPoint((GameObject.Find(target) ?? Find(target).gameObject).transform.position);
+        Touch(TouchPhase.Began, at.x, at.y);
+        for (int i = 1; i <= n; i++) Touch(dx == 0 && dy == 0 ? TouchPhase.Stationary : TouchPhase.Moved, at.x + dx * i / (float)n, at.y + dy * i / (float)n);
+        Touch(TouchPhase.Ended, at.x + dx, at.y + dy);
+        Input.touches = new Touch[0];
+        return "ok";
+    }
+
+    static void Touch(TouchPhase phase, float x, float y) {
+        Input.touches = new[] { new Touch { phase = phase, position = new Vector2(x, y) } };
+        Engine.Step(FrameTime);
+    }
+
+    /// <summary>The i-th live component of a type named "Type" or "Type#i": a script, or a UI part such as a Slider.</summary>
     public static Component Find(string name) {
         var parts = name.Split('#');
-        var type = game.GetType(parts[0]) ?? typeof(Engine).Assembly.GetType("UnityEngine." + parts[0]);
+        var type = game.GetType(parts[0]) ?? typeof(Engine).Assembly.GetType("UnityEngine." + parts[0]) ?? typeof(Engine).Assembly.GetType("UnityEngine.UI." + parts[0]);
         if (type == null) throw new ArgumentException("no type " + parts[0]);
         int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
-        var live = Engine.Find<Component>().Where(type.IsInstanceOfType).ToList();
+        var live = (typeof(MonoBehaviour).IsAssignableFrom(type) ? Engine.Find<Component>() : Engine.AllRoots().SelectMany(r => r.GetComponentsInChildren<Component>()))
+            .Where(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy).ToList();
         if (index >= live.Count) throw new ArgumentException("no live " + name);
         return live[index];
     }

@@ -18,7 +18,7 @@ public static class Scenes {
 
     /// <summary>Where the field's name does not name the component that a prefab's copies carry.</summary>
     static readonly Dictionary<string, Type[]> prefabParts = new Dictionary<string, Type[]> {
-        { "BattleMain.prefabFloorBlock", new[] { typeof(FloorBlock), typeof(FloorShowHide), typeof(MonsterAnimator) } },
+        { "BattleMain.prefabFloorBlock", new[] { typeof(FloorBlock), typeof(FloorShowHide), typeof(MonsterAnimator), typeof(Collider) } },
         { "BattleMain.prefabLootSprite", new[] { typeof(LootItemSprite) } },
         { "DialogBlackMarket.prefabItem", new[] { typeof(DialogBlackMarketItem) } },
         { "DialogChangeEquipment.prefabEquipmentDetailItem", new[] { typeof(DialogSelectEquipmentDetailItem) } },
@@ -56,6 +56,7 @@ public static class Scenes {
     /// <summary>The method that a script's scroll view calls back (its ScrollRect's onValueChanged, wired in the scene).</summary>
     static readonly Dictionary<Type, string> scrollHandlers = new Dictionary<Type, string> {
         { typeof(DialogShop), "OnScrollValueChange" },
+        { typeof(DialogSelectEquipmentDetail), "ScrollValueChange" },
     };
 
     /// <summary>Fields that a prefab leaves empty for its script to set.</summary>
@@ -94,6 +95,11 @@ public static class Scenes {
         { "DialogFormTeam.goHeroContainer", "ScrollRect/Viewport/Content" },
     };
 
+    /// <summary>Fields that hold the same object as another field of their script.</summary>
+    static readonly Dictionary<string, string> sameObjects = new Dictionary<string, string> {
+        { "DialogFormTeam.goContainer", "goHeroContainer" },
+    };
+
     /// <summary>Named children that a script finds by path on its own object.</summary>
     static readonly Dictionary<Type, string[]> childPaths = new Dictionary<Type, string[]> {
         { typeof(ActiveSliderControler), new[] { "border/container", "Text" } },
@@ -125,10 +131,14 @@ public static class Scenes {
             Camera().AddComponent<CameraSwitch>();
             var canvas = Build(new[] { typeof(GameMain), typeof(PlayerGuide), typeof(QuestShining), typeof(ResourcesBar), typeof(UIAdapter),
                 typeof(SoundHelper), typeof(HeroBg), typeof(ColorHelper) }.Concat(townDialogs).ToArray());
+            int i = 0;
             foreach (var b in buildings) {
                 var clicker = (SpriteClicker)Add(canvas, typeof(SpriteClicker), "building_" + b.Key);
                 clicker.id = b.Key;
                 clicker.buildingName = b.Value;
+                // Each building stands on a spot of its own on the town map, three to a row, and is tapped through its collider.
+                clicker.transform.position = new Vector3(i % 3 * 3 - 3, 6 - i++ / 3 * 3, 0);
+                clicker.gameObject.AddComponent<Collider>();
             }
         });
         SceneManager.Register("BattleScene", () => {
@@ -193,7 +203,9 @@ public static class Scenes {
             string key = f.DeclaringType.Name + "." + f.Name;
             if (f.GetValue(script) != null || emptyFields.Contains(key)) continue;
             var ft = f.FieldType;
-            if (ft == typeof(GameObject) && f.Name.StartsWith("prefab")) {
+            if (sameObjects.TryGetValue(key, out var same)) {
+                f.SetValue(script, type.GetField(same).GetValue(script));
+            } else if (ft == typeof(GameObject) && f.Name.StartsWith("prefab")) {
                 if (!prefabs.TryGetValue(key, out var prefab)) {
                     prefab = Part(f.Name, true);
                     prefabs[key] = prefab;
@@ -221,9 +233,12 @@ public static class Scenes {
         }
     }
 
+    /// <summary>The named child under the script's object; scripts on one object that name the same child share it.</summary>
     static GameObject Child(MonoBehaviour script, string name, string key) {
+        var at = Path(script.transform, fieldPaths.TryGetValue(key, out var path) ? path : "");
+        if (at.Find(name) != null) return at.Find(name).gameObject;
         var go = Part(name);
-        go.transform.SetParent(Path(script.transform, fieldPaths.TryGetValue(key, out var path) ? path : ""), false);
+        go.transform.SetParent(at, false);
         for (int i = 0; childCounts.TryGetValue(key, out var count) && i < count; i++) {
             var kid = Part(name + i);
             kid.transform.SetParent(go.transform, false);

@@ -29,8 +29,11 @@ public class BattleTests {
 
     static List<MapData.MapUnit> Map() { return Stage.currentStage.mapData.listData; }
 
+    /// <summary>The host's name of the tile's floor block, in the order the blocks were made.</summary>
+    static string Block(MapData.MapUnit mu) { return "FloorBlock#" + Engine.Find<FloorBlock>().FindIndex(b => b.mapUnit == mu); }
+
     static void Tap(MapData.MapUnit mu) {
-        Play.Run($"call BattleMain.ClickMapUnit {mu.x} {mu.y}");
+        Play.Run("tap " + Block(mu));
         Play.Run("frames 40");
     }
 
@@ -154,22 +157,31 @@ public class BattleTests {
     }
 
     [Fact]
-    public void J50_HoldingATileShowsTheMonsterOrTheInteraction() {
+    public void J50_HoldingATileShowsTheMonsterOrTheInteractionAndADragPans() {
         Battle(0);
-        var mu = Map().First(m => m.monster != null);
-        Play.Run($"call BattleMain.HoldMapUnit {mu.x} {mu.y}");
-        Play.Run("frames 1");
+        WalkToAMonster();
+        var mu = Stage.currentStage.mapData.GetMapUnitMelee().First(m => m.monster != null);
+        Play.Run("press " + Block(mu) + " 40");
         Assert.Contains("goTextName: " + mu.monster.GetMonsterData().name, Play.Screen());
         Assert.Contains("goTextLevel: Lv.1", Play.Screen());
         Play.Run("call DialogMonsterDetail.Hide");
+        Play.Run("press " + Block(mu) + " 10");
+        Assert.False(DialogMonsterDetail.main.isShow);
+        Play.Run("frames 40");
 
         var trap = Free();
         trap.interaction = new Interaction { interactionId = "陷阱" };
-        Play.Run($"call BattleMain.HoldMapUnit {trap.x} {trap.y}");
+        Play.Run("press " + Block(trap) + " 40");
         Assert.False(DialogInteractionDialog.main.isShow);
-        Play.Run($"call BattleMain.HoldMapUnit {Exit().x} {Exit().y}");
-        Play.Run("frames 1");
+        var exit = ReachExit();
+        Play.Run("press " + Block(exit) + " 40");
         Assert.Contains("goTextDetail: 消灭足够的敌人后出口才会打开", Play.Screen());
+        Play.Run("call DialogInteractionDialog.Hide");
+
+        float x = Camera.main.transform.position.x;
+        Play.Run("press " + Block(exit) + " 5 -100 0");
+        Assert.Equal(x + 1, Camera.main.transform.position.x, 3);
+        Assert.False(DialogInteractionDialog.main.isShow);
         Play.NoExceptions();
     }
 
@@ -216,7 +228,7 @@ public class BattleTests {
         Assert.Contains("goText: 请选择目标", Play.Screen());
         Assert.True(mu.gameObject.GetComponent<FloorBlock>().showMask);
         int hp = monster.hp;
-        Play.Run($"call BattleMain.ClickMapUnit {mu.x} {mu.y}");
+        Play.Run("tap " + Block(mu));
         Assert.Equal(0, melee.mp);
         Assert.Equal(2, melee.listSkills[0].leftCoolDown);
         Assert.True(monster.hp < hp || Play.Screen().Contains("miss"));

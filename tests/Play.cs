@@ -44,6 +44,12 @@ public static class Play {
         Run("frames 1");
     }
 
+    /// <summary>A building at that level, with the lines that the level brings (as a collected upgrade adds them).</summary>
+    public static void SetLevel(string building, int level) {
+        GameData.GetBuildingData(building).level = level;
+        GameData.CheckAll();
+    }
+
     /// <summary>The game as the save file holds it.</summary>
     public static GameData Saved() {
         return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));

@@ -7,12 +7,6 @@ using Xunit;
 
 /// <summary>Town buildings: open them, upgrade them, speed up timers, research, produce (J5, J7–J16).</summary>
 public class TownBuildingTests {
-    /// <summary>Into the town, with the tutorial offer turned down.</summary>
-    static void SetLevel(string building, int level) {
-        GameData.GetBuildingData(building).level = level;
-        GameData.CheckAll();
-    }
-
     static void Give(int each) {
         foreach (var r in new[] { "金属", "木材", "布料", "皮革", "药材", "食物" }) GameData.dictRes[r] = each;
     }
@@ -23,6 +17,10 @@ public class TownBuildingTests {
     [Fact]
     public void EachBuildingOpensItsDialog() {
         Play.TownWithoutTutorial();
+        foreach (var b in new[] { "lvdian", "mine", "workshop", "weapon", "shop" }) Play.SetLevel(b, 1);
+        GameData.main.stageDone = 9;
+        Play.Run("frames 1");
+        Play.Run("call DialogAlert.Hide");
         var dialogs = new Dictionary<string, Dialog> {
             { "juyuan", DialogJuyuan.main }, { "lvdian", DialogLvdian.main }, { "store", DialogShop.main },
             { "workshop", DialogWorkshop.main }, { "mine", DialogMine.main }, { "zhiye", DialogMajorStore.main },
@@ -30,40 +28,47 @@ public class TownBuildingTests {
             { "jewelry", DialogFactory.main }, { "grocery", DialogFactory.main },
         };
         foreach (var d in dialogs) {
-            Play.Run("call GameMain.ClickBuilding " + d.Key);
+            Play.Run("tap building_" + d.Key);
             Play.Run("frames 2");
             Assert.True(d.Value.isShow, d.Key);
             Assert.Contains("\n  " + d.Value.GetType().Name, Play.Screen());
             Play.Run("call GameMain.ClickUI town");
         }
-        Play.Run("call GameMain.ClickBuilding armor");
+        Play.Run("tap building_armor");
         Play.Run("frames 1");
         Assert.Contains("goName: 防具铺", Play.Screen());
         Play.NoExceptions();
     }
 
-    // J5: the guild with nothing for sale, and the gates that keep a building shut
+    // J5: the gates that keep a building shut, a tap while a dialog is open, and the guild with nothing for sale
     [Fact]
-    public void GuildWithNothingForSaleAndLockedBuildings() {
+    public void LockedBuildingsIgnoreTapsAndTheGuildWithNothingForSale() {
         Play.TownWithoutTutorial();
-        GameData.main.listMajorBought.AddRange(GameHelper.GetMajorsInStore());
-        Play.Run("call GameMain.ClickBuilding zhiye");
-        Play.Run("frames 1");
-        Assert.False(DialogMajorStore.main.isShow);
-        Assert.Contains("goText: 目前没有可以开放的职业", Play.Screen());
-        Play.Run("call DialogAlert.Hide");
-
         // A fresh town shows the labels of the inn, the theatre and the black market only.
         Assert.Equal(3, Labels());
-        Assert.False(GameHelper.IsBuildingEnable("mine"));
-        Play.Run("call GameMain.ClickBuilding lvdian");
+        Play.Run("tap building_weapon");
+        Play.Run("tap building_mine");
+        Assert.True(Dialog.IsAllHide());
+        Play.Run("tap building_lvdian");
         Play.Run("frames 1");
+        Play.Run("tap building_blackmarket");
+        Assert.False(DialogBlackMarket.main.isShow);
         Play.Run("click UpgradeButton");
         Play.Run("call DialogUpgradeConfirm.ClickYes");
         Play.Run("frames 1");
-        Assert.True(GameHelper.IsBuildingEnable("mine"));
         Assert.False(GameHelper.IsBuildingEnable("workshop"));
         Assert.Equal(4, Labels());
+        Play.Run("call GameMain.ClickUI town");
+        Play.Run("tap building_mine");
+        Assert.True(DialogMine.main.isShow);
+        Play.Run("call GameMain.ClickUI town");
+
+        Play.SetLevel("shop", 1);
+        GameData.main.listMajorBought.AddRange(GameHelper.GetMajorsInStore());
+        Play.Run("tap building_zhiye");
+        Play.Run("frames 1");
+        Assert.False(DialogMajorStore.main.isShow);
+        Assert.Contains("goText: 目前没有可以开放的职业", Play.Screen());
         Play.NoExceptions();
     }
 
@@ -75,9 +80,10 @@ public class TownBuildingTests {
     [Fact]
     public void UpgradeStartsTakesTheCostAndSaves() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 1");
         Play.Run("click UpgradeButton");
         Play.Run("frames 1");
@@ -99,8 +105,9 @@ public class TownBuildingTests {
     [Fact]
     public void UpgradeIsRefusedWithoutGoldOrStage() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
+        Play.Run("tap building_workshop");
         Play.Run("frames 1");
         Play.Run("click UpgradeButton");
         Assert.False(DialogUpgradeConfirm.main.isShow);
@@ -127,7 +134,8 @@ public class TownBuildingTests {
     [Fact]
     public void FinishedUpgradeRaisesTheLevelAndAddsLines() {
         Play.TownWithoutTutorial();
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.SetLevel("mine", 1);
+        Play.Run("tap building_workshop");
         Play.Run("frames 1");
         Play.Run("click UpgradeButton");
         Play.Run("call DialogUpgradeConfirm.ClickYes");
@@ -151,9 +159,10 @@ public class TownBuildingTests {
     [Fact]
     public void CancelStopsTheUpgradeWithNoRefund() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 1");
         Play.Run("click UpgradeButton");
         Play.Run("call DialogUpgradeConfirm.ClickYes");
@@ -174,12 +183,13 @@ public class TownBuildingTests {
     /// <summary>Workshop at level 1 with its building upgrade and a 火把 research both running.</summary>
     static void TwoTimersRunning() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         GameData.main.stageDone = 1;
         Give(100);
         GameData.main.listInventLines[0].equitmentId = "火把";
         GameData.main.listInventLines[0].num = 1;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Play.Run("click UpgradeButton");
         Play.Run("call DialogUpgradeConfirm.ClickYes");
@@ -273,9 +283,10 @@ public class TownBuildingTests {
     [Fact]
     public void ResearchPicksAnItemForAnIdleLine() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         Give(100);
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Assert.Contains("goTextStatus: 空闲中", Play.Screen());
         Play.Run("click WorkLineItem");
@@ -294,13 +305,14 @@ public class TownBuildingTests {
     [Fact]
     public void ResearchTakesItsCostAndUnlocksTheItem() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         Give(100);
         var line = GameData.main.listInventLines[0];
         line.equitmentId = "火把";
         line.num = 1;
         var cost = EquipmentHelper.GetEquipmentData("火把").dictInventRes;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Play.Run("call WorkLineItem.StartWorkLine");
         Play.Run("frames 1");
@@ -325,11 +337,12 @@ public class TownBuildingTests {
     [Fact]
     public void AnItemInResearchIsNotOfferedToTheOtherLine() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 7);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 7);
         Assert.Equal(2, GameData.main.listInventLines.Count);
         GameData.main.listInventLines[0].equitmentId = "火把";
         GameData.main.listInventLines[0].num = 1;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Play.Run("click WorkLineItem#1");
         Play.Run("frames 5");
@@ -343,9 +356,10 @@ public class TownBuildingTests {
     [Fact]
     public void ProductionPicksAProductAndAQuantity() {
         Play.TownWithoutTutorial();
-        SetLevel("weapon", 1);
+        Play.SetLevel("workshop", 1);
+        Play.SetLevel("weapon", 1);
         Give(100);
-        Play.Run("call GameMain.ClickBuilding weapon");
+        Play.Run("tap building_weapon");
         Play.Run("frames 2");
         Play.Run("click WorkLineItem");
         string eid = ClickFirstRow();
@@ -374,13 +388,14 @@ public class TownBuildingTests {
     [Fact]
     public void ProductionTakesResourcesAndStoresTheItems() {
         Play.TownWithoutTutorial();
-        SetLevel("weapon", 1);
+        Play.SetLevel("workshop", 1);
+        Play.SetLevel("weapon", 1);
         Give(100);
         var line = GameData.main.listProduceLinesWeapon[0];
         line.equitmentId = "木剑";
         line.num = 3;
         var cost = GameHelper.GetProduceRes("木剑", 3);
-        Play.Run("call GameMain.ClickBuilding weapon");
+        Play.Run("tap building_weapon");
         Play.Run("frames 2");
         Play.Run("call WorkLineItem.StartWorkLine");
         Play.Run("frames 1");
@@ -407,14 +422,15 @@ public class TownBuildingTests {
     [Fact]
     public void CancellingProductionReturnsHalfTheCostRoundedUp() {
         Play.TownWithoutTutorial();
-        SetLevel("grocery", 1);
+        Play.SetLevel("workshop", 1);
+        Play.SetLevel("grocery", 1);
         Give(100);
         var line = GameData.main.listProduceLinesGrocery[0];
         line.equitmentId = "治疗药1";
         line.num = 3;
         var cost = GameHelper.GetProduceRes("治疗药1", 3);
         Assert.Contains(cost.Values, v => v % 2 == 1);
-        Play.Run("call GameMain.ClickBuilding grocery");
+        Play.Run("tap building_grocery");
         Play.Run("frames 2");
         Play.Run("call WorkLineItem.StartWorkLine");
         Play.Run("frames 1");
@@ -440,13 +456,14 @@ public class TownBuildingTests {
     [Fact]
     public void CancellingResearchReturnsHalfTheResourcesAndNoGold() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
         Give(100);
         var line = GameData.main.listInventLines[0];
         line.equitmentId = "火把";
         line.num = 1;
         var cost = GameHelper.GetInventRes("火把");
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Play.Run("call WorkLineItem.StartWorkLine");
         Play.Run("frames 1");
@@ -462,9 +479,10 @@ public class TownBuildingTests {
     [Fact]
     public void AProductionLineUpgradesAndIsCollected() {
         Play.TownWithoutTutorial();
-        SetLevel("weapon", 1);
+        Play.SetLevel("workshop", 1);
+        Play.SetLevel("weapon", 1);
         var line = GameData.main.listProduceLinesWeapon[0];
-        Play.Run("call GameMain.ClickBuilding weapon");
+        Play.Run("tap building_weapon");
         Play.Run("frames 2");
         Assert.Contains("goTextUpgradeMoney: 200", Play.Screen());
         Play.Run("call WorkLineItem.Upgrade");
@@ -495,10 +513,11 @@ public class TownBuildingTests {
     [Fact]
     public void LinesRefuseSilentlyWhatCannotBePaid() {
         Play.TownWithoutTutorial();
-        SetLevel("workshop", 1);
-        SetLevel("weapon", 1);
+        Play.SetLevel("mine", 1);
+        Play.SetLevel("workshop", 1);
+        Play.SetLevel("weapon", 1);
         GameData.main.money = 1;
-        Play.Run("call GameMain.ClickBuilding workshop");
+        Play.Run("tap building_workshop");
         Play.Run("frames 2");
         Play.Run("click WorkLineItem");
         ClickFirstRow();
@@ -513,7 +532,7 @@ public class TownBuildingTests {
         Assert.Equal(5000, GameData.main.money);
         Play.Run("call GameMain.ClickUI town");
 
-        Play.Run("call GameMain.ClickBuilding weapon");
+        Play.Run("tap building_weapon");
         Play.Run("frames 2");
         Play.Run("click WorkLineItem");
         ClickFirstRow();
@@ -523,7 +542,7 @@ public class TownBuildingTests {
         Play.Run("call GameMain.ClickUI town");
 
         GameData.main.money = 100;
-        Play.Run("call GameMain.ClickBuilding weapon");
+        Play.Run("tap building_weapon");
         Play.Run("frames 2");
         Play.Run("call WorkLineItem.Upgrade");
         Assert.False(DialogUpgradeConfirm.main.isShow);

@@ -23,26 +23,31 @@ public class TownTradeTests {
         Play.Run("frames 1");
     }
 
+    /// <summary>Opens the store, which a factory opens (J5).</summary>
     static void OpenShop() {
-        Play.Run("call GameMain.ClickBuilding store");
+        Play.SetLevel("weapon", 1);
+        Play.Run("tap building_store");
         Play.Run("frames 2");
     }
 
     [Fact]
     public void J17_EquipmentPutOnSaleSellsAsTimePasses() {
         Play.TownWithoutTutorial();
-        GameData.dictEquipment["木剑"] = 3;
+        GameData.dictEquipment["木剑"] = 4;
         OpenShop();
         Play.Run("click " + Slot<ItemIconNumPriceCtrl>(DialogShop.main.goContainerEquipment, 0));
         Play.Run("frames 1");
-        Assert.Contains("goTextNum: 3(库存3)", Play.Screen());
+        Assert.Contains("goTextNum: 4(库存4)", Play.Screen());
+        Play.Run("call Slider.set_value 2");
+        Play.Run("frames 1");
+        Assert.Contains("goTextNum: 2(库存4)", Play.Screen());
         Play.Run("call DialogSelectNumber.Confirm");
-        Assert.Equal(0, GameData.dictEquipment["木剑"]);
+        Assert.Equal(2, GameData.dictEquipment["木剑"]);
         Assert.Equal("木剑", GameData.main.listShopSell.Single().id);
-        Assert.Contains("\"listShopSell\":[{\"id\":\"木剑\",\"num\":3", SaveText());
+        Assert.Contains("\"listShopSell\":[{\"id\":\"木剑\",\"num\":2", SaveText());
         long money = GameData.main.money;
         Pass(200);
-        Assert.Equal(2, GameData.main.listShopSell[0].num);
+        Assert.Equal(1, GameData.main.listShopSell[0].num);
         Assert.Equal(money + EquipmentHelper.GetEquipmentData("木剑").price, GameData.main.money);
         Assert.Equal(1, GameData.main.fame);
         Assert.Contains("goTextFame: 人气(1%)", Play.Screen());
@@ -147,7 +152,7 @@ public class TownTradeTests {
     [Fact]
     public void J20_BlackMarketSwapsVouchersForGoodsAfterConfirm() {
         Play.TownWithoutTutorial();
-        Play.Run("call GameMain.ClickBuilding blackmarket");
+        Play.Run("tap building_blackmarket");
         Play.Run("frames 1");
         Play.Run("click " + Slot<DialogBlackMarketItem>(DialogBlackMarket.main.goContent, 0));
         Play.Run("frames 1");
@@ -167,7 +172,7 @@ public class TownTradeTests {
     [Fact]
     public void BlackMarketShortOfMaterialsSaysSo() {
         Play.TownWithoutTutorial();
-        Play.Run("call GameMain.ClickBuilding blackmarket");
+        Play.Run("tap building_blackmarket");
         Play.Run("frames 1");
         Play.Run("click " + Slot<DialogBlackMarketItem>(DialogBlackMarket.main.goContent, 10));
         Play.Run("call DialogBlackMarket.Buy");
@@ -184,7 +189,8 @@ public class TownTradeTests {
     [Fact]
     public void J21_ClassGuildUnlocksALevelOneClassAtOnceAndAnotherForGold() {
         Play.TownWithoutTutorial();
-        Play.Run("call GameMain.ClickBuilding zhiye");
+        Play.SetLevel("shop", 1);
+        Play.Run("tap building_zhiye");
         Play.Run("frames 1");
         Play.Run("click " + MajorCard("见习骑士"));
         Play.Run("frames 1");
@@ -212,7 +218,8 @@ public class TownTradeTests {
     [InlineData(1, "黑市券不够")]
     public void ClassGuildShortOfCurrencySaysWhich(int option, string alert) {
         Play.TownWithoutTutorial();
-        Play.Run("call GameMain.ClickBuilding zhiye");
+        Play.SetLevel("shop", 1);
+        Play.Run("tap building_zhiye");
         Play.Run("frames 1");
         Play.Run("click " + MajorCard("盗贼"));
         Play.Run("frames 1");

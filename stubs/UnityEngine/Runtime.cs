@@ -132,9 +132,18 @@ namespace UnityEngine {
         public Collider collider;
     }
 
-    /// <summary>No colliders exist here, so a ray hits nothing.</summary>
+    /// <summary>A ray along z hits the nearest active object whose Collider, a unit box around its position, it passes.</summary>
     public static class Physics {
-        public static bool Raycast(Ray ray, out RaycastHit hit) { hit = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hit) {
+            hit = new RaycastHit();
+            foreach (var root in Engine.AllRoots())
+                foreach (var c in root.GetComponentsInChildren<Collider>()) {
+                    var d = c.transform.position - ray.origin;
+                    if (c.gameObject.activeInHierarchy && Math.Abs(d.x) <= 0.5f && Math.Abs(d.y) <= 0.5f && d.z >= 0
+                        && (hit.collider == null || c.transform.position.z < hit.collider.transform.position.z)) hit.collider = c;
+                }
+            return hit.collider != null;
+        }
     }
 
     public class Camera : Behaviour {
@@ -148,7 +157,9 @@ namespace UnityEngine {
                 return null;
             }
         }
-        public Ray ScreenPointToRay(Vector3 p) { return new Ray(p, new Vector3(0, 0, 1)); }
+        public Ray ScreenPointToRay(Vector3 p) {
+            return new Ray(transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z), new Vector3(0, 0, 1));
+        }
         public Vector3 WorldToScreenPoint(Vector3 p) {
             var d = p - transform.position;
             return new Vector3(Screen.width / 2f + d.x * 100, Screen.height / 2f + d.y * 100, d.z);
