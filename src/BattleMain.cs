@@ -1876,7 +1876,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         }
         else if (n < 0)
         {
-            Fight.Damage(null, Team.main, (int)-Team.main.food, Color.red, false);
+            Fight.Damage(null, Team.main, (int)-Team.main.food, Color.red, false, "o");
         }
     }
 

@@ -260,6 +260,18 @@ public class BattleTests {
     }
 
     [Fact]
+    public void J52_FoodBelowZeroHurtsTheTeamByTheDeficit() {
+        Battle(0);
+        foreach (var m in Map()) m.monster = null;
+        Team.main.food = -5;
+        int hp = Team.main.hp;
+        Tap(Free());
+        Assert.Equal(hp - 5, Team.main.hp);
+        Assert.Equal(100 - Stage.currentStage.GetStageData().lightCostPerTurn, Team.main.light, 3);
+        Play.NoExceptions();
+    }
+
+    [Fact]
     public void J53_KillsPayGoldAndTheLastOneSpawnsChestsAndOpensTheExit() {
         Battle(0);
         int boxes = Map().Count(m => m.interaction?.interactionId.Contains("箱") == true);
