@@ -85,12 +85,12 @@ public class DialogSpeedUp : Dialog
         }
 
         Hide();
-        // The cheaper option covers half the time, with 2 seconds of slack before halving: for
-        // time 100, it grants (102)/2 = 51 seconds.
-        cb.OnSpeedUp((int)(time + 2) / 2);
         // The cost is computed from the time remaining at the moment of the click, so it matches
         // the price shown on the button this frame.
         GameData.main.moneyAdv -= GameHelper.GetSpeedUpCost((int)(time), true);
+        // The cheaper option covers half the time, with 2 seconds of slack before halving: for
+        // time 100, it grants (102)/2 = 51 seconds.
+        cb.OnSpeedUp((int)(time + 2) / 2);
     }
     public void Click3()
     {
@@ -99,10 +99,10 @@ public class DialogSpeedUp : Dialog
             return;
         }
         Hide();
+        GameData.main.moneyAdv -= GameHelper.GetSpeedUpCost((int)(time), false);
         // The full option adds 2 seconds of slack, so rounding down the float timer still clears
         // it: for time 100.7, it grants 102.
         cb.OnSpeedUp((int)(time + 2));
-        GameData.main.moneyAdv -= GameHelper.GetSpeedUpCost((int)(time), false);
 
     }
     public override void Update()

@@ -220,6 +220,7 @@ public class TownBuildingTests {
         Assert.InRange(bd.reduceUpgradeTime, 59, 61);
         Assert.Equal(19, GameData.main.moneyAdv);
         Assert.Equal(bd.reduceUpgradeTime, Play.Saved().listBuildings.Find(b => b.id == "workshop").reduceUpgradeTime);
+        Assert.Equal(19, Play.Saved().moneyAdv);
 
         Play.Run("call WorkLineItem.SpeedUp");
         Play.Run("frames 1");
@@ -227,6 +228,7 @@ public class TownBuildingTests {
         Play.Run("frames 1");
         Assert.InRange(line.reduceTime, 60, 62);
         Assert.Equal(18, GameData.main.moneyAdv);
+        Assert.Equal(18, Play.Saved().moneyAdv);
         Assert.Contains("goTextFinish: 研究完成", Play.Screen());
         Play.NoExceptions();
     }
