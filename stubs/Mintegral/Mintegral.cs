@@ -17,7 +17,7 @@ public static class Mintegral {
         }
         readyUnit = null;
         MintegralManager.onRewardedVideoShownEvent?.Invoke();
-        MintegralManager.onRewardedVideoClosedEvent?.Invoke(new MintegralManager.MTGRewardData { rewardName = rewardId, rewardAmount = "1", converted = true });
+        MintegralManager.onRewardedVideoClosedEvent?.Invoke(new MintegralManager.MTGRewardData());
     }
 
     /// <summary>For tests only: one rewarded video of that unit becomes ready.</summary>
@@ -25,11 +25,7 @@ public static class Mintegral {
 }
 
 public class MintegralManager {
-    public class MTGRewardData {
-        public bool converted;
-        public string rewardName;
-        public string rewardAmount;
-    }
+    public class MTGRewardData { }
 
     public static Action<string> onRewardedVideoLoadSuccessEvent;
     public static Action<string> onRewardedVideoLoadedEvent;

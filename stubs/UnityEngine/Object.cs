@@ -25,9 +25,6 @@ namespace UnityEngine {
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name; }
 
-        public static T Instantiate<T>(T original) where T : Object {
-            return Engine.Clone(original, null, null);
-        }
         public static T Instantiate<T>(T original, Transform parent) where T : Object {
             return Engine.Clone(original, parent, null);
         }
@@ -35,7 +32,6 @@ namespace UnityEngine {
             return Engine.Clone(original, null, position);
         }
         public static void Destroy(Object obj) { if (obj) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
         public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj) {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -122,8 +118,6 @@ namespace UnityEngine {
         public GameObject gameObject { get { return go; } internal set { go = value; name = value.name; } }
         public Transform transform { get { return go.transform; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
     }
 
     public class Behaviour : Component {

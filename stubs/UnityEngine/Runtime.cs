@@ -16,7 +16,7 @@ namespace UnityEngine {
         public static float time;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch {
         public TouchPhase phase;

@@ -60,7 +60,6 @@ namespace UnityEngine {
             return false;
         }
         public void Rotate(Vector3 euler) { eulerAngles += euler; }
-        public void Rotate(float x, float y, float z) { eulerAngles += new Vector3(x, y, z); }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
     }
 

@@ -4,11 +4,10 @@ using System;
 
 namespace WebSocketSharp {
 
-    public enum ByteOrder { Little, Big }
+    public enum ByteOrder { Big }
 
     public class PayloadData {
         public byte[] ApplicationData { get; }
-        public PayloadData(byte[] data) { ApplicationData = data; }
     }
 
     public static class Ext {
@@ -19,7 +18,7 @@ namespace WebSocketSharp {
         }
 
         public static ushort ToUInt16(this byte[] source, ByteOrder sourceOrder) {
-            return sourceOrder == ByteOrder.Big ? (ushort)(source[0] << 8 | source[1]) : (ushort)(source[1] << 8 | source[0]);
+            return (ushort)(source[0] << 8 | source[1]);
         }
     }
 }
