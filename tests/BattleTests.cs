@@ -9,13 +9,11 @@ using Xunit;
 
 /// <summary>The battle: start, tiles, skills, turns, loot, floors, win, defeat, retreat, endless mode, info (J48–J60).</summary>
 public class BattleTests {
-    static readonly string[] Starters = { "见习骑士", "见习牧师", "见习剑士", "见习猎人" };
-
     /// <summary>Departs as DialogFormTeam.DoGo does: a tank, a healer, a melee and a ranged hero, then the battle scene.</summary>
     static void Battle(int stageId, Action<List<Hero>> before = null) {
         Play.Town();
         UnityEngine.Random.InitState(7);
-        GameData.main.listMajorBought.AddRange(Starters);
+        GameData.main.listMajorBought.AddRange(Play.Starters);
         var team = GameHelper.GenHeros(stageId, DialogFormTeam.TeamType.kaihuang).GetRange(0, 4);
         before?.Invoke(team);
         SceneTransfer.listHerosInTeam = team;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -50,9 +51,22 @@ public static class Play {
         GameData.CheckAll();
     }
 
+    /// <summary>The four classes that the guild gives free, one of each type.</summary>
+    public static readonly string[] Starters = { "见习骑士", "见习牧师", "见习剑士", "见习猎人" };
+
+    public static string SaveFile { get { return Path.Combine(Application.persistentDataPath, "gamesave.save"); } }
+
+    public static string SaveText() { return File.ReadAllText(SaveFile); }
+
     /// <summary>The game as the save file holds it.</summary>
-    public static GameData Saved() {
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")));
+    public static GameData Saved() { return JsonUtility.FromJson<GameData>(SaveText()); }
+
+    /// <summary>The i-th live component of type T.</summary>
+    public static T Live<T>(int i = 0) where T : Component { return (T)Commands.Find(typeof(T).Name + "#" + i); }
+
+    /// <summary>The host name "Type#i" of the live component that the test means.</summary>
+    public static string Which<T>(Func<T, bool> pick) where T : Component {
+        return typeof(T).Name + "#" + Engine.Find<Component>().OfType<T>().ToList().FindIndex(c => pick(c));
     }
 
     /// <summary>Runs a host command; a command that fails fails the test.</summary>

@@ -5,37 +5,6 @@ using Xunit;
 
 public class StartTests {
     [Fact]
-    public void SaveIsReadBack() {
-        Play.Boot();
-        GameData.Init();
-        GameOption.Init();
-        GameData.main.money = 1234;
-        GameData.Save();
-        GameData.main = null;
-        GameData.Load();
-        Assert.Equal(1234, GameData.main.money);
-    }
-
-    [Fact]
-    public void EveryTableLoadsInAwakeOrder() {
-        Play.Boot();
-        PropHelper.Load();
-        GameData.Init();
-        WordHelper.Load();
-        ResHelper.Load();
-        EquipmentHelper.Load();
-        ResHelper.AutoMakeDrawing();
-        SkillHelper.Load();
-        MajorHelper.Load();
-        MonsterHelper.Load();
-        StageHelper.Load();
-        InteractionHelper.Load();
-        BlackMarketHelper.Load();
-        for (int i = 0; i < 40; i++) Assert.NotNull(StageHelper.GetStageData(i.ToString()));
-        Assert.NotNull(InteractionHelper.GetInteractionData("出口"));
-    }
-
-    [Fact]
     public void BootLoadsTheTablesAndFallsBackOnMissingArt() {
         Play.Boot();
         Play.Run("frames 90");

@@ -7,12 +7,10 @@ using Xunit;
 
 /// <summary>Stage select, forming a team, departing and farm runs (J27–J36).</summary>
 public class TeamTests {
-    static readonly string[] Starters = { "见习骑士", "见习牧师", "见习剑士", "见习猎人" };
-
     /// <summary>The town with one free class of each type bought and stages up to stageDone cleared.</summary>
     static void Town(int stageDone = -1) {
         Play.TownWithoutTutorial();
-        GameData.main.listMajorBought.AddRange(Starters);
+        GameData.main.listMajorBought.AddRange(Play.Starters);
         GameData.main.stageDone = stageDone;
     }
 
@@ -38,25 +36,18 @@ public class TeamTests {
         Play.Run("frames 1");
     }
 
-    static T Live<T>(int i = 0) where T : Component { return (T)Commands.Find(typeof(T).Name + "#" + i); }
-
-    /// <summary>The host name "Type#i" of the live component that the test means.</summary>
-    static string Which<T>(Func<T, bool> pick) where T : Component {
-        return typeof(T).Name + "#" + Engine.Find<Component>().OfType<T>().ToList().FindIndex(c => pick(c));
-    }
-
     /// <summary>Taps the consumable slot of a card; gives the slot's index.</summary>
     static int TapConsumableSlot(HeroInfoCtrl card) {
         int slot = card.hero.GetMajorData().listEquipmentSlots.IndexOf("消耗品");
         var ctrl = card.goEquipContainer.transform.GetChild(slot).GetComponent<EquipmentSlotCtrl>();
-        Play.Run("call " + Which<EquipmentSlotCtrl>(s => s == ctrl) + ".Click");
+        Play.Run("call " + Play.Which<EquipmentSlotCtrl>(s => s == ctrl) + ".Click");
         Play.Run("frames 2");
         return slot;
     }
 
     /// <summary>Taps the row of that item in the gear list.</summary>
     static void Choose(string eid) {
-        Play.Run("click " + Which<DialogSelectEquipmentDetailItem>(d => d.eid == eid && d.cb != null));
+        Play.Run("click " + Play.Which<DialogSelectEquipmentDetailItem>(d => d.eid == eid && d.cb != null));
     }
 
     [Fact]
@@ -84,12 +75,12 @@ public class TeamTests {
     public void ChaptersStopAtTheFourthAndTheSpecialPageHoldsTheEndlessStage() {
         Town(9);
         Play.Run("call GameMain.ClickUI stage");
-        Assert.Equal(10, Live<StageButton>().stageId);
+        Assert.Equal(10, Play.Live<StageButton>().stageId);
         Play.Run("call DialogSelectStage.SelectBigStage 5");
-        Assert.Equal(30, Live<StageButton>().stageId);
+        Assert.Equal(30, Play.Live<StageButton>().stageId);
         Play.Run("call DialogSelectStage.SwitchPage");
         Play.Run("frames 1");
-        Assert.Equal(9999, Live<StageButton>().stageId);
+        Assert.Equal(9999, Play.Live<StageButton>().stageId);
         Assert.Contains("goTextStageNameDetail: 混沌枢纽", Play.Screen());
         Assert.Contains("goButtonSwitchText: 主线", Play.Screen());
         Play.Run("click StageButton");
@@ -193,13 +184,13 @@ public class TeamTests {
 
         GameData.main.money = 560;
         Recruit();
-        var hero = Live<HeroInfoCtrl>().hero;
+        var hero = Play.Live<HeroInfoCtrl>().hero;
         Play.Run("call HeroInfoCtrl#0.Refresh");
         Assert.Contains("替换冒险者需要花费30金币", Play.Screen());
         Play.Run("call DialogConfirm.ClickYes");
         Assert.Contains("goText: 没有足够的金钱", Play.Screen());
         Play.Run("frames 1");
-        Assert.Same(hero, Live<HeroInfoCtrl>().hero);
+        Assert.Same(hero, Play.Live<HeroInfoCtrl>().hero);
         Assert.Equal(10, GameData.main.money);
         Play.NoExceptions();
     }
@@ -211,9 +202,9 @@ public class TeamTests {
         Recruit();
         Play.Run("click HeroInfoCtrl#1");
         Play.Run("frames 1");
-        var card = Live<HeroInfoCtrl>(1);
+        var card = Play.Live<HeroInfoCtrl>(1);
         var hero = card.hero;
-        Assert.Same(hero, Live<HeroImageCtrl>(0).hero);
+        Assert.Same(hero, Play.Live<HeroImageCtrl>(0).hero);
         Play.Run("down HeroInfoCtrl#1");
         Assert.False(card.goButtons.activeSelf);
         Play.Run("frames 40");
@@ -225,7 +216,7 @@ public class TeamTests {
         Play.Run("call DialogConfirm.ClickYes");
         Play.Run("frames 1");
         Assert.NotSame(hero, card.hero);
-        Assert.Null(Live<HeroImageCtrl>(0).hero);
+        Assert.Null(Play.Live<HeroImageCtrl>(0).hero);
         Assert.Equal(4995, GameData.main.money);
         Play.Run("call HeroInfoCtrl#1.Refresh");
         Assert.Contains("替换冒险者需要花费20金币", Play.Screen());
@@ -238,20 +229,20 @@ public class TeamTests {
         Pick(0, 0);
         Recruit();
         PickFour();
-        var heroes = Enumerable.Range(0, 4).Select(i => Live<HeroInfoCtrl>(i).hero).ToList();
-        Assert.Equal(heroes, Enumerable.Range(0, 4).Select(i => Live<HeroImageCtrl>(i).hero));
+        var heroes = Enumerable.Range(0, 4).Select(i => Play.Live<HeroInfoCtrl>(i).hero).ToList();
+        Assert.Equal(heroes, Enumerable.Range(0, 4).Select(i => Play.Live<HeroImageCtrl>(i).hero));
         Play.Run("click HeroImageCtrl#0");
         Play.Run("click HeroInfoCtrl#3");
         Play.Run("frames 1");
-        Assert.Same(heroes[3], Live<HeroImageCtrl>(0).hero);
-        Assert.Same(heroes[0], Live<HeroImageCtrl>(3).hero);
+        Assert.Same(heroes[3], Play.Live<HeroImageCtrl>(0).hero);
+        Assert.Same(heroes[0], Play.Live<HeroImageCtrl>(3).hero);
         Play.Run("click HeroInfoCtrl#3");
         Play.Run("frames 1");
-        Assert.Null(Live<HeroImageCtrl>(0).hero);
+        Assert.Null(Play.Live<HeroImageCtrl>(0).hero);
         Play.Run("click HeroImageCtrl#3");
         Play.Run("click HeroImageCtrl#3");
         Play.Run("frames 1");
-        Assert.Null(Live<HeroImageCtrl>(3).hero);
+        Assert.Null(Play.Live<HeroImageCtrl>(3).hero);
         Play.Run("call DialogFormTeam.Go");
         Assert.False(DialogConfirm.main.isShow);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
@@ -265,7 +256,7 @@ public class TeamTests {
         Pick(0, 0);
         Recruit();
         PickFour();
-        var card = Live<HeroInfoCtrl>();
+        var card = Play.Live<HeroInfoCtrl>();
         int slot = TapConsumableSlot(card);
         Assert.Contains("goTextName: 治疗药1", Play.Screen());
         Choose("治疗药1");
@@ -289,7 +280,7 @@ public class TeamTests {
         Pick(0, 0);
         Recruit();
         PickFour();
-        var team = Enumerable.Range(0, 4).Select(i => Live<HeroImageCtrl>(i).hero).ToList();
+        var team = Enumerable.Range(0, 4).Select(i => Play.Live<HeroImageCtrl>(i).hero).ToList();
         Play.Run("call DialogFormTeam.Go");
         Assert.Contains("goText: 发现没穿全装备的冒险者 仍然要出发么?", Play.Screen());
         Play.Run("call DialogConfirm.ClickYes");
@@ -346,7 +337,7 @@ public class TeamTests {
         Recruit();
         Assert.Equal(450, GameData.main.money);
         PickFour();
-        TapConsumableSlot(Live<HeroInfoCtrl>());
+        TapConsumableSlot(Play.Live<HeroInfoCtrl>());
         Choose("治疗药1");
         Assert.Equal(0, GameData.dictEquipment["治疗药1"]);
         Play.Run("call DialogFormTeam.AskHide");

@@ -555,7 +555,7 @@ public class TownBuildingTests {
     [Fact]
     public void AFarmRunIsSpedUpWithVouchersOnly() {
         Play.TownWithoutTutorial();
-        GameData.main.listMajorBought.AddRange(new[] { "见习骑士", "见习牧师", "见习剑士", "见习猎人" });
+        GameData.main.listMajorBought.AddRange(Play.Starters);
         GameData.main.stageDone = 0;
         var farm = new FarmStatus { stageId = 0, timeStart = GameData.main.time, timeTotal = 3600 };
         GameData.main.listFarmStatus.Add(farm);

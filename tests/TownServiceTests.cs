@@ -6,10 +6,7 @@ using Xunit;
 
 /// <summary>Salary, ads, easter egg, SuperInit, grant, options, guides and the tutorial (J37–J46).</summary>
 public class TownServiceTests {
-    static string SaveFile => Path.Combine(Application.persistentDataPath, "gamesave.save");
-    static string Saved => File.ReadAllText(SaveFile);
-
-    /// <summary>Into the town with the tutorial offer turned down.</summary>
+    /// <summary>The pages of the guide that opened, a frame later.</summary>
     static int GuidePages() {
         Play.Run("frames 1");
         return DialogGuide.main.goContainer.transform.childCount;
@@ -32,7 +29,7 @@ public class TownServiceTests {
         Assert.Equal(1, GameData.dictRes["底力券"]);
         Assert.Contains("来自混沌枢纽的签到奖励", Play.Screen());
         Assert.Contains("goTextMoney: 12000", Play.Screen());
-        Assert.Contains("\"lastSalaryDate\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"", Saved);
+        Assert.Contains("\"lastSalaryDate\":\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"", Play.SaveText());
         Assert.False(GameMain.main.goButtonSalary.activeSelf);
 
         Play.Run("call DialogGain.OK");
@@ -67,7 +64,7 @@ public class TownServiceTests {
         Play.Run("call DialogConfirm.ClickYes");
         Play.Run("frames 2");
         Assert.Equal(22, GameData.main.moneyAdv);
-        Assert.Contains("\"moneyAdv\":22", Saved);
+        Assert.Contains("\"moneyAdv\":22", Play.SaveText());
         Assert.Contains("您获得了", Play.Screen());
         Assert.False(GameMain.main.goButtonAdvertisement.activeSelf);
         Play.NoExceptions();
@@ -94,7 +91,7 @@ public class TownServiceTests {
         Play.Run("frames 1");
         Assert.Equal(22, GameData.main.moneyAdv);
         Assert.Contains("您获得了", Play.Screen());
-        Assert.Contains("\"moneyAdv\":22", Saved);
+        Assert.Contains("\"moneyAdv\":22", Play.SaveText());
     }
 
     [Fact]
@@ -115,7 +112,7 @@ public class TownServiceTests {
         Assert.Equal(520, GameData.main.moneyAdv);
         Assert.Equal(6, GameData.dictRes["中人气箱"]);
         Assert.Equal(100, GameData.dictRes["图纸碎片"]);
-        Assert.Contains("caidan0:1", Saved);
+        Assert.Contains("caidan0:1", Play.SaveText());
         Assert.Contains("欢迎加群100200300讨论游戏哦", Play.Screen());
         Assert.False(GameMain.main.goButtonCaidan.activeSelf);
         Play.Run("call GameMain.ClickUI town");
@@ -139,7 +136,7 @@ public class TownServiceTests {
         Assert.Equal(2000, GameData.dictRes["图纸碎片"]);
         Assert.All(GameData.main.listProduceLinesWeapon, l => Assert.Equal(8, l.level));
         Assert.Equal(4, GameData.main.listProduceLinesWeapon.Count);
-        Assert.Contains("\"superInit\":true", Saved);
+        Assert.Contains("\"superInit\":true", Play.SaveText());
         Assert.False(GameMain.main.goButtonSuperInit.activeSelf);
         GameData.main.money = 1;
         Play.Run("call GameMain.SuperInit");
@@ -154,7 +151,7 @@ public class TownServiceTests {
         Play.Run("frames 1");
         Assert.Equal(1005000, GameData.main.money);
         Assert.Equal(1020, GameData.main.moneyAdv);
-        Assert.Contains("\"moneyAdv\":1020", Saved);
+        Assert.Contains("\"moneyAdv\":1020", Play.SaveText());
         Assert.Contains("goTextMoneyAdv: 1.02K", Play.Screen());
     }
 
@@ -188,13 +185,13 @@ public class TownServiceTests {
         Play.Run("frames 1");
         Assert.Contains("确定要删除存档么?", Play.Screen());
         Play.Run("call DialogConfirm.ClickNo");
-        Assert.True(File.Exists(SaveFile));
+        Assert.True(File.Exists(Play.SaveFile));
         Assert.Equal(1020, GameData.main.moneyAdv);
 
         Play.Run("call DialogOption.DeleteSave");
         Play.Run("call DialogConfirm.ClickYes");
         Play.Run("frames 1");
-        Assert.False(File.Exists(SaveFile));
+        Assert.False(File.Exists(Play.SaveFile));
         Assert.Equal(5000, GameData.main.money);
         Assert.Equal(20, GameData.main.moneyAdv);
         Assert.Equal(-1, GameData.GetFlag("need_guide"));
@@ -208,11 +205,11 @@ public class TownServiceTests {
         Assert.Equal(0, GameData.GetFlag("need_guide"));
         Play.Run("call GameMain.ShowOption");
         Play.Run("call DialogOption.JumpGuide");
-        Assert.Contains("need_guide:0", Saved);
+        Assert.Contains("need_guide:0", Play.SaveText());
         GameData.SetFlag("guide_0", 1);
         Play.Run("call DialogOption.RestartGuide");
-        Assert.Contains("need_guide:1", Saved);
-        Assert.DoesNotContain("guide_0", Saved);
+        Assert.Contains("need_guide:1", Play.SaveText());
+        Assert.DoesNotContain("guide_0", Play.SaveText());
         Play.Run("call DialogOption.Hide");
         Play.Run("frames 1");
         Assert.Contains("(1/8)旅店", Play.Screen());
@@ -231,7 +228,7 @@ public class TownServiceTests {
         Assert.DoesNotContain("DialogGuide", Play.Screen());
 
         // the team dialog shows its guide the first time it opens, and again from its button
-        GameData.main.listMajorBought.AddRange(new[] { "见习骑士", "见习牧师", "见习剑士", "见习猎人" });
+        GameData.main.listMajorBought.AddRange(Play.Starters);
         Play.Run("call GameMain.ClickUI stage");
         Play.Run("frames 1");
         Play.Run("click StageButton");

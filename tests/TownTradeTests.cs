@@ -1,21 +1,13 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The shop, black market, class guild, quests and storage (J17–J26).</summary>
 public class TownTradeTests {
-    /// <summary>The host's name ("Type#i") of a live component.</summary>
-    static string Ref(Component c) {
-        var live = Engine.Find<Component>().Where(c.GetType().IsInstanceOfType).ToList();
-        return c.GetType().Name + "#" + live.IndexOf(c);
-    }
-
     static string Slot<T>(GameObject container, int i) where T : Component {
-        return Ref(container.transform.GetChild(i).GetComponent<T>());
+        var slot = container.transform.GetChild(i).GetComponent<T>();
+        return Play.Which<T>(c => c == slot);
     }
-
-    static string SaveText() { return File.ReadAllText(Path.Combine(Application.persistentDataPath, "gamesave.save")); }
 
     /// <summary>Passes game time: the clock is the wall clock, so the last time seen is moved back.</summary>
     static void Pass(int seconds) {
@@ -44,7 +36,7 @@ public class TownTradeTests {
         Play.Run("call DialogSelectNumber.Confirm");
         Assert.Equal(2, GameData.dictEquipment["木剑"]);
         Assert.Equal("木剑", GameData.main.listShopSell.Single().id);
-        Assert.Contains("\"listShopSell\":[{\"id\":\"木剑\",\"num\":2", SaveText());
+        Assert.Contains("\"listShopSell\":[{\"id\":\"木剑\",\"num\":2", Play.SaveText());
         long money = GameData.main.money;
         Pass(200);
         Assert.Equal(1, GameData.main.listShopSell[0].num);
@@ -96,7 +88,7 @@ public class TownTradeTests {
         Play.Run("call DialogConfirm.ClickYes");
         Assert.Equal(2, GameData.dictEquipment["木剑"]);
         Assert.Empty(GameData.main.listShopSell);
-        Assert.Contains("\"listShopSell\":[]", SaveText());
+        Assert.Contains("\"listShopSell\":[]", Play.SaveText());
         Play.NoExceptions();
     }
 
@@ -165,7 +157,7 @@ public class TownTradeTests {
         Assert.Equal(15, GameData.main.moneyAdv);
         Assert.Equal(1, GameData.dictRes["小金币箱"]);
         Assert.Contains("goTextInfo: 购买", Play.Screen());
-        Assert.Contains("小金币箱:1", SaveText());
+        Assert.Contains("小金币箱:1", Play.SaveText());
         Play.NoExceptions();
     }
 
@@ -183,7 +175,8 @@ public class TownTradeTests {
     }
 
     static string MajorCard(string id) {
-        return Ref(Engine.Find<DialogMajorItem>().Single(m => m.majorId == id));
+        var card = Engine.Find<DialogMajorItem>().Single(m => m.majorId == id);
+        return Play.Which<DialogMajorItem>(m => m == card);
     }
 
     [Fact]
@@ -196,7 +189,7 @@ public class TownTradeTests {
         Play.Run("frames 1");
         Assert.Contains("goText: 解锁成功", Play.Screen());
         Assert.Contains("见习骑士", GameData.main.listMajorBought);
-        Assert.Contains("\"listMajorBought\":[\"见习骑士\"]", SaveText());
+        Assert.Contains("\"listMajorBought\":[\"见习骑士\"]", Play.SaveText());
         Play.Run("call DialogAlert.Hide");
         GameData.main.money = 20000;
         Play.Run("frames 1");
@@ -209,7 +202,7 @@ public class TownTradeTests {
         Play.Run("call DialogConfirm.ClickYes");
         Assert.Equal(10000, GameData.main.money);
         Assert.Contains("盗贼", GameData.main.listMajorBought);
-        Assert.Contains("盗贼", SaveText());
+        Assert.Contains("盗贼", Play.SaveText());
         Play.NoExceptions();
     }
 
@@ -265,7 +258,7 @@ public class TownTradeTests {
         else Assert.Equal(reward.Value, GameData.dictRes[reward.Key]);
         Assert.Contains("goTextInfo: 商队支付了", Play.Screen());
         Assert.NotSame(quest, GameData.main.listQuests[0]);
-        Assert.Contains(GameData.main.listQuests[0].strNeed, SaveText());
+        Assert.Contains(GameData.main.listQuests[0].strNeed, Play.SaveText());
         Play.NoExceptions();
     }
 
@@ -287,7 +280,7 @@ public class TownTradeTests {
         Assert.Equal(16, GameData.main.moneyAdv);
         Assert.NotSame(quest, GameData.main.listQuests[0]);
         Assert.Equal(quest.questLevel, GameData.main.listQuests[0].questLevel);
-        Assert.Contains("\"moneyAdv\":16", SaveText());
+        Assert.Contains("\"moneyAdv\":16", Play.SaveText());
         Play.NoExceptions();
     }
 
@@ -313,7 +306,8 @@ public class TownTradeTests {
     }
 
     static string Item(string id) {
-        return Ref(Engine.Find<ItemIconNumCtrl>().Single(c => c.id == id));
+        var item = Engine.Find<ItemIconNumCtrl>().Single(c => c.id == id);
+        return Play.Which<ItemIconNumCtrl>(c => c == item);
     }
 
     [Fact]
@@ -370,7 +364,7 @@ public class TownTradeTests {
         Assert.False(GameData.dictRes.ContainsKey("优秀装备宝箱"));
         Assert.Equal(5, GameData.dictEquipment.Values.Sum());
         Assert.Contains("goTextInfo: 您获得了", Play.Screen());
-        Assert.Contains("小冒险祭海报:1", SaveText());
+        Assert.Contains("小冒险祭海报:1", Play.SaveText());
         Play.NoExceptions();
     }
 

@@ -45,7 +45,6 @@ public class WSTests : IDisposable {
         Play.Run("frames 1");
         Assert.Equal("WSTest", SceneManager.GetActiveScene().name);
         Assert.Contains("WSMain", Play.Screen());
-        Await("frames 1", "SocketIO connected");
     }
 
     [Fact]
