@@ -236,7 +236,8 @@ public static class Scenes {
     /// <summary>The named child under the script's object; scripts on one object that name the same child share it.</summary>
     static GameObject Child(MonoBehaviour script, string name, string key) {
         var at = Path(script.transform, fieldPaths.TryGetValue(key, out var path) ? path : "");
-        if (at.Find(name) != null) return at.Find(name).gameObject;
+        var shared = at.Find(name);
+        if (shared != null) return shared.gameObject;
         var go = Part(name);
         go.transform.SetParent(at, false);
         for (int i = 0; childCounts.TryGetValue(key, out var count) && i < count; i++) {
