@@ -1120,11 +1120,11 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
 
                     Fight.DoFight(Team.main, mu.monster);
 
-                    CheckTeamDead();
+                    bool wiped = CheckTeamDead();
                     ControlManager.Apply();
-                    // Death checks and the end of the turn wait 0.6 s so the attack animation
-                    // plays before monsters are removed.
-                    StartCoroutine(WaitAnimator(true));
+                    // Death checks and then the end of the turn or a wipe's GameOver wait 0.6 s, so
+                    // the attack animation plays first and this tap's kill is halved with the rest.
+                    StartCoroutine(WaitAnimator(true, wiped));
                 }
             }
         }
@@ -1262,11 +1262,15 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         Stage.currentStage.CheckExit();
     }
 
-    IEnumerator WaitAnimator(bool over = false)
+    IEnumerator WaitAnimator(bool over = false, bool wiped = false)
     {
         yield return new WaitForSeconds(0.6f);
         CheckMonsterDead();
-        if (over)
+        if (wiped)
+        {
+            GameOver();
+        }
+        else if (over)
         {
             TurnOver();
         }
@@ -1592,10 +1596,13 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         // can end the run.
         this.DecFood();
         this.DecLight();
-        CheckTeamDead();
+        if (CheckTeamDead())
+        {
+            GameOver();
+        }
     }
 
-    void CheckTeamDead()
+    bool CheckTeamDead()
     {
         if (Team.main.hp <= 0)
         {
@@ -1640,10 +1647,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         }
 
         // The run ends when sanity or HP is below 1.
-        if (Team.main.san < 1 || Team.main.hp < 1)
-        {
-            GameOver();
-        }
+        return Team.main.san < 1 || Team.main.hp < 1;
     }
 
     private void OpenBlock(MapData.MapUnit u)

@@ -406,6 +406,31 @@ public class BattleTests {
     }
 
     [Fact]
+    public void J57_ACounterAttackWipeHalvesTheLootWithItsKillAndChangesFameOnce() {
+        Battle(0);
+        SceneTransfer.fameChange = 50;
+        GameData.main.fame = 50;
+        SceneTransfer.moneyTakeBack = 100;
+        long money = GameData.main.money;
+        WalkToAMonster();
+        var mu = Stage.currentStage.mapData.GetMapUnitMelee().First(m => m.monster != null);
+        mu.monster.hp = 1;
+        mu.monster.AddBuff(new Buff { wordId = "命中-99", lastTurns = 9 });
+        mu.monster.AddBuff(new Buff { wordId = "笨拙-99", lastTurns = 9 });
+        int gold = GameHelper.GetMonsterDropMoney(mu.monster.level, mu.monster.isElite, mu.monster.isBoss);
+        Team.main.hp = 1;
+        Team.main.AddBuff(new Buff { wordId = "濒死", lastTurns = 99 });
+        Tap(mu);
+        Play.Run("frames 60");
+        Assert.Contains("goTextMoney: " + (100 + gold) / 2, Play.Screen());
+        Play.Run("call DialogGain.OK");
+        Play.Run("frames 2");
+        Assert.Equal(money + (100 + gold) / 2, Play.Saved().money);
+        Assert.Equal(75, Play.Saved().fame);
+        Play.NoExceptions();
+    }
+
+    [Fact]
     public void J58_RetreatIsRefusedUnderWatchAndOtherwiseCostsHalfTheLoot() {
         Battle(0);
         SceneTransfer.moneyTakeBack = 100;
