@@ -78,8 +78,8 @@ public class ActiveSliderControler : MonoBehaviour, IPointerEnterHandler, IPoint
         abc[0] = 0;
         abc[3] = 1;
 
-        abc[1] = (_currentValue - min) / (max - min);
-        abc[2] = (_targetValue - min) / (max - min);
+        abc[1] = max > min ? (_currentValue - min) / (max - min) : 0;
+        abc[2] = max > min ? (_targetValue - min) / (max - min) : 0;
         // block1 fills up to the lower of the shown and target values, and block2 fills the gap.
         // For example, with range 0..100, shown 80, target 50 and a = 196, block1 is 98 wide and
         // block2 is 58.8.

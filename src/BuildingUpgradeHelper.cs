@@ -32,7 +32,7 @@ public class BuildingUpgradeHelper {
 
     private static int GetPropIndex(string strProp) {
         // The first row is treated as the header row, and -1 means the property was not found.
-        if (data == null || data[0].Count == 0) {
+        if (data == null || data.Count == 0 || data[0].Count == 0) {
             Debug.LogError("no commodity data");
             return -1;
         }

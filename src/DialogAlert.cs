@@ -44,14 +44,15 @@ public class DialogAlert : Dialog {
     }
 
     public override void Hide() {
-        // OnOK fires on any hide, including HideAllDialogs. It is cleared before base.Hide so it
-        // fires once.
-        if (cb != null)
-            cb.OnOK(id);
-
+        // OnOK fires on any hide, including HideAllDialogs. It is cleared and the alert hidden
+        // before it fires, so it fires once and may show a follow-up alert.
+        IDialogAlertOK ok = cb;
+        string okId = id;
         cb = null;
         id = "";
         base.Hide();
+        if (ok != null)
+            ok.OnOK(okId);
     }
 
     #endregion 正常

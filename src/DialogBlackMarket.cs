@@ -82,9 +82,8 @@ public class DialogBlackMarket : Dialog, DialogBlackMarketItem.IDialogBlackMarke
             target.num = listData[i].itemExNum;
             target.cb = this;
             target.selected = false;
-            // Highlight matches by itemId, so every row with that item is marked.
             if (!string.IsNullOrEmpty(selectedId))
-                target.selected = target.itemId == BlackMarketHelper.GetBlackMarketDataById(selectedId).itemId;
+                target.selected = target.id == selectedId;
         }
 
         // The buy button shows only once a row is selected.

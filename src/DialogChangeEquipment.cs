@@ -133,12 +133,13 @@ public class DialogChangeEquipment : Dialog, DialogSelectEquipmentDetailItem.IDi
     }
 
     /// <summary>
-    /// Stops pending spawning and restores DialogFormTeam. Plain Hide, as called by HideAllDialogs,
+    /// Stops pending spawning, restores the frame rate and DialogFormTeam. Plain Hide, as called by HideAllDialogs,
     /// does neither.
     /// </summary>
     public void Hide1() {
         base.Hide();
         StopAllCoroutines();
+        Application.targetFrameRate = 30;
         DialogFormTeam.main.gameObject.SetActive(true);
     }
 

@@ -45,8 +45,8 @@ public class DialogMajorItem : MonoBehaviour,IPointerClickHandler {
 		}
 		goTextDesc.GetComponent<Text> ().text = desc;
 
-		// Skill icons are rebuilt only when the count differs, so a different list of the same
-		// length keeps the old icons and skill ids.
+		// Skill icons are rebuilt only when the count differs; skill ids are reassigned every frame,
+		// so a card bound to another class shows its skills.
 		if (majorData.listSkills.Count != goSkillContainer.transform.childCount) {
 			Util.ClearTransformChildren (goSkillContainer.transform);
 			foreach (string skillId in majorData.listSkills) {
@@ -54,14 +54,19 @@ public class DialogMajorItem : MonoBehaviour,IPointerClickHandler {
 				go.GetComponent<SkillCtrl> ().skillId = skillId;
 			}
 		}
-		// Same count-only check as the skills: a word list of equal length but different content
-		// is not redrawn.
+		for (int i = 0; i < majorData.listSkills.Count; i++) {
+			goSkillContainer.transform.GetChild (i).GetComponent<SkillCtrl> ().skillId = majorData.listSkills [i];
+		}
+		// Same for the words.
 		if (majorData.listWords.Count != goWordContainer.transform.childCount) {
 			Util.ClearTransformChildren (goWordContainer.transform);
 			foreach (string word in majorData.listWords) {
 				GameObject go = GameObject.Instantiate<GameObject> (prefabWord, goWordContainer.transform);
 				go.GetComponent<WordCtrl> ().word = word;
 			}
+		}
+		for (int i = 0; i < majorData.listWords.Count; i++) {
+			goWordContainer.transform.GetChild (i).GetComponent<WordCtrl> ().word = majorData.listWords [i];
 		}
 	}
 	void Start ()

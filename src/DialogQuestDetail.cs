@@ -67,9 +67,8 @@ public class DialogQuestDetail : Dialog,DialogConfirm.IDialogConfirmYesHandler{
 		DialogConfirm.main.Show ("确定提交物品以完成任务么?",this, "quest_finish");
 	}
 	public void GiveUp(){
-		// Only 1 premium coupon is required here, though the message says 2; the confirm handler
-		// checks again for 2.
-		if (GameData.main.moneyAdv < 1) {
+		// The confirm handler checks again for the 2 premium coupons.
+		if (GameData.main.moneyAdv < 2) {
 			DialogAlert.main.Show ("更换任务需要2黑市券");
 			return;
 		}

@@ -94,8 +94,7 @@ public class DialogSelectEquipmentDetail : Dialog, DialogSelectEquipmentDetailIt
 
     /// <summary>
     /// Builds one row per frame; the frame rate is uncapped while building and set back to 30 at
-    /// the end, so a build cut short by StopAllCoroutines leaves it uncapped until the next build
-    /// finishes.
+    /// the end, or by Hide1 when it cuts the build short.
     /// </summary>
     IEnumerator ShowItems()
     {
@@ -385,6 +384,7 @@ public class DialogSelectEquipmentDetail : Dialog, DialogSelectEquipmentDetailIt
     {
         Hide();
         StopAllCoroutines();
+        Application.targetFrameRate = 30;
 
         if (isFac)
         {

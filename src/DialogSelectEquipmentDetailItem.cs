@@ -112,6 +112,7 @@ public class DialogSelectEquipmentDetailItem : MonoBehaviour, IPointerClickHandl
         // A null or empty eid shows an empty row with zeros and the first rarity frame.
         if (string.IsNullOrEmpty(eid))
         {
+            preid = eid;
             goSkillContainer.SetActive(false);
             goWordContainer.SetActive(false);
             goInvent.SetActive(false);
@@ -254,6 +255,7 @@ public class DialogSelectEquipmentDetailItem : MonoBehaviour, IPointerClickHandl
 
             goTextPrice.GetComponent<Text>().text = Util.FormatNumber(item.price);
             goTextDesc.GetComponent<Text>().text = item.desc;
+            goTextDesc.SetActive(true);
 
             goWordContainer.SetActive(true);
             // Children are cleared just before the count check, so the check holds whenever the

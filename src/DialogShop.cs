@@ -694,6 +694,7 @@ public class DialogShop : Dialog , ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHan
             // counted again.
             GameData.main.listShopBuy.Clear();
             GameHelper.StoreRes(dict);
+            GameData.Save();
 
             DialogGain.main.Show("购买了", dict);
             SoundHelper.PlayAudio("chushou");

@@ -228,7 +228,9 @@ public class DialogStorage : Dialog, ItemIconNumCtrl.IItemIconNumCtrlHandler
     }
     public override bool Show(bool fly = true)
     {
-        // Opening the dialog always resets to the equipment tab with nothing selected.
+        // Opening the dialog always resets to the equipment tab with nothing selected, even when
+        // that tab was the last one open.
+        bEquip = false;
         ClickEquip();
         return base.Show(fly);
     }

@@ -39,8 +39,9 @@ public class EnemyValueUI : MonoBehaviour
         goAtkImage.SetActive(false);
         goDefpImage.SetActive(false);
         goDefmImage.SetActive(false);
-        // The elite and boss images are not reset above, so they keep their last state when the
-        // monster is null.
+        goImageElite.SetActive(false);
+        goImageBoss.SetActive(false);
+        goRange.SetActive(false);
         if(!(monster == null))
         {
             goAtk.SetActive(true);

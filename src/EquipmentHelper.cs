@@ -223,9 +223,9 @@ public static class EquipmentHelper
 				// Production time is sqrt(inventLoad)*rate+30, times a factor rising every 4
 				// levels, capped at levelReal*90.
 				equipmentData.produceLoad = Mathf.Min((int)((float)Mathf.Pow((float)equipmentData.inventLoad, 0.5f) * rate + 30f) * (equipmentData.levelNeed / 4 + 1), equipmentData.levelReal * 90);
-				// levelReal/10 is integer division, so Min(1, ...) is 0 below level 10 and the
-				// base price is 0 there; only material cost remains.
-				equipmentData.price = (int)((float)equipmentData.levelReal * 15f * rate * (float)Mathf.Min(1, equipmentData.levelReal / 10));
+				// levelReal/10 is integer division, so the factor is 1 below level 20 and then
+				// rises by one every 10 levels.
+				equipmentData.price = (int)((float)equipmentData.levelReal * 15f * rate * (float)Mathf.Max(1, equipmentData.levelReal / 10));
 				if (equipmentData.rare == 2)
 				{
 					equipmentData.price = equipmentData.price;

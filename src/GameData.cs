@@ -325,7 +325,7 @@ public class GameData {
                     dictRes[key] = 1;
                     count2 = count - 1;
                 }
-                if(main.listEquipmentInvented.IndexOf(name)!=-1)
+                if(main.listEquipmentInvented.IndexOf(name)!=-1 && count > 0)
                 {
                     dictRes[key] = 0;
                     count2++;

@@ -698,8 +698,11 @@ public static class GameHelper
             flag = false;
             // 个性化排序
             for (int i = 0; i < list.Count; i++){
-                // The list is sorted by levelNeed, highest first. With "<=", a later item with
-                // equal level goes ahead of earlier ones.
+                // The list is sorted by levelNeed, highest first, after the quest items. With
+                // "<=", a later item with equal level goes ahead of earlier ones.
+                if (IsQuestItem(list[i], false)){
+                    continue;
+                }
                 if (EquipmentHelper.GetEquipmentData(list[i]).levelNeed <= ed.levelNeed){
                     list.Insert(i, eid);
                     flag = true;
@@ -1330,14 +1333,14 @@ public static class GameHelper
             // This keeps the items from the top distinct levelNeed tiers only. The entry where sec
             // turns negative, and every entry after it, is cut.
             int last = -10;
-            int lis = 0;
+            int lis = list.Count;
             for (int i = 0; i < list.Count; i++){
                 EquipmentHelper.EquipmentData ed = EquipmentHelper.GetEquipmentData(list[i]);
                 if (ed.levelNeed != last){
                     last = ed.levelNeed;
                     sec -= 1;
                 }
-                if (sec < 0 || i == list.Count - 1){
+                if (sec < 0){
                     lis = i;
                     break;
                 }
@@ -1789,7 +1792,11 @@ public static class GameHelper
         }
 
         if (allEquip.Count == 0){
-            // When no candidate fits, the tier is lowered by one, down to level 0.
+            // When no candidate fits, the tier is lowered by one, down to level 0, where there is
+            // no order to give.
+            if (level == 0){
+                return null;
+            }
             return GenQuest(Mathf.Max(0, level - 1));
         }
         

@@ -91,8 +91,7 @@ public class Hero : BattleObject {
 			if (e == "") continue;
 			ret += EquipmentHelper.GetEquipmentData(e).mp;
 		}
-		// Uses FiltHp, the same filter as hp, rather than a separate mp filter.
-		ret = WordFilter.FiltHp(ret, GetAllWords());
+		ret = WordFilter.FiltMp(ret, GetAllWords());
 		return Math.Max(0, ret);
 	}
 

@@ -153,8 +153,7 @@ public class HeroInfoCtrl : MonoBehaviour, EquipmentSlotCtrl.IEquipmentSlotCtrlH
 	void IPointerDownHandler.OnPointerDown (PointerEventData eventData)
 	{
 		this.goButtons.SetActive (false);
-		// Input.GetTouch(0) requires an active touch.
-		this.vStart = Input.GetTouch (0).position;
+		this.vStart = eventData.position;
 		this.timePressStarted = Time.time;
 		this.isPointerDown = true;
 		this.longPressTriggered = false;
@@ -226,10 +225,10 @@ public class HeroInfoCtrl : MonoBehaviour, EquipmentSlotCtrl.IEquipmentSlotCtrlH
 		}
 		// The long press fires once, after a single touch has been held for more than 1 second.
 		if (this.isPointerDown && !this.longPressTriggered && hasTouch) {
+			// Moving more than 10 units cancels the press.
 			if ((touchPos - this.vStart).magnitude > 10f) {
-				this.longPressTriggered = false;
-			}
-			if (Time.time - this.timePressStarted > 1f) {
+				this.isPointerDown = false;
+			} else if (Time.time - this.timePressStarted > 1f) {
 				this.longPressTriggered = true;
 				OnHold ();
 			}
@@ -315,11 +314,13 @@ public class HeroInfoCtrl : MonoBehaviour, EquipmentSlotCtrl.IEquipmentSlotCtrlH
 		int childIndex = 0;
 		for (int i = 0; i < words.Count; i++) {
 			this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ().word = words [i];
+			this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ().isBuffOrDebuff = false;
 			childIndex++;
 		}
 		for (int i = 0; i < buffs.Count; i++) {
 			WordCtrl wc = this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ();
 			wc.word = buffs [i].wordId;
+			wc.isBuffOrDebuff = true;
 			wc.turns = buffs [i].lastTurns;
 			childIndex++;
 		}

@@ -65,9 +65,6 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 		if (this.interactionState == InteractionState.afterinter) {
 			return;
 		}
-		// The state is set before the effect runs, so even an early return below leaves the object
-		// marked as used.
-		this.interactionState = InteractionState.afterinter;
 		int level = Stage.currentStage.GetStageData ().level;
 		int dmg = 0;
 		switch (interactionId) {
@@ -130,7 +127,7 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 			break;
 		case "普通的箱子":
 			// A box opens only when no neighbor has fogState 0 or a monster. Otherwise it returns
-			// without calling CheckExit.
+			// without calling CheckExit and can be opened later.
 			foreach (MapData.MapUnit mu in Stage.currentStage.mapData.GetNeighborMapUnits (GetMapUnit())) {
 				if (mu.fogState == 0) {
 					return;
@@ -191,6 +188,8 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 		default:
 			break;
 		}
+		// The state is set after the effect runs, so a box that returns early below stays unused.
+		this.interactionState = InteractionState.afterinter;
 		Stage.currentStage.CheckExit ();
 	}
 

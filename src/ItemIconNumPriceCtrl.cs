@@ -53,6 +53,7 @@ public class ItemIconNumPriceCtrl : MonoBehaviour , IPointerClickHandler
             goTextNum.SetActive(false);
             goTextPrice.SetActive(false);
             goSlider.SetActive(false);
+            goQuestMark.SetActive(false);
             // The Image components are disabled as well as their objects deactivated.
             goImageRare.GetComponent<Image>().enabled = false;
             goImageItem.GetComponent<Image>().enabled = false;

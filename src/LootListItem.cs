@@ -13,8 +13,7 @@ public class LootListItem : MonoBehaviour
 	public int num = 1;
 
 	/// <summary>
-	/// Lives 2 seconds: it is deactivated when the timer crosses zero, then destroyed on the next
-	/// Update.
+	/// Lives 2 seconds: it is deactivated and destroyed when the timer crosses zero.
 	/// </summary>
 	private float timer = 2f;
 
@@ -35,9 +34,9 @@ public class LootListItem : MonoBehaviour
 
 		if(timer < 0)
 		{
-			// Inactive objects get no Update, so the Destroy above may not be reached by this
-			// component.
+			// Inactive objects get no Update, so the Destroy above would not be reached.
 			gameObject.SetActive(false);
+			Destroy(gameObject);
 		}
 
 		if (string.IsNullOrEmpty(resId))

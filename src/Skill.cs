@@ -58,9 +58,9 @@ public class Skill
 		{
 			skill.leftCastTimes--;
 		}
-        // Only skills granted by equipment (equipId non-empty) can refund a cast. The refund
-        // chance is 0.3 + 0.1 per word level, so level 1 gives 40% and level 7 gives 100%.
-        if (hero.GetWordLevel("铁公鸡") > 0 && !string.IsNullOrEmpty(skill.equipId))
+        // Only skills granted by equipment (equipId non-empty) with a cast limit can refund a cast.
+        // The refund chance is 0.3 + 0.1 per word level, so level 1 gives 40% and level 7 gives 100%.
+        if (hero.GetWordLevel("铁公鸡") > 0 && !string.IsNullOrEmpty(skill.equipId) && skill.leftCastTimes >= 0)
         {
             int wordLevel = hero.GetWordLevel("铁公鸡");
             if (Util.RandomRate(0.3f + 0.1f * (float)wordLevel))
@@ -115,11 +115,10 @@ public class Skill
 				}
 				if (name == "重劈")
 				{
-					// The cast to int truncates the multiplier before it is multiplied by attack.
-					// Level 1 gives (int)1.25 = 1, so damage is 1×atk; level 4 gives (int)2.0 = 2,
-					// so damage is 2×atk. The same truncation applies in every damage and heal
-					// formula below.
-					value = (int)(1f + 0.25f * (float)level) * hero.GetAtkp();
+					// The multiplier scales attack before the result is truncated: level 1 gives
+					// 1.25×atk and level 4 gives 2×atk. Every damage and heal formula below does the
+					// same.
+					value = (int)((1f + 0.25f * (float)level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/meleeeffect");
 					SoundHelper.PlayAudio("daojianpengzhuang");
@@ -127,8 +126,8 @@ public class Skill
 				}
 				if (name == "火球术")
 				{
-					// Level 1 gives (int)2.1 = 2×matk, and level 3 gives (int)3.3 = 3×matk.
-					value = (int)(1.5f + 0.6f * (float)level) * hero.GetAtkm();
+					// Level 1 gives 2.1×matk, and level 3 gives 3.3×matk.
+					value = (int)((1.5f + 0.6f * (float)level) * hero.GetAtkm());
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("baozha");
@@ -138,7 +137,7 @@ public class Skill
 				{
 					// The scroll scales off whichever attack stat is higher, so any hero can use
 					// it.
-					value = (int)(1.5f + 0.6f * (float)level) * Mathf.Max(hero.GetAtkm(), hero.GetAtkp());
+					value = (int)((1.5f + 0.6f * (float)level) * Mathf.Max(hero.GetAtkm(), hero.GetAtkp()));
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("baozha");
@@ -146,16 +145,15 @@ public class Skill
 				}
 				if (name == "急救")
 				{
-					// Level 1 gives (int)2.0 = 2×atk, and level 3 gives (int)2.8, which is still
-					// 2×atk.
-					value = (int)(2.0 + (level - 1) * 0.4) * hero.GetAtkp();
+					// Level 1 gives 2×atk, and level 3 gives 2.8×atk.
+					value = (int)((2.0 + (level - 1) * 0.4) * hero.GetAtkp());
 					Fight.Heal(hero, Team.main, value, Color.green, true);
 					SoundHelper.PlayAudio("mofa1");
 					return;
 				}
 				if (name == "治疗术")
 				{
-					value = (int)(2.0 + (level - 1) * 0.4) * hero.GetAtkm();
+					value = (int)((2.0 + (level - 1) * 0.4) * hero.GetAtkm());
 					Fight.Heal(hero, Team.main, value, Color.green, true);
 					SoundHelper.PlayAudio("mofa1");
 					return;
@@ -260,7 +258,7 @@ public class Skill
 				}
 				if (name == "狙击")
 				{
-					value = (int)(1.5f + 0.5f * (float)level) * hero.GetAtkp();
+					value = (int)((1.5f + 0.5f * (float)level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("gongjian");
@@ -515,9 +513,8 @@ public class Skill
 				}
 				if (name == "审判")
 				{
-					// Level 1 gives (int)1.3 = 1× the higher attack stat, and level 4 gives
-					// (int)2.2 = 2×.
-					value = (int)(1f + 0.3f * (float)level) * Mathf.Max(hero.GetAtkp(), hero.GetAtkm());
+					// Level 1 gives 1.3× the higher attack stat, and level 4 gives 2.2×.
+					value = (int)((1f + 0.3f * (float)level) * Mathf.Max(hero.GetAtkp(), hero.GetAtkm()));
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monster.AddBuff(new Buff
 					{
@@ -590,7 +587,7 @@ public class Skill
 				}
 				if (name == "投掷武器")
 				{
-					value = (int)(1f + 0.45f * (float)level) * hero.GetAtkp();
+					value = (int)((1f + 0.45f * (float)level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/meleeeffect");
 					SoundHelper.PlayAudio("daojianpengzhuang");
@@ -598,7 +595,7 @@ public class Skill
 				}
 				if (name == "寒冰箭")
 				{
-					value = (int)(1f + 0.4f * (float)level) * hero.GetAtkm();
+					value = (int)((1f + 0.4f * (float)level) * hero.GetAtkm());
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monster.AddBuff(new Buff
 					{
@@ -682,17 +679,17 @@ public class Skill
 				}
 				if (name == "迅捷治疗")
 				{
-					// Level 1 gives (int)2.0 = 2×matk, and level 3 gives (int)2.8 = 2×matk.
-					value = (int)(1.6 + level * 0.4) * hero.GetAtkm();
+					// Level 1 gives 2×matk, and level 3 gives 2.8×matk.
+					value = (int)((1.6 + level * 0.4) * hero.GetAtkm());
 					Fight.Heal(hero, Team.main, value, Color.green, true);
 					SoundHelper.PlayAudio("mofa1");
 					return;
 				}
 				if (name == "圣歌")
 				{
-					// Level 2 gives (int)4.6 = 4×matk. The heal is applied before damage-over-time
+					// Level 2 gives 4.6×matk. The heal is applied before damage-over-time
 					// effects are cleared.
-					value = (int)(3.0 + level * 0.8) * hero.GetAtkm();
+					value = (int)((3.0 + level * 0.8) * hero.GetAtkm());
 					Fight.Heal(hero, Team.main, value, Color.green, true);
 					Team.main.ClearAllDot();
 					SoundHelper.PlayAudio("guang");
@@ -792,7 +789,7 @@ public class Skill
 				}
 				if (name == "烈焰风暴")
 				{
-					value = (int)(1f + 0.5f * (float)level) * hero.GetAtkm();
+					value = (int)((1f + 0.5f * (float)level) * hero.GetAtkm());
 					// Every unit with fogState other than 0 that holds a monster is hit, not just
 					// the selected target. No accuracy roll is made per monster.
 					foreach (MapData.MapUnit unit in Stage.currentStage.mapData.listData)
@@ -809,7 +806,7 @@ public class Skill
 				if (name == "神圣风暴")
 				{
 					// Damage scales with physical attack but is dealt as magic ("m").
-					value = (int)(1f + 0.2f * (float)level) * hero.GetAtkp();
+					value = (int)((1f + 0.2f * (float)level) * hero.GetAtkp());
 					foreach (MapData.MapUnit unit in Stage.currentStage.mapData.listData)
 					{
 						if (unit.fogState != 0 && unit.monster != null)

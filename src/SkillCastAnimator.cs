@@ -59,7 +59,7 @@ public class SkillCastAnimator : MonoBehaviour {
 		this.phase = 0;
 		this.alpha = 0;
 		this.scale = 0.5f;
-		transform.position -= new Vector3(0,400,0);
+		transform.position = oPos - new Vector3(0,400,0);
 		GetComponent<Image>().color = new Color(1f, 1f, 1f, alpha);
 		transform.localScale = new Vector3(scale, scale, 1f);
 	}

@@ -62,8 +62,9 @@ public static class SkillHelper
 
 	public static SkillData GetSkillData(string id){
 		// Both base rows and resolved "id-level" entries live in the same cache, so a second
-		// lookup returns the stored object.
-		if(dictData.ContainsKey(id)){
+		// lookup of an "id-level" returns the stored object; a base id is resolved at level 1 on
+		// every lookup, so its row keeps the formulas.
+		if(dictData.ContainsKey(id) && id.Contains("-")){
 			return dictData[id];
 		}
 		// An id such as "fire-3" takes the base row "fire" at level 3; an id without a dash uses
@@ -80,7 +81,7 @@ public static class SkillHelper
 		SkillData _sd = dictData[_id];
 		SkillData sd = new SkillData (){
 			id = id,
-			name = Util.C2RomeNum(id),
+			name = _sd.name + Util.C2RomeNum(id).Substring(_id.Length),
 		};
 		// Placeholders in the description are filled with the values for this level.
 		sd.desc = _sd.desc.Replace("$int1$", "" + Util.GetRealValue(_sd.int1, idLevel))
@@ -94,7 +95,9 @@ public static class SkillHelper
 		// Mp cost is clamped so a formula can never give a negative cost.
 		sd.costMp = Math.Max(0, Util.GetRealValue(_sd.strCostMp, idLevel));
 		// Caching under the full id means later calls skip the formula work.
-		dictData[id] = sd;
+		if(id != _id){
+			dictData[id] = sd;
+		}
 		return sd;
 	}
 

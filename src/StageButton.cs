@@ -218,9 +218,9 @@ public class StageButton : MonoBehaviour, IPointerClickHandler, DialogSpeedUp.ID
                     return;
                 }
                 // A positive dropOffset adds one item per point to random rolled keys with rarity
-                // 2 or lower. The loop only stops once enough such hits land, and a non-positive
-                // offset adds nothing.
-                while (stageStatus.dropOffset > 0)
+                // 2 or lower. The loop stops once enough such hits land or when no rolled key has
+                // such a rarity, and a non-positive offset adds nothing.
+                while (stageStatus.dropOffset > 0 && listDropToRemove.Exists(key => ResHelper.GetResData(key).rare <= 2))
                 {
                     int index = UnityEngine.Random.Range(0, listDropToRemove.Count);
                     if (ResHelper.GetResData(listDropToRemove[index]).rare <=2)

@@ -170,6 +170,7 @@ public class Team : BattleObject
         int max = -1;
         foreach (Hero hero in listHeros)
         {
+            if (hero == null) continue;
             value = hero.GetWordLevel(wordId);
             if(value > max)
             {
@@ -192,6 +193,7 @@ public class Team : BattleObject
         }
         foreach (Hero hero in listHeros)
         {
+            if (hero == null) continue;
             value = hero.GetTotalWordLevel(wordId);
             if(value>0)
             {
@@ -207,6 +209,7 @@ public class Team : BattleObject
     {
         foreach (Hero hero in listHeros)
         {
+            if (hero == null) continue;
             foreach (Skill skill in hero.listSkills)
             {
                 // Any skill whose id starts with "回城" counts.

@@ -129,10 +129,9 @@ public static class Util {
 
     public static Vector2 RotateVector2(Vector2 v, float angle)
     {
-        // The second component subtracts cos·y, so the result is the rotation mirrored in y. For
-        // angle 0, (x, y) becomes (x, -y). The angle is in radians.
-        float r = Mathf.Cos(angle) * v.x + Mathf.Sin(angle) * v.y;
-        float i = Mathf.Sin(angle) * v.x - Mathf.Cos(angle) * v.y;
+        // Rotates counter-clockwise; the angle is in radians, and angle 0 leaves (x, y) as it is.
+        float r = Mathf.Cos(angle) * v.x - Mathf.Sin(angle) * v.y;
+        float i = Mathf.Sin(angle) * v.x + Mathf.Cos(angle) * v.y;
         return new Vector2(r, i);
     }
 
@@ -228,9 +227,12 @@ public static class Util {
                 continue;
             }
             string key = row.Split(':')[0];
-            // A row with no ':' throws IndexOutOfRange here. The int variant instead defaults such
-            // a row to 1.
-            float value = Util.C2Float(row.Split(':')[1]);
+            // A bare key with no ':' counts as 1, as in the int variant.
+            float value = 1;
+            if (row.IndexOf(':') != -1)
+            {
+                value = Util.C2Float(row.Split(':')[1]);
+            }
             ret[key] = value;
         }
         return ret;
@@ -295,7 +297,11 @@ public static class Util {
                 continue;
             }
             string key = row.Split(':')[0];
-            double value = Util.C2Double(row.Split(':')[1]);
+            double value = 1;
+            if (row.IndexOf(':') != -1)
+            {
+                value = Util.C2Double(row.Split(':')[1]);
+            }
             ret[key] = value;
         }
         return ret;
@@ -462,9 +468,8 @@ public static class Util {
         }
         if (str.IndexOf("|", StringComparison.Ordinal) == -1)
         {
-            // A single value goes through int parsing, so a value like "1.5" with no '|' logs an
-            // error and returns -1.
-            return Util.C2Int(str);
+            // A single value such as "1.5" is the value at every level.
+            return Util.C2Float(str);
         }
         float start = Util.C2Float(str.Split('|')[0]);
         float delta = Util.C2Float(str.Split('|')[1]);

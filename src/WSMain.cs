@@ -82,12 +82,12 @@ public class WSMain : MonoBehaviour {
             RecordServerTimeSpanMSec(result, sendTime);
             // A result without a "result" key throws KeyNotFoundException inside the ack handler.
             string serverResult = result.ToDictionary()["result"];
-            // On these two results both cbError and cbSuccess run, since success is not skipped
-            // after an error.
+            // These two results are errors: cbError runs instead of cbSuccess.
             if (serverResult == "wrong_token" || serverResult == "time_offset_too_long") {
                 Debug.LogError(result);
                 if (cbError != null)
                     cbError(serverResult, ack);
+                return;
             }
             if (cbSuccess != null)
                 cbSuccess(ack);

@@ -82,11 +82,12 @@ public static class WordHelper
 
     /// <summary>
     /// Variant ids of the form "origin-N" are built on first request from the origin row and then
-    /// cached in dictData. Returns null when the origin row is unknown.
+    /// cached in dictData; an origin id is built at level 1 on every request, so its row keeps the
+    /// placeholders. Returns null when the origin row is unknown.
     /// </summary>
     public static WordData GetWordData(string id)
     {
-        if (dictData.ContainsKey(id))
+        if (dictData.ContainsKey(id) && id.Contains("-"))
         {
             return dictData[id];
         }
@@ -105,7 +106,7 @@ public static class WordHelper
         WordData _originData = dictData[origin];
         WordData _newData = new WordData() {
             id = id,
-            name = Util.C2RomeNum(id),
+            name = _originData.name + Util.C2RomeNum(id).Substring(origin.Length),
             strColor = _originData.strColor,
             isBorn = _originData.isBorn
         };
@@ -121,7 +122,10 @@ public static class WordHelper
         _newData.int2 = _originData.int2;
         _newData.float1 = _originData.float1;
         _newData.float2 = _originData.float2;
-        dictData[id] = _newData;
+        if (id != origin)
+        {
+            dictData[id] = _newData;
+        }
         return _newData;
     }
 

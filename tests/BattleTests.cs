@@ -126,7 +126,7 @@ public class BattleTests {
     }
 
     [Fact]
-    public void J49_TrapsHurtCampsRefillAndABoxNextToTheUnknownGivesNothing() {
+    public void J49_TrapsHurtCampsRefillAndABoxOpensOnlyWithNothingUnknownBesideIt() {
         Battle(0);
         var trap = Free();
         trap.interaction = new Interaction { interactionId = "陷阱" };
@@ -149,8 +149,13 @@ public class BattleTests {
         beside.monster = new Monster { monsterId = "骷髅弓手", level = 1 };
         beside.monster.MakeFull();
         Tap(box);
-        Assert.Equal(Interaction.InteractionState.afterinter, box.interaction.interactionState);
+        Assert.Equal(Interaction.InteractionState.beforeinter, box.interaction.interactionState);
         Assert.Empty(SceneTransfer.dictItemsTakeBack);
+        beside.monster = null;
+        foreach (var n in Stage.currentStage.mapData.GetNeighborMapUnits(box)) n.fogState = Math.Max(1, n.fogState);
+        Tap(box);
+        Assert.Equal(Interaction.InteractionState.afterinter, box.interaction.interactionState);
+        Assert.NotEmpty(SceneTransfer.dictItemsTakeBack);
         Play.NoExceptions();
     }
 

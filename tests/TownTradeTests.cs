@@ -285,16 +285,16 @@ public class TownTradeTests {
     }
 
     [Theory]
-    [InlineData("GiveUp")]
-    [InlineData("Extend")]
-    public void QuestShortOfVouchersSaysSo(string method) {
+    [InlineData("GiveUp", "更换任务需要2黑市券")]
+    [InlineData("Extend", "券不够哦")]
+    public void QuestShortOfVouchersSaysSo(string method, string text) {
         Play.TownWithoutTutorial();
         var quest = OpenFirstQuest();
         GameData.main.moneyAdv = 1;
         Play.Run("call DialogQuestDetail." + method);
-        Play.Run("call DialogConfirm.ClickYes");
+        if (DialogConfirm.main.isShow) Play.Run("call DialogConfirm.ClickYes");
         Play.Run("frames 1");
-        Assert.Contains("goText: 券不够哦", Play.Screen());
+        Assert.Contains("goText: " + text, Play.Screen());
         Assert.Equal(1, GameData.main.moneyAdv);
         Assert.Same(quest, GameData.main.listQuests[0]);
         Play.NoExceptions();
