@@ -234,7 +234,9 @@ public class BattleTests {
         Play.Run("tap " + Block(mu));
         Assert.Equal(0, melee.mp);
         Assert.Equal(2, melee.listSkills[0].leftCoolDown);
-        Assert.True(monster.hp < hp || Play.Screen().Contains("miss"));
+        int value = (int)(1.25f * melee.GetAtkp());
+        float share = value / 2f / (value / 2f + monster.GetDefp());
+        Assert.Contains(hp - monster.hp, new[] { Math.Max((int)(value * share), 1), Math.Max((int)(value * (2 * share)), 1) });
         Assert.False(BattleMain.main.bSelectingTarget);
         Play.NoExceptions();
     }
@@ -283,6 +285,8 @@ public class BattleTests {
         Assert.InRange(Map().Count(m => m.interaction?.interactionId.Contains("箱") == true) - boxes, 1, 3);
         Assert.Equal(Interaction.InteractionState.afterinter, Exit().interaction.interactionState);
         Assert.Contains("goTextTitle: 出口已开启", Play.Screen());
+        Play.Run("frames 200");
+        Assert.Equal(0, LootList.main.transform.childCount);
         Play.NoExceptions();
     }
 

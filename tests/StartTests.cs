@@ -37,10 +37,25 @@ public class StartTests {
         Assert.Equal(9, GameData.main.listEquipmentInvented.Count);
         Assert.Equal(0, GameHelper.GetResNum("金属"));
         GameData.main.money = 777;
+        GameData.dictRes["图纸*" + GameData.main.listEquipmentInvented[0]] = 0;
+        GameData.dictRes["图纸*" + GameData.main.listEquipmentInvented[1]] = 3;
         GameData.Save();
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gamesave.save")));
         Play.Town(keepSave: true);
         Assert.Equal(777, GameData.main.money);
+        Assert.Equal(3, GameHelper.GetResNum("图纸碎片"));
+        Play.NoExceptions();
+    }
+
+    [Fact]
+    public void BaseWordAndSkillIdsTakeTheirLevelOneValues() {
+        Play.Town();
+        Assert.Equal("每回合受到1点伤害", WordHelper.GetWordData("中毒").desc);
+        Assert.Equal("每回合受到2点伤害", WordHelper.GetWordData("中毒-2").desc);
+        var skill = SkillHelper.GetSkillData("重劈");
+        Assert.Equal("对近处的敌人造成1.25倍物理伤害", skill.desc);
+        Assert.Equal(new[] { 2, -1, 4 }, new[] { skill.coolDown, skill.castTimes, skill.costMp });
+        Assert.Equal(1.5f, Util.GetRealValueF("1.5", 3));
         Play.NoExceptions();
     }
 

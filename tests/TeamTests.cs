@@ -376,6 +376,13 @@ public class TeamTests {
         UnityEngine.Random.InitState(7);
         Play.Run("click StageButton#0");
         Assert.Equal(gain + 3, GameData.dictRes.Values.Sum() - before);
+
+        Play.Run("call DialogGain.OK");
+        foreach (var id in ResHelper.GetAllDictDataKeys()) ResHelper.GetResData(id).rare = 3;
+        GameData.main.listFarmStatus.Add(new FarmStatus { stageId = 0, timeStart = GameData.main.time - 3601, timeTotal = 3600, dropOffset = 3 });
+        Play.Run("frames 1");
+        Assert.True(System.Threading.Tasks.Task.Run(() => Play.Run("click StageButton#0")).Wait(10000));
+        Assert.Empty(GameData.main.listFarmStatus);
         Play.NoExceptions();
     }
 }

@@ -294,6 +294,8 @@ public class TownBuildingTests {
         Play.Run("click WorkLineItem");
         Play.Run("frames 5");
         Assert.Contains("goTextName: 火把", Play.Screen());
+        Play.Run("call DialogSelectEquipmentDetailItem.ShowDetail");
+        Assert.Contains("goTextDesc: " + EquipmentHelper.GetEquipmentData(Play.Live<DialogSelectEquipmentDetailItem>().eid).desc, Play.Screen());
         string eid = ClickFirstRow();
         Play.Run("frames 1");
         Assert.False(DialogSelectEquipmentDetail.main.isShow);

@@ -40,7 +40,9 @@ public class TownTradeTests {
         long money = GameData.main.money;
         Pass(200);
         Assert.Equal(1, GameData.main.listShopSell[0].num);
-        Assert.Equal(money + EquipmentHelper.GetEquipmentData("木剑").price, GameData.main.money);
+        var sword = EquipmentHelper.GetEquipmentData("木剑");
+        Assert.Equal(money + sword.price, GameData.main.money);
+        Assert.Equal(sword.levelReal * 15 + sword.dictProduceRes.Sum(r => ResHelper.GetResData(r.Key).price * r.Value), sword.price);
         Assert.Equal(1, GameData.main.fame);
         Assert.Contains("goTextFame: 人气(1%)", Play.Screen());
         Play.NoExceptions();
@@ -259,6 +261,12 @@ public class TownTradeTests {
         Assert.Contains("goTextInfo: 商队支付了", Play.Screen());
         Assert.NotSame(quest, GameData.main.listQuests[0]);
         Assert.Contains(GameData.main.listQuests[0].strNeed, Play.SaveText());
+
+        GameData.main.listEquipmentInvented.Clear();
+        GameData.main.listQuests.Clear();
+        Pass(1);
+        Assert.Empty(GameData.main.listQuests);
+        Assert.Contains("Error: generate quest fail, level:0", Play.Log);
         Play.NoExceptions();
     }
 
@@ -322,6 +330,8 @@ public class TownTradeTests {
         var screen = Play.Screen();
         Assert.Contains("goTextNum: 2", screen);
         Assert.Contains("goTextName: 木剑", screen);
+        OpenStorage();
+        Assert.Equal("", DialogStorage.main.selectedId);
         Play.Run("call DialogStorage.ClickRes");
         Play.Run("frames 1");
         Assert.Equal(new[] { "胶水" }, Engine.Find<ItemIconNumCtrl>().Select(c => c.id));

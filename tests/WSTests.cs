@@ -53,6 +53,7 @@ public class WSTests : IDisposable {
         Play.Run("call GameMain.WSTest");
         Play.Run("frames 2");
         Await("call WSMain.TestGetall", "Error: {\"result\":\"wrong_token\"");
+        Assert.DoesNotContain(Play.Log, l => l.Contains("server_result:"));
         Await("call WSMain.TestRegister", "Log: register_successed");
         Await("call WSMain.TestRegister", "register_fail:userid_exist");
         Await("call WSMain.TestLogin", "server_result:");
