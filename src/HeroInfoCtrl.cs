@@ -313,8 +313,9 @@ public class HeroInfoCtrl : MonoBehaviour, EquipmentSlotCtrl.IEquipmentSlotCtrlH
 		}
 		int childIndex = 0;
 		for (int i = 0; i < words.Count; i++) {
-			this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ().word = words [i];
-			this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ().isBuffOrDebuff = false;
+			WordCtrl wc = this.goWordContainer.transform.GetChild (childIndex).GetComponent<WordCtrl> ();
+			wc.word = words [i];
+			wc.isBuffOrDebuff = false;
 			childIndex++;
 		}
 		for (int i = 0; i < buffs.Count; i++) {

@@ -95,7 +95,7 @@ public static class SkillHelper
 		// Mp cost is clamped so a formula can never give a negative cost.
 		sd.costMp = Math.Max(0, Util.GetRealValue(_sd.strCostMp, idLevel));
 		// Caching under the full id means later calls skip the formula work.
-		if(id != _id){
+		if(id.Contains("-")){
 			dictData[id] = sd;
 		}
 		return sd;

@@ -122,7 +122,7 @@ public static class WordHelper
         _newData.int2 = _originData.int2;
         _newData.float1 = _originData.float1;
         _newData.float2 = _originData.float2;
-        if (id != origin)
+        if (id.Contains("-"))
         {
             dictData[id] = _newData;
         }
