@@ -8,15 +8,11 @@ public static class Fight
 {
 	public static void DoFight(Team team, Monster monster)
 	{
-		using (List<Hero>.Enumerator enumerator = team.listHeros.GetEnumerator())
+		foreach (Hero hero in team.listHeros)
 		{
-			while (enumerator.MoveNext())
+			if (hero.IsControlable())
 			{
-				Hero hero = enumerator.Current;
-				if (hero.IsControlable())
-				{
-					Fight.NormalAttack(hero, monster, false, false);
-				}
+				Fight.NormalAttack(hero, monster, false, false);
 			}
 		}
 		// Ranged monsters do not counterattack in melee; otherwise the monster strikes back after
@@ -43,31 +39,31 @@ public static class Fight
 		float num = 0.9f;
 		if (a.IsHero())
 		{
-			num -= (float)(a as Hero).level * 0.002f;
+			num -= (a as Hero).level * 0.002f;
 		}
-		int num2 = -1;
+		int wordLevel = -1;
 		if (a != null)
 		{
-			num2 = a.GetTotalWordLevel("命中");
-			if (num2 > 0)
+			wordLevel = a.GetTotalWordLevel("命中");
+			if (wordLevel > 0)
 			{
-				num += 0.01f * (float)num2;
+				num += 0.01f * wordLevel;
 			}
-			num2 = a.GetTotalWordLevel("失准");
-			if (num2 > 0)
+			wordLevel = a.GetTotalWordLevel("失准");
+			if (wordLevel > 0)
 			{
-				num -= 0.01f * (float)num2;
+				num -= 0.01f * wordLevel;
 			}
 		}
-		num2 = b.GetTotalWordLevel("闪避");
-		if (num2 > 0)
+		wordLevel = b.GetTotalWordLevel("闪避");
+		if (wordLevel > 0)
 		{
-			num -= 0.01f * (float)num2;
+			num -= 0.01f * wordLevel;
 		}
-		num2 = b.GetTotalWordLevel("笨拙");
-		if (num2 > 0)
+		wordLevel = b.GetTotalWordLevel("笨拙");
+		if (wordLevel > 0)
 		{
-			num += 0.01f * (float)num2;
+			num += 0.01f * wordLevel;
 		}
 		num = Mathf.Max(0.4f, num);
 		return UnityEngine.Random.Range(0f, 1f) < num;
@@ -83,20 +79,18 @@ public static class Fight
 				Fight.Heal(null, a, totalWordLevel, Color.green, false);
 			}
 			totalWordLevel = a.GetTotalWordLevel("攻击回蓝");
-			if (totalWordLevel > 0 && Util.RandomRate(0.2f + 0.05f * (float)totalWordLevel))
+			if (totalWordLevel > 0 && Util.RandomRate(0.2f + 0.05f * totalWordLevel))
 			{
 				a.ChangeMp(1);
 			}
 			if (a.IsHero())
 			{
 				totalWordLevel = a.GetTotalWordLevel("野性狂暴");
-				if (totalWordLevel > 0 && Util.RandomRate(0.15f + 0.1f * (float)totalWordLevel))
+				if (totalWordLevel > 0 && Util.RandomRate(0.15f + 0.1f * totalWordLevel))
 				{
 					Team.main.ChangeSan(2f);
 				}
 			}
-			// The next word's level overwrites this one immediately.
-			totalWordLevel = -1;
 			totalWordLevel = a.GetTotalWordLevel("流血攻击");
 			if (totalWordLevel > 0)
 			{
@@ -129,8 +123,7 @@ public static class Fight
 			{
 				string str = "中毒";
 				// Picks poison, burn or bleed with equal chance.
-				int num = UnityEngine.Random.Range(0, 3);
-				switch (num)
+				switch (UnityEngine.Random.Range(0, 3))
 				{
 				case 0:
 					break;
@@ -149,7 +142,7 @@ public static class Fight
 				});
 			}
 			totalWordLevel = a.GetTotalWordLevel("眩晕攻击");
-			if (Util.RandomRate((float)totalWordLevel * 0.05f))
+			if (Util.RandomRate(totalWordLevel * 0.05f))
 			{
 				if (a.IsMonster())
 				{
@@ -174,12 +167,12 @@ public static class Fight
 			totalWordLevel = a.GetTotalWordLevel("黑暗攻击");
 			if (totalWordLevel > 0 && a.IsMonster())
 			{
-				Team.main.ChangeLight((float)(-(float)totalWordLevel) * 1f);
+				Team.main.ChangeLight(-(float)totalWordLevel);
 			}
 			totalWordLevel = a.GetTotalWordLevel("亵渎攻击");
 			if (totalWordLevel > 0 && a.IsMonster())
 			{
-				Team.main.ChangeSan((float)(-(float)totalWordLevel) * 1f);
+				Team.main.ChangeSan(-(float)totalWordLevel);
 			}
 			totalWordLevel = a.GetTotalWordLevel("诅咒攻击");
 			if (totalWordLevel > 0)
@@ -204,14 +197,12 @@ public static class Fight
 			// Physical attack wins ties; a unit with neither attack deals no damage.
 			if (a.GetAtkp() > 0 && a.GetAtkp() >= a.GetAtkm())
 			{
-				int atkp = a.GetAtkp();
-				Fight.Damage(a, b, atkp, Color.red, false, "p", sneak, range);
+				Fight.Damage(a, b, a.GetAtkp(), Color.red, false, "p", sneak, range);
 				return;
 			}
 			if (a.GetAtkm() > 0)
 			{
-				int atkm = a.GetAtkm();
-				Fight.Damage(a, b, atkm, Color.blue, false, "m", sneak, range);
+				Fight.Damage(a, b, a.GetAtkm(), Color.blue, false, "m", sneak, range);
 				return;
 			}
 		}
@@ -223,21 +214,21 @@ public static class Fight
 			// to 15 turns.
 			if (b.GetTotalWordLevel("复仇") > 0)
 			{
-				bool flag = false;
+				bool stacked = false;
 				foreach (Buff buff in b.listBuffs)
 				{
 					if (buff.wordId.IndexOf("物攻提高") == 0)
 					{
-						int num2 = Util.C2Int(buff.wordId.Split(new char[]
+						int buffLevel = Util.C2Int(buff.wordId.Split(new char[]
 						{
 							'-'
 						})[1], false, -1);
 						buff.lastTurns = 15;
-						buff.wordId = "物攻提高-" + (num2 + 1);
-						flag = true;
+						buff.wordId = "物攻提高-" + (buffLevel + 1);
+						stacked = true;
 					}
 				}
-				if (!flag)
+				if (!stacked)
 				{
 					b.AddBuff(new Buff
 					{
@@ -249,7 +240,7 @@ public static class Fight
 		}
 	}
 
-	public static void Damage(BattleObject a, BattleObject b, int dd, Color color, bool isSkill, string damageType = "p", bool sneak = false, bool range = false)
+	public static void Damage(BattleObject a, BattleObject b, int damage, Color color, bool isSkill, string damageType = "p", bool sneak = false, bool range = false)
 	{
 		if (b.GetTotalWordLevel("无敌") > 0)
 		{
@@ -257,15 +248,15 @@ public static class Fight
 			return;
 		}
 		// Negative input is treated as its magnitude.
-		int num = dd;
+		int num = damage;
 		if (num < 0)
 		{
 			num = -num;
 		}
-		float num2 = 1f;
+		float multiplier = 1f;
 		if (sneak)
 		{
-			num2 *= 2f;
+			multiplier *= 2f;
 			if (Util.RandomRate(0.3f))
 			{
 				Team.main.ChangeLight(-0.15f * Team.main.GetLightMax());
@@ -273,7 +264,7 @@ public static class Fight
 		}
 		if (range)
 		{
-			num2 *= 0.75f;
+			multiplier *= 0.75f;
 		}
 		if (damageType == "p")
 		{
@@ -283,63 +274,63 @@ public static class Fight
 				Hero hero = a as Hero;
 				if (!isSkill && (hero.Is(MajorHelper.MajorType.healer) || hero.Is(MajorHelper.MajorType.tank)))
 				{
-					num2 *= 0.3f;
+					multiplier *= 0.3f;
 				}
 			}
 			// Defence mitigation is (d/2)/(d/2+def); 100 attack against 50 defence keeps half.
-			num2 *= (float)num / 2f / ((float)num / 2f + (float)defp);
+			multiplier *= num / 2f / (num / 2f + defp);
 			int totalWordLevel = b.GetTotalWordLevel("坚硬");
 			if (totalWordLevel >= 0)
 			{
-				num2 *= 1f - 0.05f * (float)totalWordLevel;
+				multiplier *= 1f - 0.05f * totalWordLevel;
 			}
 			// Physical crits start at 10%, plus 2% per crit word level, and also restore sanity.
 			totalWordLevel = a.GetTotalWordLevel("暴击");
-			float num3 = 0.1f;
+			float critRate = 0.1f;
 			if (totalWordLevel >= 0)
 			{
-				num3 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
 			totalWordLevel = a.GetTotalWordLevel("物理暴击");
 			if (totalWordLevel >= 0)
 			{
-				num3 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
-			if (Util.RandomRate(num3))
+			if (Util.RandomRate(critRate))
 			{
-				num2 *= 2f;
+				multiplier *= 2f;
 				Team.main.ChangeSan(1f);
 			}
-			num2 = Mathf.Max(0f, num2);
+			multiplier = Mathf.Max(0f, multiplier);
 			// At least 1 before flat shield block, then reduction words; clamped back to 1, then
 			// physical immunity sets it to 0.
-			int num4 = Math.Max((int)((float)num * num2), 1);
+			int finalDamage = Math.Max((int)(num * multiplier), 1);
 			totalWordLevel = b.GetWordLevel("盾牌格挡");
 			if (totalWordLevel >= 0)
 			{
-				num4 -= totalWordLevel * 4;
+				finalDamage -= totalWordLevel * 4;
 			}
 			totalWordLevel = b.GetTotalWordLevel("减伤");
 			if (totalWordLevel > 0)
 			{
-				num4 = (int)((float)num4 * (1f - 0.1f * (float)totalWordLevel));
+				finalDamage = (int)(finalDamage * (1f - 0.1f * totalWordLevel));
 			}
 			totalWordLevel = b.GetTotalWordLevel("血战到底");
 			if (totalWordLevel > 0 && (float)b.hp / (float)b.GetHpMax() < 0.4f)
 			{
-				num4 = (int)(0.8f * (float)num4);
+				finalDamage = (int)(0.8f * finalDamage);
 			}
-			if (num4 < 1)
+			if (finalDamage < 1)
 			{
-				num4 = 1;
+				finalDamage = 1;
 			}
 			totalWordLevel = b.GetWordLevel("物免");
 			if (totalWordLevel > 0)
 			{
-				num4 = 0;
+				finalDamage = 0;
 			}
-			b.ChangeHp(-num4);
-			BattleMain.main.FlyText(b, "-" + num4.ToString(), color, false);
+			b.ChangeHp(-finalDamage);
+			BattleMain.main.FlyText(b, "-" + finalDamage.ToString(), color, false);
 			return;
 		}
 		if (damageType == "m")
@@ -347,54 +338,54 @@ public static class Fight
 			int defm = b.GetDefm();
 			if (a.GetType() == typeof(Hero))
 			{
-				Hero hero2 = a as Hero;
-				if (!isSkill && (hero2.Is(MajorHelper.MajorType.healer) || hero2.Is(MajorHelper.MajorType.tank)))
+				Hero hero = a as Hero;
+				if (!isSkill && (hero.Is(MajorHelper.MajorType.healer) || hero.Is(MajorHelper.MajorType.tank)))
 				{
-					num2 *= 0.3f;
+					multiplier *= 0.3f;
 				}
 			}
-			num2 *= (float)num / 2f / ((float)num / 2f + (float)defm);
+			multiplier *= num / 2f / (num / 2f + defm);
 			int totalWordLevel = a.GetTotalWordLevel("暴击");
 			// Magic crits have no 10% base, unlike physical ones.
-			float num5 = 0f;
+			float critRate = 0f;
 			if (totalWordLevel >= 0)
 			{
-				num5 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
 			totalWordLevel = a.GetTotalWordLevel("魔法暴击");
 			if (totalWordLevel >= 0)
 			{
-				num5 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
-			if (Util.RandomRate(num5))
+			if (Util.RandomRate(critRate))
 			{
-				num2 *= 2f;
+				multiplier *= 2f;
 				Team.main.ChangeSan(1f);
 			}
 			totalWordLevel = b.GetTotalWordLevel("抗魔");
 			if (totalWordLevel >= 0)
 			{
-				num2 *= 1f - 0.05f * (float)totalWordLevel;
+				multiplier *= 1f - 0.05f * totalWordLevel;
 			}
-			num2 = Mathf.Max(0f, num2);
-			int num6 = Math.Max((int)((float)num * num2), 1);
+			multiplier = Mathf.Max(0f, multiplier);
+			int finalDamage = Math.Max((int)(num * multiplier), 1);
 			totalWordLevel = b.GetTotalWordLevel("减伤");
 			if (totalWordLevel > 0)
 			{
-				num6 = (int)((float)num6 * (1f - 0.1f * (float)totalWordLevel));
+				finalDamage = (int)(finalDamage * (1f - 0.1f * totalWordLevel));
 			}
 			totalWordLevel = b.GetTotalWordLevel("血战到底");
 			if (totalWordLevel > 0 && (float)b.hp / (float)b.GetHpMax() < 0.4f)
 			{
-				num6 = (int)(0.8f * (float)num6);
+				finalDamage = (int)(0.8f * finalDamage);
 			}
 			totalWordLevel = b.GetWordLevel("魔免");
 			if (totalWordLevel > 0)
 			{
-				num6 = 0;
+				finalDamage = 0;
 			}
-			b.ChangeHp(-num6);
-			BattleMain.main.FlyText(b, "-" + num6.ToString(), color, false);
+			b.ChangeHp(-finalDamage);
+			BattleMain.main.FlyText(b, "-" + finalDamage.ToString(), color, false);
 			return;
 		}
 		// Any other damage type bypasses defence, crits and immunity.
@@ -411,17 +402,17 @@ public static class Fight
 			totalWordLevel = a.GetTotalWordLevel("治疗提高");
 			num += 0.1f * totalWordLevel;
 			totalWordLevel = a.GetTotalWordLevel("暴击");
-			float num2 = 0.1f;
+			float critRate = 0.1f;
 			if (totalWordLevel >= 0)
 			{
-				num2 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
 			totalWordLevel = a.GetTotalWordLevel("治疗暴击");
 			if (totalWordLevel >= 0)
 			{
-				num2 += 0.02f * (float)totalWordLevel;
+				critRate += 0.02f * totalWordLevel;
 			}
-			if (Util.RandomRate(num2))
+			if (Util.RandomRate(critRate))
 			{
 				// A healing crit multiplies by 1.5.
 				num *= 1.5f;
@@ -437,14 +428,14 @@ public static class Fight
 			}
 		}
 		totalWordLevel = b.GetTotalWordLevel("受疗提高");
-		num *= 0.1f * (float)totalWordLevel + 1f;
+		num *= 0.1f * totalWordLevel + 1f;
 		totalWordLevel = b.GetTotalWordLevel("受疗降低");
-		num *= 1f - 0.1f * (float)totalWordLevel;
+		num *= 1f - 0.1f * totalWordLevel;
 		num = Mathf.Max(0f, num);
 		// Healing is at least 1.
-		int num3 = (int)Math.Max((double)(num * (float)value), 1.0);
-		b.ChangeHp(num3);
-		BattleMain.main.FlyText(b, "+" + num3.ToString(), color, false);
+		int amount = (int)Math.Max(num * value, 1.0);
+		b.ChangeHp(amount);
+		BattleMain.main.FlyText(b, "+" + amount.ToString(), color, false);
 	}
 
 	public static void CastSkill(Hero hero, Skill skill, Monster monster)

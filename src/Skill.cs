@@ -28,11 +28,11 @@ public class Skill
 	{
 		// The owner is found by a linear search through the main team's heroes. The result is null
 		// when no hero holds this instance.
-		foreach (Hero current in Team.main.listHeros)
+		foreach (Hero hero in Team.main.listHeros)
 		{
-			if (current.listSkills.IndexOf(this) != -1)
+			if (hero.listSkills.IndexOf(this) != -1)
 			{
-				return current;
+				return hero;
 			}
 		}
 		return null;
@@ -63,7 +63,7 @@ public class Skill
         if (hero.GetWordLevel("铁公鸡") > 0 && !string.IsNullOrEmpty(skill.equipId) && skill.leftCastTimes >= 0)
         {
             int wordLevel = hero.GetWordLevel("铁公鸡");
-            if (Util.RandomRate(0.3f + 0.1f * (float)wordLevel))
+            if (Util.RandomRate(0.3f + 0.1f * wordLevel))
             {
                 skill.leftCastTimes++;
             }
@@ -118,7 +118,7 @@ public class Skill
 					// The multiplier scales attack before the result is truncated: level 1 gives
 					// 1.25×atk and level 4 gives 2×atk. Every damage and heal formula below does the
 					// same.
-					value = (int)((1f + 0.25f * (float)level) * hero.GetAtkp());
+					value = (int)((1f + 0.25f * level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/meleeeffect");
 					SoundHelper.PlayAudio("daojianpengzhuang");
@@ -127,7 +127,7 @@ public class Skill
 				if (name == "火球术")
 				{
 					// Level 1 gives 2.1×matk, and level 3 gives 3.3×matk.
-					value = (int)((1.5f + 0.6f * (float)level) * hero.GetAtkm());
+					value = (int)((1.5f + 0.6f * level) * hero.GetAtkm());
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("baozha");
@@ -137,7 +137,7 @@ public class Skill
 				{
 					// The scroll scales off whichever attack stat is higher, so any hero can use
 					// it.
-					value = (int)((1.5f + 0.6f * (float)level) * Mathf.Max(hero.GetAtkm(), hero.GetAtkp()));
+					value = (int)((1.5f + 0.6f * level) * Mathf.Max(hero.GetAtkm(), hero.GetAtkp()));
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("baozha");
@@ -183,8 +183,8 @@ public class Skill
 				{
 					for (int j = Team.main.listBuffs.Count - 1; j >= 0; j--)
 					{
-						Buff buff2 = Team.main.listBuffs[j];
-						if (buff2.wordId.IndexOf("燃烧-") == 0 && Util.C2Int(buff2.wordId.Split(new char[]
+						Buff buff = Team.main.listBuffs[j];
+						if (buff.wordId.IndexOf("燃烧-") == 0 && Util.C2Int(buff.wordId.Split(new char[]
 						{
 							'-'
 						})[1], false, -1) <= level * 2)
@@ -199,8 +199,8 @@ public class Skill
 				{
 					for (int k = Team.main.listBuffs.Count - 1; k >= 0; k--)
 					{
-						Buff buff3 = Team.main.listBuffs[k];
-						if (buff3.wordId.IndexOf("流血-") == 0 && Util.C2Int(buff3.wordId.Split(new char[]
+						Buff buff = Team.main.listBuffs[k];
+						if (buff.wordId.IndexOf("流血-") == 0 && Util.C2Int(buff.wordId.Split(new char[]
 						{
 							'-'
 						})[1], false, -1) <= level * 2)
@@ -215,8 +215,8 @@ public class Skill
 				{
 					for (int l = Team.main.listBuffs.Count - 1; l >= 0; l--)
 					{
-						Buff buff4 = Team.main.listBuffs[l];
-						if (buff4.wordId.IndexOf("中毒-") == 0 && Util.C2Int(buff4.wordId.Split(new char[]
+						Buff buff = Team.main.listBuffs[l];
+						if (buff.wordId.IndexOf("中毒-") == 0 && Util.C2Int(buff.wordId.Split(new char[]
 						{
 							'-'
 						})[1], false, -1) <= level * 2)
@@ -231,8 +231,8 @@ public class Skill
 				{
 					for (int m = Team.main.listBuffs.Count - 1; m >= 0; m--)
 					{
-						Buff buff5 = Team.main.listBuffs[m];
-						if (buff5.wordId.IndexOf("中毒-") == 0 && Util.C2Int(buff5.wordId.Split(new char[]
+						Buff buff = Team.main.listBuffs[m];
+						if (buff.wordId.IndexOf("中毒-") == 0 && Util.C2Int(buff.wordId.Split(new char[]
 						{
 							'-'
 						})[1], false, -1) <= level * 2)
@@ -258,7 +258,7 @@ public class Skill
 				}
 				if (name == "狙击")
 				{
-					value = (int)((1.5f + 0.5f * (float)level) * hero.GetAtkp());
+					value = (int)((1.5f + 0.5f * level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/fireballexploseobj");
 					SoundHelper.PlayAudio("gongjian");
@@ -413,13 +413,13 @@ public class Skill
 					{
 						member.AddBuff(new Buff
 						{
-							wordId = "物攻提高-" + (int)(1f + (float)level * 1.5f),
-							lastTurns = (int)(3.0 + (double)level * 0.5)
+							wordId = "物攻提高-" + (int)(1f + level * 1.5f),
+							lastTurns = (int)(3.0 + level * 0.5)
 						});
 						member.AddBuff(new Buff
 						{
-							wordId = "魔攻提高-" + (int)(1f + (float)level * 1.5f),
-							lastTurns = (int)(3.0 + (double)level * 0.5)
+							wordId = "魔攻提高-" + (int)(1f + level * 1.5f),
+							lastTurns = (int)(3.0 + level * 0.5)
 						});
 					}
 					SoundHelper.PlayAudio("qianghuamofa");
@@ -501,20 +501,20 @@ public class Skill
 				{
 					// Random.Range with int arguments excludes the upper bound. Level 2 restores
 					// 10 + 6..15, that is 16 to 25 sanity.
-					Team.main.ChangeSan((float)(10 + UnityEngine.Random.Range(level * 3, level * 8)));
+					Team.main.ChangeSan(10 + UnityEngine.Random.Range(level * 3, level * 8));
 					SoundHelper.PlayAudio("shuqinduanxiao");
 					return;
 				}
 				if (name == "镇静剂")
 				{
-					Team.main.ChangeSan((float)(25 + level * 5));
+					Team.main.ChangeSan(25 + level * 5);
 					SoundHelper.PlayAudio("chixueping");
 					return;
 				}
 				if (name == "审判")
 				{
 					// Level 1 gives 1.3× the higher attack stat, and level 4 gives 2.2×.
-					value = (int)((1f + 0.3f * (float)level) * Mathf.Max(hero.GetAtkp(), hero.GetAtkm()));
+					value = (int)((1f + 0.3f * level) * Mathf.Max(hero.GetAtkp(), hero.GetAtkm()));
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monster.AddBuff(new Buff
 					{
@@ -587,7 +587,7 @@ public class Skill
 				}
 				if (name == "投掷武器")
 				{
-					value = (int)((1f + 0.45f * (float)level) * hero.GetAtkp());
+					value = (int)((1f + 0.45f * level) * hero.GetAtkp());
 					Fight.Damage(hero, monster, value, Color.red, true, "p", false, false);
 					monsterAnimator.Cover("effect/meleeeffect");
 					SoundHelper.PlayAudio("daojianpengzhuang");
@@ -595,7 +595,7 @@ public class Skill
 				}
 				if (name == "寒冰箭")
 				{
-					value = (int)((1f + 0.4f * (float)level) * hero.GetAtkm());
+					value = (int)((1f + 0.4f * level) * hero.GetAtkm());
 					Fight.Damage(hero, monster, value, Color.blue, true, "m", false, false);
 					monster.AddBuff(new Buff
 					{
@@ -789,7 +789,7 @@ public class Skill
 				}
 				if (name == "烈焰风暴")
 				{
-					value = (int)((1f + 0.5f * (float)level) * hero.GetAtkm());
+					value = (int)((1f + 0.5f * level) * hero.GetAtkm());
 					// Every unit with fogState other than 0 that holds a monster is hit, not just
 					// the selected target. No accuracy roll is made per monster.
 					foreach (MapData.MapUnit unit in Stage.currentStage.mapData.listData)
@@ -806,7 +806,7 @@ public class Skill
 				if (name == "神圣风暴")
 				{
 					// Damage scales with physical attack but is dealt as magic ("m").
-					value = (int)((1f + 0.2f * (float)level) * hero.GetAtkp());
+					value = (int)((1f + 0.2f * level) * hero.GetAtkp());
 					foreach (MapData.MapUnit unit in Stage.currentStage.mapData.listData)
 					{
 						if (unit.fogState != 0 && unit.monster != null)
@@ -860,9 +860,9 @@ public class Skill
 					while (detectCount > 0 && list.Count > 0)
 					{
 						detectCount--;
-						int index2 = UnityEngine.Random.Range(0, list.Count);
-						list[index2].detect = true;
-						list.RemoveAt(index2);
+						int index = UnityEngine.Random.Range(0, list.Count);
+						list[index].detect = true;
+						list.RemoveAt(index);
 					}
 					SoundHelper.PlayAudio("mofaxuanlv");
 					return;
@@ -892,9 +892,9 @@ public class Skill
 					while (detectCount > 0 && list.Count > 0)
 					{
 						detectCount--;
-						int index3 = UnityEngine.Random.Range(0, list.Count);
-						list[index3].detect = true;
-						list.RemoveAt(index3);
+						int index = UnityEngine.Random.Range(0, list.Count);
+						list[index].detect = true;
+						list.RemoveAt(index);
 					}
 					SoundHelper.PlayAudio("mofaxuanlv");
 					return;
@@ -929,7 +929,7 @@ public class Skill
 				}
 				if (name == "提神药水")
 				{
-					Team.main.ChangeSan((float)(10 + 10 * level));
+					Team.main.ChangeSan(10 + 10 * level);
 					SoundHelper.PlayAudio("chixueping");
 					return;
 				}
