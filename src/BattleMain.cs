@@ -149,7 +149,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
             image.raycastTarget = true;
             image.color = new UnityEngine.Color(0, 0, 0, 0.6f);
             mask.transform.SetParent(GameObject.Find("Canvas").transform);
-            mask.transform.localScale = new Vector3(1, 1, 1);
+            mask.transform.localScale = Vector3.one;
         }
 
         float scale = GameObject.Find("Canvas").transform.localScale.x;
@@ -181,7 +181,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
         // the canvas centre, raised by half its own height.
         mask.transform.localPosition = new Vector3(0, -(Screen.height / 2 / scale - newHeight / 2), 0);
 
-        bool showMask = false;
+        bool touchOnPanel = false;
         if (Input.touchCount == 1)
         {
             {
@@ -190,12 +190,12 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 // board press, so tapping a skill button never also opens a floor block.
                 if (vCur.y < newHeight * scale) //hide mask
                 {
-                    showMask = true;
+                    touchOnPanel = true;
                 }
             }
         }
 
-        if (showMask)
+        if (touchOnPanel)
         {
             bPressing = false;
             goBlockHolding = null;
@@ -529,13 +529,13 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
 
                 // The pool size is 10–15% of the tiles, truncated to an int: 8x10 = 80 tiles at
                 // 0.12 gives 9. monsterCount is drawn from 0 up to that pool size.
-                int lastMonsterNum = (int)(infStageData.width * infStageData.height * Random.Range(0.1f, 0.15f));
-                infStageData.monsterCount = Random.Range(0, lastMonsterNum + 1);
+                int pickCount = (int)(infStageData.width * infStageData.height * Random.Range(0.1f, 0.15f));
+                infStageData.monsterCount = Random.Range(0, pickCount + 1);
                 Dictionary<string, int> monsterInfos = new Dictionary<string, int>();
                 List<string> monsterIds = MonsterHelper.GetAllDictDataKeys();
                 // The loop redraws until it has that many non-boss ids. If the monster table held
                 // only big bosses, it would never end.
-                for (int i = 0; i < lastMonsterNum; i++)
+                for (int i = 0; i < pickCount; i++)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     if (MonsterHelper.GetMonsterData(mid).isBigBoss)
@@ -556,9 +556,9 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
 
 
                 monsterInfos.Clear();
-                lastMonsterNum = Random.Range(2, 6);
-                infStageData.eliteCount = Random.Range(0, lastMonsterNum + 1);
-                for (int i = 0; i < lastMonsterNum; i++)
+                pickCount = Random.Range(2, 6);
+                infStageData.eliteCount = Random.Range(0, pickCount + 1);
+                for (int i = 0; i < pickCount; i++)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     // One particular monster id is kept out of the elite and boss pools; in the
@@ -585,9 +585,9 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 infStageData.strEliteInfos = Util.Dict2StringInt(monsterInfos);
 
                 monsterInfos.Clear();
-                lastMonsterNum = 1;
+                pickCount = 1;
                 infStageData.bossCount = 1;
-                for (int i = 0; i < lastMonsterNum; i++)
+                for (int i = 0; i < pickCount; i++)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     if (mid == "地狱炸弹")
@@ -628,18 +628,18 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 // are then added to the same dictionary.
                 monsterInfos["出口"] = 1;
 
-                lastMonsterNum = Random.Range(1, 5);
+                pickCount = Random.Range(1, 5);
                 monsterIds = InteractionHelper.GetAllDictDataKeys();
 
                 // These while loops run until enough keys match the substring filter. The
                 // interaction table must hold at least one trap key and one chest key, or the loop
                 // never exits.
-                while (lastMonsterNum > 0)
+                while (pickCount > 0)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     if (mid.IndexOf("陷阱", StringComparison.Ordinal) != -1)
                     {
-                        lastMonsterNum--;
+                        pickCount--;
                         if (monsterInfos.ContainsKey(mid))
                         {
                             monsterInfos[mid]++;
@@ -651,15 +651,15 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                     }
                 }
 
-                lastMonsterNum = Random.Range(1, 4);
+                pickCount = Random.Range(1, 4);
                 monsterIds = InteractionHelper.GetAllDictDataKeys();
 
-                while (lastMonsterNum > 0)
+                while (pickCount > 0)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     if (mid.IndexOf("箱", StringComparison.Ordinal) != -1)
                     {
-                        lastMonsterNum--;
+                        pickCount--;
                         if (monsterInfos.ContainsKey(mid))
                         {
                             monsterInfos[mid]++;
@@ -671,17 +671,17 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                     }
                 }
 
-                lastMonsterNum = Random.Range(0, 4);
+                pickCount = Random.Range(0, 4);
                 monsterIds = InteractionHelper.GetAllDictDataKeys();
 
-                while (lastMonsterNum > 0)
+                while (pickCount > 0)
                 {
                     string mid = monsterIds[Random.Range(0, monsterIds.Count)];
                     // Extra interactions leave out chests, traps, exits and camps, so those only
                     // come from the dedicated passes above.
                     if (mid.IndexOf("箱", StringComparison.Ordinal) == -1 && mid.IndexOf("陷阱", StringComparison.Ordinal) == -1 && mid.IndexOf("出口", StringComparison.Ordinal) == -1 && mid.IndexOf("营地", StringComparison.Ordinal) == -1)
                     {
-                        lastMonsterNum--;
+                        pickCount--;
                         if (monsterInfos.ContainsKey(mid))
                         {
                             monsterInfos[mid]++;
@@ -721,8 +721,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 string strMapType = "";
                 if (!isInfiniteStage)
                 {
-                    StageHelper.StageData sd = s.GetStageData();
-                    strMapType = sd.strMapType;
+                    strMapType = s.GetStageData().strMapType;
                 }
                 else
                 {
@@ -969,11 +968,11 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
 
         // Darkness bonus: 0 while light is at least half of max. Below that it is (max - light) /
         // (max / 0.6) + 0.2; with max 100 and light 20 this is 80 / 166.7 + 0.2 ≈ 0.68.
-        float n = 0;
+        float darkBonus = 0;
         if (Team.main.light < Team.main.GetLightMax() / 2f)
         {
-            n = (Team.main.GetLightMax() - Team.main.light) / (Team.main.GetLightMax() / 2f / 0.3f);
-            n += 0.2f;
+            darkBonus = (Team.main.GetLightMax() - Team.main.light) / (Team.main.GetLightMax() / 2f / 0.3f);
+            darkBonus += 0.2f;
         }
 
 
@@ -994,12 +993,12 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 // A hero's first-strike chance is 5% per sneak-attack level above the highest
                 // vigilance among visible monsters, plus the darkness bonus without its 0.2 base.
                 // A tile with detect set adds 20%.
-                float y = wl > 0 ? 0.05f * (wl - maxMonsterWordLevel) + n - 0.2f : -9999;
+                float strikeRate = wl > 0 ? 0.05f * (wl - maxMonsterWordLevel) + darkBonus - 0.2f : -9999;
                 if (mu.detect)
                 {
-                    y += 0.2f;
+                    strikeRate += 0.2f;
                 }
-                if (Util.RandomRate(y))
+                if (Util.RandomRate(strikeRate))
                 {
                     mu.gameObject.GetComponent<MonsterAnimator>().Shake();
                     Fight.NormalAttack(hero, mu.monster, true, false);
@@ -1020,7 +1019,7 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
             {
                 int mwl = mu.monster.GetTotalWordLevel("偷袭");
                 mwl = Mathf.Max(0, mwl);
-                if (Util.RandomRate(n + (mwl - wordLevel) * 0.05f))
+                if (Util.RandomRate(darkBonus + (mwl - wordLevel) * 0.05f))
                 {
                     mu.gameObject.GetComponent<MonsterAnimator>().Attack();
                     // The ambush is only queued. It lands in EnemyAttack at the end of the turn,
@@ -1245,13 +1244,13 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                                 cid = "华丽的箱子";
                             }
 
-                            MapData.MapUnit muu = null;
+                            MapData.MapUnit chestUnit = null;
                             do
                             {
-                                muu = Stage.currentStage.mapData.listData[UnityEngine.Random.Range(0, Stage.currentStage.mapData.listData.Count)];
-                            } while (muu == null || muu.monster != null || muu.interaction != null);
+                                chestUnit = Stage.currentStage.mapData.listData[UnityEngine.Random.Range(0, Stage.currentStage.mapData.listData.Count)];
+                            } while (chestUnit == null || chestUnit.monster != null || chestUnit.interaction != null);
 
-                            muu.interaction = new Interaction() { interactionId = cid };
+                            chestUnit.interaction = new Interaction() { interactionId = cid };
                         }
                     }
                 }
@@ -1887,40 +1886,39 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
     public void DecLight()
     {
         Team.main.ChangeLight(-Stage.currentStage.GetStageData().lightCostPerTurn);
-        float n = Team.main.light / Team.main.GetLightMax();
     }
 
     public void DecSan()
     {
         Team.main.ChangeSan(-Stage.currentStage.GetStageData().sanCostPerTurn);
-        float n = Team.main.san / Team.main.GetSanMax();
+        float sanTerm = Team.main.san / Team.main.GetSanMax();
         // Each of sanity, light, food and HP below half adds (0.5 - ratio) / 2 to the chance. A
         // ratio at or above half adds the ratio itself, so the sum often reaches 1 or more and the
         // extra drain is then certain.
-        if (n < 0.5f)
+        if (sanTerm < 0.5f)
         {
-            n = (0.5f - n) / 2;
+            sanTerm = (0.5f - sanTerm) / 2;
         }
 
-        float n2 = Team.main.light / Team.main.GetLightMax();
-        if (n2 < 0.5f)
+        float lightTerm = Team.main.light / Team.main.GetLightMax();
+        if (lightTerm < 0.5f)
         {
-            n2 = (0.5f - n2) / 2;
+            lightTerm = (0.5f - lightTerm) / 2;
         }
 
-        float n3 = Team.main.food / Team.main.GetFoodMax();
-        if (n3 < 0.5f)
+        float foodTerm = Team.main.food / Team.main.GetFoodMax();
+        if (foodTerm < 0.5f)
         {
-            n3 = (0.5f - n3) / 2;
+            foodTerm = (0.5f - foodTerm) / 2;
         }
 
-        float n4 = Team.main.hp / Team.main.GetHpMax();
-        if (n4 < 0.5f)
+        float hpTerm = Team.main.hp / Team.main.GetHpMax();
+        if (hpTerm < 0.5f)
         {
-            n4 = (0.5f - n4) / 2;
+            hpTerm = (0.5f - hpTerm) / 2;
         }
 
-        if (Util.RandomRate(n + n2 + n3 + n4))
+        if (Util.RandomRate(sanTerm + lightTerm + foodTerm + hpTerm))
         {
             Team.main.ChangeSan(-Stage.currentStage.GetStageData().sanCostPerTurn);
         }
@@ -2061,17 +2059,17 @@ public class BattleMain : MonoBehaviour, DialogGain.IDialogGainHandler, DialogCo
                 {
                     for (int y = -1; y < 2; y++)
                     {
-                        MapData.MapUnit mu2 = Stage.currentStage.mapData.GetMapUnit(mu.x + x, mu.y + y);
-                        if (mu2 != null)
+                        MapData.MapUnit neighbor = Stage.currentStage.mapData.GetMapUnit(mu.x + x, mu.y + y);
+                        if (neighbor != null)
                         {
-                            if (mu2 != mu && !mu2.watch)
+                            if (neighbor != mu && !neighbor.watch)
                             {
-                                if (mu2.fogState == 0 || mu2.monster == null)
+                                if (neighbor.fogState == 0 || neighbor.monster == null)
                                 {
-                                    if (mu2.fogState != 2)
+                                    if (neighbor.fogState != 2)
                                     {
 
-                                        mu2.watch = true;
+                                        neighbor.watch = true;
                                     }
                                 }
                             }
