@@ -16,16 +16,16 @@ public static class EquipmentHelper
 		{
 			return 0;
 		}
-		float num = 1f;
+		float factor = 1f;
 		// Both lookups index the prop dictionary directly, so a missing store-type row, value row
 		// or prop key throws rather than returning 0.
 		string propDef = PropHelper.GetPropData(EquipmentHelper.GetStoreTypeName(st)).dict[prop];
-		string strA = PropHelper.GetPropData(value).dict[prop];
+		string strFactor = PropHelper.GetPropData(value).dict[prop];
 		float realValueF = Util.GetRealValueF(propDef, level);
-		num = Util.C2Float(strA, false, -1f);
+		factor = Util.C2Float(strFactor, false, -1f);
 		// The level-scaled base for the store type is multiplied by the row's factor and truncated
 		// toward zero.
-		return (int)(realValueF * num);
+		return (int)(realValueF * factor);
 	}
 
 	public static string GetStoreTypeName(EquipmentHelper.StoreType st)
@@ -38,11 +38,11 @@ public static class EquipmentHelper
 	/// </summary>
 	public static EquipmentHelper.StoreType GetStoreTypeByName(string name)
 	{
-		foreach (EquipmentHelper.StoreType equipmentHelper in EquipmentHelper.dictStoreTypeName.Keys)
+		foreach (EquipmentHelper.StoreType storeType in EquipmentHelper.dictStoreTypeName.Keys)
 		{
-			if (EquipmentHelper.dictStoreTypeName[equipmentHelper] == name)
+			if (EquipmentHelper.dictStoreTypeName[storeType] == name)
 			{
-				return equipmentHelper;
+				return storeType;
 			}
 		}
 		return EquipmentHelper.StoreType.weapon;
@@ -74,7 +74,7 @@ public static class EquipmentHelper
 			})[0];
 			// Only the first two dash-separated parts are read; a non-numeric suffix goes through
 			// C2Int with -1 as its fallback argument.
-			int num = Util.C2Int(id.Split(new char[]
+			int quality = Util.C2Int(id.Split(new char[]
 			{
 				'-'
 			})[1], false, -1);
@@ -85,23 +85,23 @@ public static class EquipmentHelper
 			// The base entry is deep-copied so scaling never alters the shared base record.
 			EquipmentHelper.EquipmentData equipmentData = Util.DeepCopy<EquipmentHelper.EquipmentData>(EquipmentHelper.dictData[key]);
 			equipmentData.id = id;
-			equipmentData.rare += num;
+			equipmentData.rare += quality;
 			// Each nonzero stat grows by at least n, else by 1.15^n; with atkp 10 and n 2,
 			// 1.3225*10 truncates to 13, which beats 12. Zero stats stay zero.
-			equipmentData.atkp = ((equipmentData.atkp == 0) ? 0 : Math.Max(equipmentData.atkp + num, (int)(Math.Pow(1.15, (double)num) * (double)equipmentData.atkp)));
-			equipmentData.atkm = ((equipmentData.atkm == 0) ? 0 : Math.Max(equipmentData.atkm + num, (int)(Math.Pow(1.15, (double)num) * (double)equipmentData.atkm)));
-			equipmentData.mp = ((equipmentData.mp == 0) ? 0 : Math.Max(equipmentData.mp + num, (int)(Math.Pow(1.15, (double)num) * (double)equipmentData.mp)));
+			equipmentData.atkp = ((equipmentData.atkp == 0) ? 0 : Math.Max(equipmentData.atkp + quality, (int)(Math.Pow(1.15, quality) * equipmentData.atkp)));
+			equipmentData.atkm = ((equipmentData.atkm == 0) ? 0 : Math.Max(equipmentData.atkm + quality, (int)(Math.Pow(1.15, quality) * equipmentData.atkm)));
+			equipmentData.mp = ((equipmentData.mp == 0) ? 0 : Math.Max(equipmentData.mp + quality, (int)(Math.Pow(1.15, quality) * equipmentData.mp)));
 			// Defences scale more slowly at 1.05^n; with defp 10 and n 1, 10.5 truncates to 10, so
 			// the +n floor gives 11.
-			equipmentData.defp = ((equipmentData.defp == 0) ? 0 : Math.Max(equipmentData.defp + num, (int)(Math.Pow(1.05, (double)num) * (double)equipmentData.defp)));
-			equipmentData.defm = ((equipmentData.defm == 0) ? 0 : Math.Max(equipmentData.defm + num, (int)(Math.Pow(1.05, (double)num) * (double)equipmentData.defm)));
-			equipmentData.hp = ((equipmentData.hp == 0) ? 0 : Math.Max(equipmentData.hp + num, (int)(Math.Pow(1.15, (double)num) * (double)equipmentData.hp)));
+			equipmentData.defp = ((equipmentData.defp == 0) ? 0 : Math.Max(equipmentData.defp + quality, (int)(Math.Pow(1.05, quality) * equipmentData.defp)));
+			equipmentData.defm = ((equipmentData.defm == 0) ? 0 : Math.Max(equipmentData.defm + quality, (int)(Math.Pow(1.05, quality) * equipmentData.defm)));
+			equipmentData.hp = ((equipmentData.hp == 0) ? 0 : Math.Max(equipmentData.hp + quality, (int)(Math.Pow(1.15, quality) * equipmentData.hp)));
 			// Price triples per quality step; sell time grows by 10% per step, truncated.
-			equipmentData.price = (int)(Math.Pow(3.0, (double)num) * (double)equipmentData.price);
-			equipmentData.sellTime = (int)(Math.Pow(1.1, (double)num) * (double)equipmentData.sellTime);
+			equipmentData.price = (int)(Math.Pow(3.0, quality) * equipmentData.price);
+			equipmentData.sellTime = (int)(Math.Pow(1.1, quality) * equipmentData.sellTime);
 			// Only suffixes 1 to 3 get a name prefix; other values keep the base name but still
 			// scale.
-			switch (num)
+			switch (quality)
 			{
 			case 1:
 				equipmentData.name = "优秀的" + equipmentData.name;
@@ -158,74 +158,74 @@ public static class EquipmentHelper
 				equipmentData.levelReal = equipmentData.levelNeed + equipmentData.rare - 1;
 				// Total basic material budget is 5 + 6*levelNeed scaled by rate; levelNeed 5, rate
 				// 1 gives 35.
-				int num = 5 + equipmentData.levelNeed * 6;
-				num = (int)((float)num * equipmentData.rate);
+				int resBudget = 5 + equipmentData.levelNeed * 6;
+				resBudget = (int)(resBudget * equipmentData.rate);
 				// The column must hold six '|'-separated weights in the order metal, wood, cloth,
 				// leather, herb, food, or indexing throws.
-				string text = list[EquipmentHelper.GetPropIndex("金木布皮药食")];
-				Dictionary<string, int> dictionary = new Dictionary<string, int>();
-				string[] array = text.Split(new char[]
+				string strWeights = list[EquipmentHelper.GetPropIndex("金木布皮药食")];
+				Dictionary<string, int> dictWeights = new Dictionary<string, int>();
+				string[] weights = strWeights.Split(new char[]
 				{
 					'|'
 				});
-				dictionary["金属"] = Util.C2Int(array[0], false, -1);
-				dictionary["木材"] = Util.C2Int(array[1], false, -1);
-				dictionary["布料"] = Util.C2Int(array[2], false, -1);
-				dictionary["皮革"] = Util.C2Int(array[3], false, -1);
-				dictionary["药材"] = Util.C2Int(array[4], false, -1);
-				dictionary["食物"] = Util.C2Int(array[5], false, -1);
-				int num2 = 0;
-				List<string> list2 = new List<string>();
-				foreach (string text2 in dictionary.Keys)
+				dictWeights["金属"] = Util.C2Int(weights[0], false, -1);
+				dictWeights["木材"] = Util.C2Int(weights[1], false, -1);
+				dictWeights["布料"] = Util.C2Int(weights[2], false, -1);
+				dictWeights["皮革"] = Util.C2Int(weights[3], false, -1);
+				dictWeights["药材"] = Util.C2Int(weights[4], false, -1);
+				dictWeights["食物"] = Util.C2Int(weights[5], false, -1);
+				int weightTotal = 0;
+				List<string> listMaterials = new List<string>();
+				foreach (string material in dictWeights.Keys)
 				{
-					list2.Add(text2);
-					num2 += dictionary[text2];
+					listMaterials.Add(material);
+					weightTotal += dictWeights[material];
 				}
-				foreach (string text3 in list2)
+				foreach (string material in listMaterials)
 				{
 					// Each material gets its share of the budget, truncated; weights 1|1|0|0|0|0
 					// with budget 35 give 17 each. Zero shares are not written, and all-zero
 					// weights give a NaN share that fails the > 0 test.
-					int num3 = (int)((float)dictionary[text3] / (float)num2 * (float)num);
-					if (num3 > 0)
+					int share = (int)((float)dictWeights[material] / weightTotal * resBudget);
+					if (share > 0)
 					{
-						equipmentData.dictProduceRes[text3] = num3;
+						equipmentData.dictProduceRes[material] = share;
 						// Research needs 2 + levelNeed/5 times the production amount, capped at 5;
 						// levelNeed 5 gives 3x.
-						equipmentData.dictInventRes[text3] = num3 * Math.Min(5, 2 + equipmentData.levelNeed / 5);
+						equipmentData.dictInventRes[material] = share * Math.Min(5, 2 + equipmentData.levelNeed / 5);
 					}
 				}
 				// A blueprint entry is rekeyed with this item's id so each item asks for its own
 				// blueprint.
 				if (equipmentData.dictInventRes.ContainsKey("图纸"))
 				{
-					int num4 = equipmentData.dictInventRes["图纸"];
+					int blueprintCount = equipmentData.dictInventRes["图纸"];
 					equipmentData.dictInventRes.Remove("图纸");
-					equipmentData.dictInventRes["图纸*" + equipmentData.id] = num4;
+					equipmentData.dictInventRes["图纸*" + equipmentData.id] = blueprintCount;
 				}
 				// Stats use levelReal, so rarity raises stats as well as cost; the row rate is
 				// applied on top of GetRealValue.
-				equipmentData.atkp = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("物攻")], "atkp", equipmentData.levelReal, equipmentData.storeType) * rate);
-				equipmentData.atkm = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔攻")], "atkm", equipmentData.levelReal, equipmentData.storeType) * rate);
-				equipmentData.defp = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("物防")], "defp", equipmentData.levelReal, equipmentData.storeType) * rate);
-				equipmentData.defm = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔防")], "defm", equipmentData.levelReal, equipmentData.storeType) * rate);
-				equipmentData.hp = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("生命")], "hp", equipmentData.levelReal, equipmentData.storeType) * rate);
-				equipmentData.mp = (int)((float)EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔力")], "mp", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.atkp = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("物攻")], "atkp", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.atkm = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔攻")], "atkm", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.defp = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("物防")], "defp", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.defm = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔防")], "defm", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.hp = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("生命")], "hp", equipmentData.levelReal, equipmentData.storeType) * rate);
+				equipmentData.mp = (int)(EquipmentHelper.GetRealValue(list[EquipmentHelper.GetPropIndex("魔力")], "mp", equipmentData.levelReal, equipmentData.storeType) * rate);
 				equipmentData.factoryLevel = equipmentData.levelNeed / 3;
 				equipmentData.stage = equipmentData.levelNeed - 2;
 				// Research tier steps every 6 levels; levelNeed 12 gives tier 3, cost factor 27
 				// and success rate 0.8.
-				int num7 = 1 + equipmentData.levelNeed / 6;
-				equipmentData.inventCost = (int)((float)equipmentData.levelReal * 10f * Math.Pow((double)num7, 3.0) * rate);
+				int tier = 1 + equipmentData.levelNeed / 6;
+				equipmentData.inventCost = (int)(equipmentData.levelReal * 10f * Math.Pow(tier, 3.0) * rate);
 				// Research time is capped at levelReal*1800.
-				equipmentData.inventLoad = Mathf.Min((int)((float)equipmentData.levelReal * 120f * rate * Math.Pow((double)num7, 1.0)), equipmentData.levelReal * 30 * 60);
-				equipmentData.inventRate = 1f - (float)(num7 - 1) * 0.1f;
+				equipmentData.inventLoad = Mathf.Min((int)(equipmentData.levelReal * 120f * rate * Math.Pow(tier, 1.0)), equipmentData.levelReal * 30 * 60);
+				equipmentData.inventRate = 1f - (tier - 1) * 0.1f;
 				// Production time is sqrt(inventLoad)*rate+30, times a factor rising every 4
 				// levels, capped at levelReal*90.
-				equipmentData.produceLoad = Mathf.Min((int)((float)Mathf.Pow((float)equipmentData.inventLoad, 0.5f) * rate + 30f) * (equipmentData.levelNeed / 4 + 1), equipmentData.levelReal * 90);
+				equipmentData.produceLoad = Mathf.Min((int)(Mathf.Pow(equipmentData.inventLoad, 0.5f) * rate + 30f) * (equipmentData.levelNeed / 4 + 1), equipmentData.levelReal * 90);
 				// levelReal/10 is integer division, so the factor is 1 below level 20 and then
 				// rises by one every 10 levels.
-				equipmentData.price = (int)((float)equipmentData.levelReal * 15f * rate * (float)Mathf.Max(1, equipmentData.levelReal / 10));
+				equipmentData.price = (int)(equipmentData.levelReal * 15f * rate * Mathf.Max(1, equipmentData.levelReal / 10));
 				if (equipmentData.rare == 2)
 				{
 					equipmentData.price = equipmentData.price;
@@ -239,22 +239,22 @@ public static class EquipmentHelper
 				{
 					equipmentData.price *= 4;
 				}
-				equipmentData.sellTime = (int)(rate * (float)equipmentData.levelReal * 160f);
-				string[] array2 = list[EquipmentHelper.GetPropIndex("前置条件")].Split(new char[]
+				equipmentData.sellTime = (int)(rate * equipmentData.levelReal * 160f);
+				string[] preConditions = list[EquipmentHelper.GetPropIndex("前置条件")].Split(new char[]
 				{
 					'|'
 				});
-				for (int j = 0; j < array2.Length; j++)
+				for (int j = 0; j < preConditions.Length; j++)
 				{
-					string text4 = array2[j];
-					if (text4.Trim() != "")
+					string entry = preConditions[j];
+					if (entry.Trim() != "")
 					{
-						equipmentData.listPreConditions.Add(text4);
+						equipmentData.listPreConditions.Add(entry);
 					}
 				}
 				// An item needing anything outside the six basic materials cannot be batch
 				// produced.
-				foreach (string text5 in equipmentData.dictProduceRes.Keys)
+				foreach (string resId in equipmentData.dictProduceRes.Keys)
 				{
 					if (new List<string>
 					{
@@ -264,44 +264,44 @@ public static class EquipmentHelper
 						"食物",
 						"布料",
 						"皮革"
-					}.IndexOf(text5) == -1)
+					}.IndexOf(resId) == -1)
 					{
 						equipmentData.batch = false;
 						break;
 					}
 				}
-				string[] array3 = list[EquipmentHelper.GetPropIndex("附加词缀")].Split(new char[]
+				string[] additionWords = list[EquipmentHelper.GetPropIndex("附加词缀")].Split(new char[]
 				{
 					'|'
 				});
-				for (int l = 0; l < array3.Length; l++)
+				for (int l = 0; l < additionWords.Length; l++)
 				{
-					string text4 = array3[l];
-					if (text4.Trim() != "")
+					string entry = additionWords[l];
+					if (entry.Trim() != "")
 					{
-						equipmentData.listAdditionWords.Add(text4);
+						equipmentData.listAdditionWords.Add(entry);
 					}
 				}
-				string[] array4 = list[EquipmentHelper.GetPropIndex("附加技能")].Split(new char[]
+				string[] additionSkills = list[EquipmentHelper.GetPropIndex("附加技能")].Split(new char[]
 				{
 					'|'
 				});
-				for (int m = 0; m < array4.Length; m++)
+				for (int m = 0; m < additionSkills.Length; m++)
 				{
-					string text4 = array4[m];
-					if (text4.Trim() != "")
+					string entry = additionSkills[m];
+					if (entry.Trim() != "")
 					{
-						equipmentData.listAdditionSkills.Add(text4);
+						equipmentData.listAdditionSkills.Add(entry);
 					}
 				}
-				int num8 = 0;
+				int materialPrice = 0;
 				// Price adds the market price of every production material, including blueprints
 				// and row-given materials.
-				foreach (string text6 in equipmentData.dictProduceRes.Keys)
+				foreach (string resId in equipmentData.dictProduceRes.Keys)
 				{
-					num8 += ResHelper.GetResData(text6).price * equipmentData.dictProduceRes[text6];
+					materialPrice += ResHelper.GetResData(resId).price * equipmentData.dictProduceRes[resId];
 				}
-				equipmentData.price += num8;
+				equipmentData.price += materialPrice;
 				EquipmentHelper.dictData[equipmentData.id] = equipmentData;
 			}
 		}
@@ -313,11 +313,11 @@ public static class EquipmentHelper
 	public static List<string> GetAllEquipmentId()
 	{
 		List<string> list = new List<string>();
-		foreach (string text in EquipmentHelper.dictData.Keys)
+		foreach (string id in EquipmentHelper.dictData.Keys)
 		{
-			if (text.IndexOf("-") == -1)
+			if (id.IndexOf("-") == -1)
 			{
-				list.Add(text);
+				list.Add(id);
 			}
 		}
 		return list;
