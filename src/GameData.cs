@@ -148,11 +148,10 @@ public class GameData {
         }
         return dictBuildingData[id];
     }
-    public static void AddSeconds(int secc)
+    public static void AddSeconds(int sec)
     {
         
         Dictionary<string, double> dictResGot = new Dictionary<string, double>();
-        int sec = secc;
 
         long moneyBefore = main.money;
         // Money is added as long while the resources use doubles. The inn's gain counts toward the
@@ -190,7 +189,7 @@ public class GameData {
 
         // An offline summary shows only in the main scene and only for steps longer than 10
         // minutes, so normal ticks never raise it.
-        if (SceneManager.GetActiveScene().name == "MainScene" && secc > 600)
+        if (SceneManager.GetActiveScene().name == "MainScene" && sec > 600)
         {
             long moneyGot = main.money - moneyBefore;
             if (moneyGot > 0)
@@ -319,20 +318,20 @@ public class GameData {
 
                 string name = key.Split(new char[] { '*' })[1];
                 int count = (int)dictRes[key];
-                int count2 = 0;
+                int fragmentCount = 0;
                 if (count>1)
                 {
                     dictRes[key] = 1;
-                    count2 = count - 1;
+                    fragmentCount = count - 1;
                 }
                 if(main.listEquipmentInvented.IndexOf(name)!=-1 && count > 0)
                 {
                     dictRes[key] = 0;
-                    count2++;
+                    fragmentCount++;
                 }
-                if(count2 > 0)
+                if(fragmentCount > 0)
                 {
-                    GameHelper.StoreRes("图纸碎片",count2);
+                    GameHelper.StoreRes("图纸碎片",fragmentCount);
                 }
             }
             

@@ -321,8 +321,7 @@ public static class GameHelper
 
     public static int GetWorkLineUpgradeTime(WorkLine wl){
         // 工位升级时间
-        int lt = Mathf.Min(30 * (1 + (int)Mathf.Pow(wl.level, 3)), 3600 * (wl.level + 2));
-        return lt;
+        return Mathf.Min(30 * (1 + (int)Mathf.Pow(wl.level, 3)), 3600 * (wl.level + 2));
     }
 
     public static int GetEquipmentInventTime(string equipmentId){
@@ -352,11 +351,11 @@ public static class GameHelper
         if (lv <= 5){
             // Ten minutes per level up to lv 5, 20 minutes per level up to lv 10, then 3420 s per
             // level. The segments join at 3000 at lv 5 and at 9000 at lv 10.
-            return (int)lv * 10 * 60;
+            return lv * 10 * 60;
         } else if (lv <=10){
-            return 3000 + (int)(lv - 5) * 20 * 60;
+            return 3000 + (lv - 5) * 20 * 60;
         } else {
-            return 9000 + (int)(3420 * (lv - 10));
+            return 9000 + 3420 * (lv - 10);
         }
         
     }
@@ -411,15 +410,15 @@ public static class GameHelper
                 if (ed.equipmentType != slotType){
                     continue;
                 }
-                bool flag = false;
+                bool inserted = false;
                 for (int i = 0; i < list.Count; i++){
                     if (ed.levelReal > list[i].levelReal){
                         list.Insert(i, ed);
-                        flag = true;
+                        inserted = true;
                         break;
                     }
                 }
-                if (!flag){
+                if (!inserted){
                     list.Add(ed);
                 }
             }
@@ -789,15 +788,15 @@ public static class GameHelper
             if (GetStoreLevel(st) < ed.factoryLevel){
                 continue;
             }
-            bool flag = false;
+            bool inserted = false;
             for (int i = 0; i < list.Count; i++){
                 if (ed.levelNeed > EquipmentHelper.GetEquipmentData(list[i]).levelNeed){
                     list.Insert(i, eid);
-                    flag = true;
+                    inserted = true;
                     break;
                 }
             }
-            if (!flag){
+            if (!inserted){
                 list.Add(eid);
             }
         }
@@ -816,7 +815,7 @@ public static class GameHelper
             if (GetStoreLevel(st) < ed.factoryLevel){
                 continue;
             }
-            bool flag = false;
+            bool inserted = false;
             for (int i = 0; i < list.Count; i++){
                 // Quest items are skipped while searching for a slot, so a non-quest item is never
                 // placed ahead of them.
@@ -825,11 +824,11 @@ public static class GameHelper
                 }
                 if (ed.levelNeed > EquipmentHelper.GetEquipmentData(list[i]).levelNeed){
                     list.Insert(i, eid);
-                    flag = true;
+                    inserted = true;
                     break;
                 }
             }
-            if (!flag){
+            if (!inserted){
                 list.Add(eid);
             }
         }
@@ -976,7 +975,7 @@ public static class GameHelper
         // 随着时间推移售出
         double sv = GetShopSellValuePerSecond(GameData.GetBuildingData("shop").level);
         int num = GetShopSellRackNum(GameData.GetBuildingData("shop").level);
-        double sa = (double)sec;
+        double sa = sec;
         List<ItemInShopInfo> list = GameData.main.listShopSell;
         // This is an event-driven step. The active racks advance together by the time to the next
         // sale, then the sale is settled and the loop repeats with the remaining seconds.
@@ -1301,15 +1300,15 @@ public static class GameHelper
             if (!EquipmentHelper.GetEquipmentData(eid).batch){
                 continue;
             }
-            bool flag = false;
+            bool inserted = false;
             for (int i = 0; i < list.Count; i++){
                 if (EquipmentHelper.GetEquipmentData(eid).levelNeed > EquipmentHelper.GetEquipmentData(list[i]).levelNeed){
                     list.Insert(i, eid);
-                    flag = true;
+                    inserted = true;
                     break;
                 }
             }
-            if (!flag){
+            if (!inserted){
                 list.Add(eid);
             }
         }
@@ -1319,10 +1318,10 @@ public static class GameHelper
             // 人气越高，冒险者装备越好
             int fr = (int)(100 * GameData.main.fame / GetFameMax()) / 30;  // 0,1,2
             fr = 3 - fr; // 3,2,1
-            int sec = 2;
+            int tiersLeft = 2;
             if (tt == DialogFormTeam.TeamType.kaihuang){
                 // 只有普通模式才会增加等级的层次
-                sec += fr;
+                tiersLeft += fr;
                 for (int i = list.Count - 1; i >= 0; i--){
                     if (!EquipmentHelper.GetEquipmentData(list[i]).batch){
                         list.RemoveAt(i);
@@ -1330,23 +1329,23 @@ public static class GameHelper
                 }
             }
 
-            // This keeps the items from the top distinct levelNeed tiers only. The entry where sec
+            // This keeps the items from the top distinct levelNeed tiers only. The entry where tiersLeft
             // turns negative, and every entry after it, is cut.
             int last = -10;
-            int lis = list.Count;
+            int keepCount = list.Count;
             for (int i = 0; i < list.Count; i++){
                 EquipmentHelper.EquipmentData ed = EquipmentHelper.GetEquipmentData(list[i]);
                 if (ed.levelNeed != last){
                     last = ed.levelNeed;
-                    sec -= 1;
+                    tiersLeft -= 1;
                 }
-                if (sec < 0){
-                    lis = i;
+                if (tiersLeft < 0){
+                    keepCount = i;
                     break;
                 }
             }
-            while (list.Count > lis){
-                list.RemoveAt(lis);
+            while (list.Count > keepCount){
+                list.RemoveAt(keepCount);
             }
             if (list.Count == 0){
                 return "";
@@ -1400,21 +1399,21 @@ public static class GameHelper
         }
         // 根据属性摇奖
         List<string> listMajor = GetAvailableMajorIdByType(type);
-        List<int> miss = new List<int>();
+        List<int> majorLevels = new List<int>();
         // This collects the distinct major levels in descending order.
         foreach(string mid in listMajor){
             MajorHelper.MajorData md = MajorHelper.GetMajorData(mid);
-            if (miss.IndexOf(md.level) == -1){
-                bool flag = false;
-                for (int i = 0; i < miss.Count; i++){
-                    if (md.level > miss[i]){
-                        miss.Insert(i, md.level);
-                        flag = true;
+            if (majorLevels.IndexOf(md.level) == -1){
+                bool inserted = false;
+                for (int i = 0; i < majorLevels.Count; i++){
+                    if (md.level > majorLevels[i]){
+                        majorLevels.Insert(i, md.level);
+                        inserted = true;
                         break;
                     }
                 }
-                if (!flag){
-                    miss.Add(md.level);
+                if (!inserted){
+                    majorLevels.Add(md.level);
                 }
             }
         }
@@ -1424,22 +1423,22 @@ public static class GameHelper
         }
         // Only the top fn levels are kept. A higher fr in normal mode widens the pool toward
         // weaker majors.
-        while (miss.Count > fn){
-            miss.RemoveAt(miss.Count - 1);
+        while (majorLevels.Count > fn){
+            majorLevels.RemoveAt(majorLevels.Count - 1);
         }
-        // If listMajor is empty, miss is empty and this index throws.
-        int selectMissLevel = miss[0];
+        // If listMajor is empty, majorLevels is empty and this index throws.
+        int selectLevel = majorLevels[0];
         if (fr > 0){
             // At fr 1 the hero keeps the top level with a 40% chance and otherwise draws from the
             // kept levels.
             if (fr == 1 && Util.RandomRate(0.4f)){
 
             } else {
-                selectMissLevel = miss[UnityEngine.Random.Range(0, Mathf.Min(fn, miss.Count))];
+                selectLevel = majorLevels[UnityEngine.Random.Range(0, Mathf.Min(fn, majorLevels.Count))];
             }
         }
         for (int i = listMajor.Count - 1; i >= 0; i--){
-            if (MajorHelper.GetMajorData(listMajor[i]).level != selectMissLevel){
+            if (MajorHelper.GetMajorData(listMajor[i]).level != selectLevel){
                 listMajor.RemoveAt(i);
             }
         }
@@ -1607,8 +1606,6 @@ public static class GameHelper
     public static IEnumerator UpdateLayout(RectTransform rect){
         RebuildLayout(rect);
         yield return new WaitForEndOfFrame();
-        float width = rect.rect.width;
-        float height = rect.rect.height;
         while(rect.rect.width == 0){
             RebuildLayout(rect);
             yield return new WaitForEndOfFrame();
@@ -1628,14 +1625,14 @@ public static class GameHelper
                 // 还没解锁
                 continue;
             }
-            bool flag = false;
+            bool missingPre = false;
             foreach(string m in md.listPreMajor){
                 if (GameData.main.listMajorBought.IndexOf(m) == -1){
                     // 前提没买
-                    flag = true;
+                    missingPre = true;
                 }
             }
-            if (flag){
+            if (missingPre){
                 continue;
             }
             list.Add(mid);
@@ -1726,7 +1723,7 @@ public static class GameHelper
             "大炮一响，黄金万两。战争已经打响，直到一方屈。这是个发战争财的好机会", 
             "大炮一响，黄金万两。战争已经打响，领主正在平叛，叛军也需要更多武器。"};
         int nameAdjIndex = UnityEngine.Random.Range(0, arAdj.Length);
-        int nameNosIndex = UnityEngine.Random.Range(0, arNoun.Length);
+        int nameNounIndex = UnityEngine.Random.Range(0, arNoun.Length);
         string need = "";
 
         // 获得所有装备的id
@@ -1828,14 +1825,14 @@ public static class GameHelper
         // stageDone 10 at level 2 with no bump gives 40/3 = 13.
         selectNum /= (1 + curRare);
         selectNum /= (1 + level);
-        EquipmentHelper.EquipmentData g = EquipmentHelper.GetEquipmentData(selectEid);
-        if (g.rate > 1){
-            selectNum = (int)(selectNum / g.rate);
+        EquipmentHelper.EquipmentData selectData = EquipmentHelper.GetEquipmentData(selectEid);
+        if (selectData.rate > 1){
+            selectNum = (int)(selectNum / selectData.rate);
         }
         selectNum = Mathf.Max(1, selectNum);
 
         // 级别调整数量
-        int rare = g.rare;
+        int rare = selectData.rare;
         switch(rare){
             case 2:
                 selectNum = selectNum * 4 / 5;
@@ -1862,10 +1859,10 @@ public static class GameHelper
 
         need = selectEid + ":" + selectNum;
 
-        string rewardEid = "";
+        string rewardStr = "";
         int reward = EquipmentHelper.GetEquipmentData(selectEid).price * selectNum;
         // 加价和折扣
-        reward = (int)((float)reward * Mathf.Pow(4f, curRare));
+        reward = (int)(reward * Mathf.Pow(4f, curRare));
         switch(level){
             case 1:
                 reward = (int)(1.1f * reward);
@@ -1954,14 +1951,14 @@ public static class GameHelper
             // Empty or zero results are retried at a random tier from 0 to 6.
             return GenQuest(UnityEngine.Random.Range(0, 7));
         }
-        rewardEid = rewardName + ":" + rewardNum;
+        rewardStr = rewardName + ":" + rewardNum;
         return new Quest{
             questLevel = level,
             ExpireTime = (int)(GameData.main.time + 24 * 3600 * (0.75 + 0.25 * level)),
-            name = arAdj[nameAdjIndex] + arNoun[nameNosIndex],
-            desc = arDesc[nameNosIndex],
+            name = arAdj[nameAdjIndex] + arNoun[nameNounIndex],
+            desc = arDesc[nameNounIndex],
             strNeed = need,
-            strReward = rewardEid
+            strReward = rewardStr
         };
     }
 
@@ -1982,14 +1979,14 @@ public static class GameHelper
         }
         // Each call adds at most one order, filling the lowest missing tier and saving after it.
         for (int i = 0; i < qmax; i++){
-            bool flag = false;
+            bool found = false;
             foreach(Quest q in GameData.main.listQuests){
                 if (q.questLevel == i){
-                    flag = true;
+                    found = true;
                     break;
                 }
             } 
-            if (!flag){
+            if (!found){
                 Quest q = GameHelper.GenQuest(i);
                 if (q != null){
                     GameData.main.listQuests.Add(q);
@@ -2115,12 +2112,12 @@ public static class GameHelper
 
     public static int GetMoneyAdvNeedForKaihuangAuto(int stageId){
         // 开荒祭的时候，可以使用黑市券自动完成
-        int comsum = ((stageId + 1) / 10 + 1) * 12;
+        int cost = ((stageId + 1) / 10 + 1) * 12;
         // The tenth stage of each chapter costs three times as much.
         if (stageId % 10 == 9){
-            comsum *= 3;
+            cost *= 3;
         }
-        return comsum;
+        return cost;
     }
 
     public static int GetLevelByMonsterLevel(int lv){

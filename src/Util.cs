@@ -37,9 +37,9 @@ public static class Util {
 
     public static float C2Float(string str, bool useDefault = false, float defaultValue = -1.0f)
     {
-        float r1 = 0;
-        // When parsing fails without a default, r1 is the 0 set by TryParse, not -1.
-        if (!float.TryParse(str, out r1))
+        float result = 0;
+        // When parsing fails without a default, result is the 0 set by TryParse, not -1.
+        if (!float.TryParse(str, out result))
         {
             if (useDefault)
             {
@@ -47,7 +47,7 @@ public static class Util {
             }
             Debug.Log("cannot convert to float :" + str);
         }
-        return r1;
+        return result;
     }
 
 
@@ -56,8 +56,8 @@ public static class Util {
     /// </summary>
     public static double C2Double(string str, bool useDefault = false, float defaultValue = -1.0f)
     {
-        double r1 = 0;
-        if (!double.TryParse(str, out r1))
+        double result = 0;
+        if (!double.TryParse(str, out result))
         {
             if (useDefault)
             {
@@ -65,7 +65,7 @@ public static class Util {
             }
             Debug.LogError("cannot convert to float :" + str);
         }
-        return r1;
+        return result;
     }
 
     public static float FixValue(float value, float min, float max)
@@ -377,7 +377,7 @@ public static class Util {
         TimeSpan t = new TimeSpan(0, 0, seconds);
         // Uses TotalHours so that hours keep counting past 24. For example, 90061 seconds formats
         // as 25:01:01.
-        return FixInt2Bit((int)t.TotalHours) + ":" + FixInt2Bit((int)t.Minutes) + ":" + FixInt2Bit((int)t.Seconds);
+        return FixInt2Bit((int)t.TotalHours) + ":" + FixInt2Bit(t.Minutes) + ":" + FixInt2Bit(t.Seconds);
     }
 
     public static string FixInt2Bit(int i)
