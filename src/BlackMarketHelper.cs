@@ -17,11 +17,11 @@ public static class BlackMarketHelper
     public static List<BlackMarketData> listData = new List<BlackMarketData> { };
     public static BlackMarketData GetBlackMarketDataById(string id)
     {
-        foreach(BlackMarketData data in listData)
+        foreach(BlackMarketData bmd in listData)
         {
-            if(data.id == id)
+            if(bmd.id == id)
             {
-                return data;
+                return bmd;
             }
         }
         return null;

@@ -14,8 +14,7 @@ public class BuildingUpgradeHelper {
     public int GetBuildingUpgradeCost(string building, int lv) {
         float k = 100;
         //lv代表等级，从0开始算0级就是初始建造
-        int cost = (int)k * (int)Mathf.Pow(2, lv) - 100;
-        return cost;
+        return (int)k * (int)Mathf.Pow(2, lv) - 100;
     }
 
     public float GetBuildingUpgradeTime(string building, int lv) {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// cvs读取类
+/// CSV读取类
 /// </summary>
 public class CSVUtil
 {

@@ -71,8 +71,7 @@ public class FloorBlock : MonoBehaviour {
             {
                 // The panel sits on the Canvas rather than on the tile, so its screen position has
                 // to be refreshed from the tile's world position every frame.
-                Vector3 v = Camera.main.WorldToScreenPoint(transform.position);
-                goEnemyValueUI.transform.position = v;
+                goEnemyValueUI.transform.position = Camera.main.WorldToScreenPoint(transform.position);
             }
             // Hidden by default each frame; it is shown again only when the rules below allow it.
             goInteraction.SetActive(false);

@@ -26,12 +26,12 @@ public class Hero : BattleObject {
 	// 根据字符串属性，获取实际属性
 	public static int GetRealValue(string value, string prop, int level) {
 		if (value == "0" || value == "") return 0;
-		var rv = 1.0f;
-		var lc = PropHelper.GetPropData("职业").dict[prop];
-		var lv = PropHelper.GetPropData(value).dict[prop];
-		var vv = Util.GetRealValueF(lc, level);
-		rv = Util.C2Float(lv);
-		return (int)(vv * rv);
+		var rate = 1.0f;
+		var strCurve = PropHelper.GetPropData("职业").dict[prop];
+		var strRate = PropHelper.GetPropData(value).dict[prop];
+		var curve = Util.GetRealValueF(strCurve, level);
+		rate = Util.C2Float(strRate);
+		return (int)(curve * rate);
 	}
 
 	// 获取攻击力

@@ -137,12 +137,12 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 				}
 			}
 			// The second argument is the box tier (1, 2 or 3), and the sanity gain equals it.
-			Dictionary<string,int> ls = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 1, Stage.currentStage.stageId);
-			if (ls == null || ls.Keys.Count == 0) {
+			Dictionary<string,int> loot1 = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 1, Stage.currentStage.stageId);
+			if (loot1 == null || loot1.Keys.Count == 0) {
 				TextWarning.main.Show ("空箱子 被耍了啊", 1.5f);
 			}
-			foreach (string id in ls.Keys) {
-				BattleMain.main.LootRes (id, ls [id],GetMapUnit());
+			foreach (string id in loot1.Keys) {
+				BattleMain.main.LootRes (id, loot1 [id],GetMapUnit());
 			}
 			Team.main.ChangeSan (1);
 			SoundHelper.PlayAudio ("xianjing");
@@ -156,12 +156,12 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 					return;
 				}
 			}
-			Dictionary<string,int> ls2 = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 2, Stage.currentStage.stageId);
-			if (ls2 == null || ls2.Keys.Count == 0) {
+			Dictionary<string,int> loot2 = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 2, Stage.currentStage.stageId);
+			if (loot2 == null || loot2.Keys.Count == 0) {
 				TextWarning.main.Show ("空箱子 被耍了啊", 1.5f);
 			}
-			foreach (string id in ls2.Keys) {
-				BattleMain.main.LootRes (id, ls2 [id],GetMapUnit());
+			foreach (string id in loot2.Keys) {
+				BattleMain.main.LootRes (id, loot2 [id],GetMapUnit());
 			}
 			Team.main.ChangeSan (2);
 			SoundHelper.PlayAudio ("xianjing");
@@ -175,12 +175,12 @@ public class Interaction : DialogConfirm.IDialogConfirmYesHandler {
 					return;
 				}
 			}
-			Dictionary<string,int> ls3 = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 3, Stage.currentStage.stageId);
-			if (ls3 == null || ls3.Keys.Count == 0) {
+			Dictionary<string,int> loot3 = LootHelper.GetBoxLoot (Stage.currentStage.GetStageData ().level, 3, Stage.currentStage.stageId);
+			if (loot3 == null || loot3.Keys.Count == 0) {
 				TextWarning.main.Show ("空箱子 被耍了啊", 1.5f);
 			}
-			foreach (string id in ls3.Keys) {
-				BattleMain.main.LootRes (id, ls3 [id],GetMapUnit());
+			foreach (string id in loot3.Keys) {
+				BattleMain.main.LootRes (id, loot3 [id],GetMapUnit());
 			}
 			Team.main.ChangeSan (3);
 			SoundHelper.PlayAudio ("xianjing");

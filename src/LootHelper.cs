@@ -51,8 +51,8 @@ public static class LootHelper
     public static Dictionary<string, int> GetBoxLoot(int levelInput, int boxRare, string stageId)
     {
         int level = levelInput;
-        int minStageLevel = -1;
-        int minStageIndex = -1;
+        int bestStageLevel = -1;
+        int bestStageIndex = -1;
 
         // Finds the highest stage level not above level+1 among stage ids "0" to "59", and keeps
         // its 1-based position. Ties keep the earlier index.
@@ -62,19 +62,19 @@ public static class LootHelper
 
             if (sd != null)
             {
-                if (sd.level <= level + 1 && sd.level > minStageLevel)
+                if (sd.level <= level + 1 && sd.level > bestStageLevel)
                 {
-                    minStageIndex = i + 1;
-                    minStageLevel = sd.level;
+                    bestStageIndex = i + 1;
+                    bestStageLevel = sd.level;
                 }
             }
         }
 
         // When a stage matches, level becomes that stage's position rather than the input level.
         // Example: input 12, best stage at index 4 → level 5.
-        if (minStageLevel > 0)
+        if (bestStageLevel > 0)
         {
-            level = minStageIndex;
+            level = bestStageIndex;
         }
 
         Dictionary<string, int> dict = new Dictionary<string, int>();
@@ -90,7 +90,7 @@ public static class LootHelper
             string id = "";
 
             string type = "材料";
-            float v = (float)(level) / 100.0f;
+            float v = level / 100.0f;
 
             // Blueprint chance falls as level rises: level 20 gives 0.15*0.8 = 12%. At level 100
             // and above it never happens.
@@ -126,7 +126,7 @@ public static class LootHelper
 
                 if(type == "图纸")
                 {
-                    bool keepDrawing = false;
+                    bool keepBlueprint = false;
 
                     // A blueprint is kept only when it is new this box, not already queued to take
                     // back, cannot be taken, and its equipment (the part after '*') is not yet
@@ -138,11 +138,11 @@ public static class LootHelper
 
                         if(!GameHelper.CanTakeRes(dictTry) && GameData.main.listEquipmentInvented.IndexOf(id.Split('*')[1]) == -1)
                         {
-                            keepDrawing = true;
+                            keepBlueprint = true;
                         }
                     }
 
-                    if(!keepDrawing)
+                    if(!keepBlueprint)
                     {
                         var rd = ResHelper.GetResData(id);
                         if (rd.rare > 1)
@@ -172,7 +172,7 @@ public static class LootHelper
         }
 
         // Bonus 1 to 3 fragments in battle with chance level/240: level 24 gives 10%.
-        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleScene" && Random.Range(0f, 1f) > 1.0f - ((float)level) / 240.0f)
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleScene" && Random.Range(0f, 1f) > 1.0f - level / 240.0f)
         {
             int counts = Random.Range(1, 4);
 
@@ -222,9 +222,9 @@ public static class LootHelper
             List<string> single = new List<string>();
             List<string> batch = new List<string>();
 
-            foreach (var var in allEquipmentIDs)
+            foreach (var equipmentId in allEquipmentIDs)
             {
-                var ed = EquipmentHelper.GetEquipmentData(var);
+                var ed = EquipmentHelper.GetEquipmentData(equipmentId);
 
                 if (ed.storeType == EquipmentHelper.StoreType.grocery)
                     continue;
@@ -236,9 +236,9 @@ public static class LootHelper
                     continue;
 
                 if (ed.batch)
-                    batch.Add(var);
+                    batch.Add(equipmentId);
                 else
-                    single.Add(var);
+                    single.Add(equipmentId);
             }
 
             Dictionary<string, int> dict = new Dictionary<string, int>();

@@ -25,11 +25,11 @@ public class Monster : BattleObject {
     public static int GetRealValue(string value, string prop, int level){
         if(value == "0" || value.Trim() == ""){ return 0; }
         float rate = 1.0F;
-        string strP = PropHelper.GetPropData("怪物").dict[prop];
-        string strS = PropHelper.GetPropData(value).dict[prop];
-        float atkp =  Util.GetRealValueF(strP, level);
-        rate = Util.C2Float(strS);
-        return (int)(atkp * rate);
+        string strCurve = PropHelper.GetPropData("怪物").dict[prop];
+        string strRate = PropHelper.GetPropData(value).dict[prop];
+        float curve =  Util.GetRealValueF(strCurve, level);
+        rate = Util.C2Float(strRate);
+        return (int)(curve * rate);
     }
 
     public override int GetAtkp(){
@@ -140,21 +140,21 @@ public class Monster : BattleObject {
                 retInner.Add(wordInner + "-" + wordLevel);
             }
         }
-        foreach(string act in retInner){
-            if(act == ""){ continue; }
-            ret.Add(act);
+        foreach(string word in retInner){
+            if(word == ""){ continue; }
+            ret.Add(word);
         }
 
         if(Stage.currentStage != null && Stage.currentStage.listMonsterStageWords != null){
-            foreach(string act in Stage.currentStage.listMonsterStageWords){
-                if(act == ""){ continue; }
-                ret.Add(act);
+            foreach(string word in Stage.currentStage.listMonsterStageWords){
+                if(word == ""){ continue; }
+                ret.Add(word);
             }
         }
 
-        foreach(string act in this.listAdditionWords){
-            if(act == ""){ continue; }
-            ret.Add(act);
+        foreach(string word in this.listAdditionWords){
+            if(word == ""){ continue; }
+            ret.Add(word);
         }
         return ret;
     }

@@ -27,8 +27,8 @@ public class MonsterAnimator : MonoBehaviour {
             {
                 // Scale grows from about 0.98 to 1.18 over the 0.5 s timer, since 0.7 - timer runs
                 // from 0.2 to about 0.7 above the base.
-                float xxx = 0.7f - timer;
-                goMonster.transform.localScale = new Vector3(0.98f + xxx, 0.98f + xxx, 1);
+                float grow = 0.7f - timer;
+                goMonster.transform.localScale = new Vector3(0.98f + grow, 0.98f + grow, 1);
             }
             timer -= Time.deltaTime;
             if (timer <= 0)

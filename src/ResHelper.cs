@@ -59,17 +59,17 @@ public static class ResHelper
         // Row 0 holds the column titles that GetPropIndex searches, so data rows start at 1.
         for (var i = 1; i < data.Count; i++)
         { // 忽略第一行标题
-            var other = data[i];
+            var row = data[i];
             var info = new ResData
             {
-                id = other[GetPropIndex("序号")],
-                name = other[GetPropIndex("名称")],
-                price = Util.C2Int(other[GetPropIndex("价格")], false, -1),
-                rare = Util.C2Int(other[GetPropIndex("稀有度")], false, -1),
-                level = Util.C2Int(other[GetPropIndex("等级")], false, -1),
-                resType = other[GetPropIndex("类别")],
-                spriteId = other[GetPropIndex("图片地址")],
-                desc = other[GetPropIndex("描述")],
+                id = row[GetPropIndex("序号")],
+                name = row[GetPropIndex("名称")],
+                price = Util.C2Int(row[GetPropIndex("价格")], false, -1),
+                rare = Util.C2Int(row[GetPropIndex("稀有度")], false, -1),
+                level = Util.C2Int(row[GetPropIndex("等级")], false, -1),
+                resType = row[GetPropIndex("类别")],
+                spriteId = row[GetPropIndex("图片地址")],
+                desc = row[GetPropIndex("描述")],
             };
             // A later row with the same id overwrites an earlier one.
             dictData[info.id] = info;
@@ -94,10 +94,10 @@ public static class ResHelper
         List<string> allEquId = EquipmentHelper.GetAllEquipmentId();
         foreach (string id in allEquId)
         {
-            EquipmentHelper.EquipmentData data = EquipmentHelper.GetEquipmentData(id);
+            EquipmentHelper.EquipmentData equipData = EquipmentHelper.GetEquipmentData(id);
             // An equipment item gets a blueprint entry when its invention cost lists either a
             // generic blueprint or one keyed to that item.
-            if (data.dictInventRes.ContainsKey("图纸") || data.dictInventRes.ContainsKey("图纸*" + data.id))
+            if (equipData.dictInventRes.ContainsKey("图纸") || equipData.dictInventRes.ContainsKey("图纸*" + equipData.id))
             {
                 // Existing entries, including ones loaded from the table, are never overwritten.
                 if (!dictData.ContainsKey("图纸*" + id))
@@ -107,8 +107,8 @@ public static class ResHelper
                         id = "图纸*" + id,
                         name = "图纸*" + id,
                         price = 0,
-                        rare = data.rare,
-                        level = data.levelNeed,
+                        rare = equipData.rare,
+                        level = equipData.levelNeed,
                         resType = "图纸",
                         spriteId = "item/tuzhi",
                         desc = ""

@@ -165,14 +165,14 @@ public class Stage
 				// A start cell is best with every neighbor empty and no danger; lacking that, any
 				// free cell is allowed.
 				List<MapData.MapUnit> neighbors = mapData.GetNeighborMapUnits (mu);
-				bool bNeighborEmpty = false;
+				bool bNeighborTaken = false;
 				foreach (MapData.MapUnit _mu in neighbors) {
 					if (_mu.interaction != null || _mu.monster != null) {
-						bNeighborEmpty = true;
+						bNeighborTaken = true;
 						break;
 					}
 				}
-				if (!bNeighborEmpty) {
+				if (!bNeighborTaken) {
 					listTotalEmptyStart.Add (mu);
 					if (listDanger.IndexOf (mu) == -1) {
 						listEmptyStart.Add (mu);
@@ -192,18 +192,18 @@ public class Stage
 		}
 		int x = 0;
 		int y = 0;
-		int _index2 = 0;
+		int startIndex = 0;
 		MapData.MapUnit muStart = null;
 		if (listEmptyStart.Count > 0) {
-			_index2 = UnityEngine.Random.Range (0, listEmptyStart.Count);
-			x = listEmptyStart [_index2].x;
-			y = listEmptyStart [_index2].y;
-			muStart = listEmptyStart [_index2];
+			startIndex = UnityEngine.Random.Range (0, listEmptyStart.Count);
+			x = listEmptyStart [startIndex].x;
+			y = listEmptyStart [startIndex].y;
+			muStart = listEmptyStart [startIndex];
 		} else {
-			_index2 = UnityEngine.Random.Range (0, listTotalEmptyStart.Count);
-			x = listTotalEmptyStart [_index2].x;
-			y = listTotalEmptyStart [_index2].y;
-			muStart = listTotalEmptyStart [_index2];
+			startIndex = UnityEngine.Random.Range (0, listTotalEmptyStart.Count);
+			x = listTotalEmptyStart [startIndex].x;
+			y = listTotalEmptyStart [startIndex].y;
+			muStart = listTotalEmptyStart [startIndex];
 		}
 		mapData.startX = x;
 		mapData.startY = y;

@@ -163,15 +163,15 @@ public class StageButton : MonoBehaviour, IPointerClickHandler, DialogSpeedUp.ID
                     }
                 }
                 //加入图纸碎片，在此准备碎片的列表，以免在for in 里边赋值的时候报错
-                List<string> listDropToRemove = new List<string>();
+                List<string> listDropKeys = new List<string>();
                 // The keys are copied first because the loop below writes to dictLoot, and writing
                 // during enumeration of its Keys would throw.
                 foreach (string key in dictLoot.Keys)
                 {
-                    listDropToRemove.Add(key);
+                    listDropKeys.Add(key);
                 }
                 //碎片的特殊逻辑，需要单独处理，
-                foreach (string id in listDropToRemove)
+                foreach (string id in listDropKeys)
                 {
                     // Blueprint keys have the form "图纸*<equipmentId>". If the blueprint can be
                     // taken already or the equipment is invented, all copies become fragments.
@@ -220,12 +220,12 @@ public class StageButton : MonoBehaviour, IPointerClickHandler, DialogSpeedUp.ID
                 // A positive dropOffset adds one item per point to random rolled keys with rarity
                 // 2 or lower. The loop stops once enough such hits land or when no rolled key has
                 // such a rarity, and a non-positive offset adds nothing.
-                while (stageStatus.dropOffset > 0 && listDropToRemove.Exists(key => ResHelper.GetResData(key).rare <= 2))
+                while (stageStatus.dropOffset > 0 && listDropKeys.Exists(key => ResHelper.GetResData(key).rare <= 2))
                 {
-                    int index = UnityEngine.Random.Range(0, listDropToRemove.Count);
-                    if (ResHelper.GetResData(listDropToRemove[index]).rare <=2)
+                    int index = UnityEngine.Random.Range(0, listDropKeys.Count);
+                    if (ResHelper.GetResData(listDropKeys[index]).rare <=2)
                     {
-                        dictLoot[listDropToRemove[index]]++;
+                        dictLoot[listDropKeys[index]]++;
                         stageStatus.dropOffset--;
                     }
 
