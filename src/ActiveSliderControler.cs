@@ -66,38 +66,38 @@ public class ActiveSliderControler : MonoBehaviour, IPointerEnterHandler, IPoint
             return;
         }
         // Abs keeps a negative sizeDelta from giving negative widths.
-        float a = (float)Math.Abs(GetComponent<RectTransform>().sizeDelta.x) - 4;
-        float b = (float)Math.Abs(GetComponent<RectTransform>().sizeDelta.y) - 4;
+        float barWidth = Math.Abs(GetComponent<RectTransform>().sizeDelta.x) - 4;
+        float barHeight = Math.Abs(GetComponent<RectTransform>().sizeDelta.y) - 4;
         // Both values are clamped again every frame because min and max are public and can change
         // after value was set.
         _currentValue = Math.Max(min, _currentValue);
         _currentValue = Math.Min(max, _currentValue);
         _targetValue = Math.Max(min, _targetValue);
         _targetValue = Math.Min(max, _targetValue);
-        double[] abc = new double[4];
-        abc[0] = 0;
-        abc[3] = 1;
+        double[] fractions = new double[4];
+        fractions[0] = 0;
+        fractions[3] = 1;
 
-        abc[1] = max > min ? (_currentValue - min) / (max - min) : 0;
-        abc[2] = max > min ? (_targetValue - min) / (max - min) : 0;
+        fractions[1] = max > min ? (_currentValue - min) / (max - min) : 0;
+        fractions[2] = max > min ? (_targetValue - min) / (max - min) : 0;
         // block1 fills up to the lower of the shown and target values, and block2 fills the gap.
-        // For example, with range 0..100, shown 80, target 50 and a = 196, block1 is 98 wide and
+        // For example, with range 0..100, shown 80, target 50 and barWidth = 196, block1 is 98 wide and
         // block2 is 58.8.
-        if (abc[1] > abc[2])
+        if (fractions[1] > fractions[2])
         {
-            var t = abc[1];
-            abc[1] = abc[2];
-            abc[2] = t;
+            var t = fractions[1];
+            fractions[1] = fractions[2];
+            fractions[2] = t;
         }
         double w0 = 0, w1;
-        w0 = a * abc[1];
-        w1 = a * abc[2];
+        w0 = barWidth * fractions[1];
+        w1 = barWidth * fractions[2];
 
 
 
-        block1.GetComponent<RectTransform>().sizeDelta = new Vector2((float)w0, b);
+        block1.GetComponent<RectTransform>().sizeDelta = new Vector2((float)w0, barHeight);
         block2.GetComponent<RectTransform>().sizeDelta
-            = new Vector2((float)(w1 - w0), b);
+            = new Vector2((float)(w1 - w0), barHeight);
         transform.Find("border").GetComponent<Image>().color = borderColor;
         transform.Find("border/container").GetComponent<Image>().color
             = spaceColor;

@@ -347,8 +347,7 @@ public class BuildingBaseBar : MonoBehaviour, IUpgradeButtonClickHandler, IDialo
 
         // The confirm dialog only asks. The actual cancel happens in OnYes under "confirmCancel",
         // and no money is refunded there.
-        string text = "是否取消升级?";
-        DialogConfirm.main.Show(text, this, "confirmCancel");
+        DialogConfirm.main.Show("是否取消升级?", this, "confirmCancel");
         GameData.Save();
     }
 

@@ -23,14 +23,14 @@ public class CameraSwitch : MonoBehaviour {
     // Update is called once per frame
     void Update() {
 
-        Vector3 bPos = transform.position;
+        Vector3 pos = transform.position;
         // Only x and y move, toward (0,0) normally or (0,-10) when bOut; z is kept.
-        Vector3 tarPos = new Vector3(0, 0, bPos.z);
+        Vector3 tarPos = new Vector3(0, 0, pos.z);
         if (bOut) {
-            tarPos = new Vector3(0, -10, bPos.z);
+            tarPos = new Vector3(0, -10, pos.z);
         }
 
-        Vector3 dis = tarPos - bPos;
+        Vector3 dis = tarPos - pos;
 
         Vector3 mov = dis.normalized * Time.deltaTime * speed;
         // Clamp the step so the camera stops exactly on the target instead of overshooting and

@@ -115,7 +115,6 @@ public class Dialog : MonoBehaviour {
         this.fly = fly;
         isShow = true;
 
-        int controlState_old = ControlManager.GetValue();
         // Each successful Show takes one ControlManager hold. Hide and SilentHide release it once,
         // and isShow keeps the pairs matched.
         ControlManager.Apply();
@@ -143,7 +142,6 @@ public class Dialog : MonoBehaviour {
 
         ControlManager.Release();
 
-        int controlState_old = ControlManager.GetValue();
         HideMask();
 
         SoundHelper.PlayAudio("shubiaodianji");
@@ -158,7 +156,6 @@ public class Dialog : MonoBehaviour {
 
         ControlManager.Release();
 
-        int controlState_old = ControlManager.GetValue();
         HideMask();
     }
 
@@ -170,7 +167,7 @@ public class Dialog : MonoBehaviour {
         image.raycastTarget = true;
         image.color = new Color(0, 0, 0, 0.5f);
         mask.transform.SetParent(transform.parent);
-        mask.transform.localScale = new Vector3(1, 1, 1);
+        mask.transform.localScale = Vector3.one;
         float scale = GameObject.Find("Canvas").transform.localScale.x;
         if (SceneManager.GetActiveScene().name == "MainScene") {
             // Screen pixels divided by canvas scale give canvas units: 1080 px at scale 0.5 is

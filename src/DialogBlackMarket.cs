@@ -140,11 +140,11 @@ public class DialogBlackMarket : Dialog, DialogBlackMarketItem.IDialogBlackMarke
         // keep both changes.
         GameHelper.TakeRes(new Dictionary<string, int> {{ resId, resNum }});
 
-        string resId1 = bd.itemId;
-        int resNum1 = bd.itemNum;
-        GameHelper.StoreRes(resId1, resNum1);
+        string itemId = bd.itemId;
+        int itemNum = bd.itemNum;
+        GameHelper.StoreRes(itemId, itemNum);
 
-        DialogGain.main.Show("购买", new Dictionary<string, int> {{ resId1, resNum1 }});
+        DialogGain.main.Show("购买", new Dictionary<string, int> {{ itemId, itemNum }});
 
 
         GameData.Save();

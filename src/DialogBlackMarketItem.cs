@@ -65,15 +65,15 @@ public class DialogBlackMarketItem : MonoBehaviour, IPointerClickHandler {
         }
 
         var data = ResHelper.GetResData(itemId);
-        var data1 = ResHelper.GetResData(exchangeId);
+        var exchangeData = ResHelper.GetResData(exchangeId);
 
         // Rarity is 1-based: rare 1 uses element 0, so rare must lie within 1..spriteRares.Length.
         goRare.GetComponent<Image>().sprite = spriteRares[data.rare - 1];
         goImage.GetComponent<Image>().sprite = SpriteHelper.GetSprite(data.spriteId);
         goText.GetComponent<Text>().text = data.name;
 
-        goResRare.GetComponent<Image>().sprite = spriteRares[data1.rare - 1];
-        goResImage.GetComponent<Image>().sprite = SpriteHelper.GetSprite(data1.spriteId);
+        goResRare.GetComponent<Image>().sprite = spriteRares[exchangeData.rare - 1];
+        goResImage.GetComponent<Image>().sprite = SpriteHelper.GetSprite(exchangeData.spriteId);
         goTextNum.GetComponent<Text>().text = Util.FormatNumber(num);
 
         // The number turns blue when affordable and red otherwise, rechecked every frame.

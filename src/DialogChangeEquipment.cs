@@ -63,8 +63,7 @@ public class DialogChangeEquipment : Dialog, DialogSelectEquipmentDetailItem.IDi
         Util.ClearTransformChildren(goContainer);
 
         foreach (string aEid in listEquips) {
-            var obj = GameObject.Instantiate(prefabEquipmentDetailItem, goContainer.transform);
-            var target = obj.GetComponent<DialogSelectEquipmentDetailItem>();
+            var target = GameObject.Instantiate(prefabEquipmentDetailItem, goContainer.transform).GetComponent<DialogSelectEquipmentDetailItem>();
 
             //显示信息
             target.eid = aEid;

@@ -64,8 +64,8 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
     /// </summary>
     int state; // 0-等待组队 1-正在组队 2-组队完成
 
-    int tempIndex;
-    float tempTick=-1f;
+    int replaceIndex;
+    float arrivalCountdown=-1f;
 
     bool decCost;
     int refreshTimes;
@@ -127,24 +127,24 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
                 SoundHelper.PlayAudio("ding2");
             }
 
-            tempTick -= Time.deltaTime;
-            if (tempTick < 0)
+            arrivalCountdown -= Time.deltaTime;
+            if (arrivalCountdown < 0)
             {
                 // random pick a person
-                tempTick = Random.Range(GameHelper.GetFormTeamTimeSpanMin(), GameHelper.GetFormTeamTimeSpanMax());
+                arrivalCountdown = Random.Range(GameHelper.GetFormTeamTimeSpanMin(), GameHelper.GetFormTeamTimeSpanMax());
                 // Heroes arrive faster on later stages. For example, a 3s roll becomes 1.98s for
                 // stages over 29, then halves to 0.99s for biandang.
                 if (stageId > 29)
                 {
-                    tempTick *= 0.66f;
+                    arrivalCountdown *= 0.66f;
                 }
                 if (teamType == TeamType.biandang)
                 {
-                    tempTick /= 2;
+                    arrivalCountdown /= 2;
                 }
                 if (teamType == TeamType.saodang)
                 {
-                    tempTick /= 4;
+                    arrivalCountdown /= 4;
                 }
                 // Pre-generated heroes are handed out last-to-first. After listGen runs out, each
                 // further arrival is a fresh random hero.
@@ -242,7 +242,7 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
             }
             while (listHeros.Count != goHeroContainer.transform.childCount)
             {
-                var obj = Instantiate(prefabHeroDetail, goHeroContainer.transform);
+                Instantiate(prefabHeroDetail, goHeroContainer.transform);
             }
             LayoutRebuilder.ForceRebuildLayoutImmediate(goHeroContainer.GetComponent<RectTransform>());
         }
@@ -300,14 +300,14 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
             listGen = GameHelper.GenHeros(stageId, teamType);
             // The first arrival delay gets the same team-type scaling as later ones, but without
             // the stage > 29 speed-up.
-            tempTick = Random.Range(GameHelper.GetFormTeamTimeSpanMin(), GameHelper.GetFormTeamTimeSpanMax());
+            arrivalCountdown = Random.Range(GameHelper.GetFormTeamTimeSpanMin(), GameHelper.GetFormTeamTimeSpanMax());
             if (teamType == TeamType.biandang)
             {
-                tempTick /= 2;
+                arrivalCountdown /= 2;
             }
             if (teamType == TeamType.saodang)
             {
-                tempTick /= 4;
+                arrivalCountdown /= 4;
             }
             SoundHelper.PlayAudio("shubiaodianji");
 
@@ -418,15 +418,15 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
             GameData.main.money -= cost;
             refreshTimes++;
 
-            goHeroContainer.transform.GetChild(tempIndex).GetComponent<HeroInfoCtrl>().RemoveChangedEquipments();
-            var hero = listHeros[tempIndex];
+            goHeroContainer.transform.GetChild(replaceIndex).GetComponent<HeroInfoCtrl>().RemoveChangedEquipments();
+            var hero = listHeros[replaceIndex];
             // A replaced hero that was already in the team has its slot cleared, so the team never
             // holds a hero missing from listHeros.
             if (listHeroInTeam.IndexOf(hero) != -1)
             {
                 listHeroInTeam[listHeroInTeam.IndexOf(hero)] = null;
             }
-            listHeros[tempIndex] = GameHelper.GenRandomHero(stageId, teamType);
+            listHeros[replaceIndex] = GameHelper.GenRandomHero(stageId, teamType);
         }
         if (callId == "confirm_go")
         {
@@ -477,7 +477,7 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
 
     void HeroInfoCtrl.IHeroInfoCtrlHandler.OnRefresh(int index)
     {
-        tempIndex = index;
+        replaceIndex = index;
         DialogConfirm.main.Show("替换冒险者需要花费" + GameHelper.GetFormTeamRefreshCost(stageId,refreshTimes) + "金币", this, "refresh");
     }
 
@@ -541,7 +541,7 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
         {
             fameDelte *= 2;
         }
-        fameDelte = Mathf.Min(fameDelte, (float)GameData.main.fame);
+        fameDelte = Mathf.Min(fameDelte, GameData.main.fame);
         if (teamType != TeamType.saodang)
         {
             GameHelper.ChangeFame(-fameDelte);
@@ -567,21 +567,21 @@ public class DialogFormTeam : Dialog, DialogConfirm.IDialogConfirmYesHandler, He
     {
         base.SetUI();
 
-        var out1 = GameHelper.GetTips();
-        var out2 = "";
+        var tip1 = GameHelper.GetTips();
+        var tip2 = "";
         // Rerolls until the second tip differs from the first. This needs GetTips to be able to
         // return at least two distinct tips.
         do
         {
-            out2 = GameHelper.GetTips();
-        } while (out1 == out2);
+            tip2 = GameHelper.GetTips();
+        } while (tip1 == tip2);
 
         if (stageId == 9999)
         {
-            out1 = "回城卷轴可以避免人气损失哦";
+            tip1 = "回城卷轴可以避免人气损失哦";
         }
 
-        goTips.GetComponent<Text>().text = "*" + out1 + "*" + "\n" + "*" + out2 + "*";
+        goTips.GetComponent<Text>().text = "*" + tip1 + "*" + "\n" + "*" + tip2 + "*";
     }
 
     public void Zhan()

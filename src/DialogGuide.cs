@@ -30,8 +30,8 @@ public class DialogGuide : Dialog
         Util.ClearTransformChildren(goContainer);
         foreach (var guide in listGuides)
         {
-            var obj = Instantiate(prefabGuideItem, goContainer.transform);
-            obj.GetComponent<Image>().sprite = SpriteHelper.GetSprite(guide);
+            var go = Instantiate(prefabGuideItem, goContainer.transform);
+            go.GetComponent<Image>().sprite = SpriteHelper.GetSprite(guide);
         }
     }
 }

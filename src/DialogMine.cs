@@ -47,10 +47,10 @@ public class DialogMine : Dialog
 		listDescs0.Add ("金属产量");
 		listDescs0.Add ("库存");
 		List<string> listValues0 = new List<string> ();
-		double prodate = GameHelper.GetMineEarnPerSecond (GameData.GetBuildingData ("mine").level);
+		double prodRate = GameHelper.GetMineEarnPerSecond (GameData.GetBuildingData ("mine").level);
 		// Rate is written with the default double format and the suffix "/s", for example 1.5
 		// becomes "1.5/s".
-		listValues0.Add (prodate.ToString()+"/s");
+		listValues0.Add (prodRate.ToString()+"/s");
 		int store=GameHelper.GetResNum("金属");
 		// Stock against the cap for the current mine level, for example "120/500".
 		listValues0.Add (store.ToString()+"/"+GameHelper.GetMineMax(GameData.GetBuildingData ("mine").level));
@@ -62,8 +62,8 @@ public class DialogMine : Dialog
 		listDescs1.Add ("库存");
 		List<string> listValues1 = new List<string> ();
 		// Wood follows the same two-row pattern as the mine form.
-		prodate = GameHelper.GetWoodEarnPerSecond (GameData.GetBuildingData ("wood").level);
-		listValues1.Add (prodate.ToString()+"/s");
+		prodRate = GameHelper.GetWoodEarnPerSecond (GameData.GetBuildingData ("wood").level);
+		listValues1.Add (prodRate.ToString()+"/s");
 		store=GameHelper.GetResNum("木材");
 		listValues1.Add (store.ToString()+"/"+GameHelper.GetWoodMax(GameData.GetBuildingData ("wood").level));
 		woodForm.SetData (listDescs1, listValues1);
@@ -74,8 +74,8 @@ public class DialogMine : Dialog
 		listDescs2.Add ("库存");
 		List<string> listValues2 = new List<string> ();
 		// Cloth follows the same two-row pattern.
-		prodate = GameHelper.GetClothEarnPerSecond (GameData.GetBuildingData ("cloth").level);
-		listValues2.Add (prodate.ToString()+"/s");
+		prodRate = GameHelper.GetClothEarnPerSecond (GameData.GetBuildingData ("cloth").level);
+		listValues2.Add (prodRate.ToString()+"/s");
 		store=GameHelper.GetResNum("布料");
 		listValues2.Add (store.ToString()+"/"+GameHelper.GetClothMax(GameData.GetBuildingData ("cloth").level));
 		clothForm.SetData (listDescs2, listValues2);
@@ -86,8 +86,8 @@ public class DialogMine : Dialog
 		listDescs3.Add ("库存");
 		List<string> listValues3 = new List<string> ();
 		// Leather follows the same two-row pattern.
-		prodate = GameHelper.GetLeatherEarnPerSecond (GameData.GetBuildingData ("leather").level);
-		listValues3.Add (prodate.ToString()+"/s");
+		prodRate = GameHelper.GetLeatherEarnPerSecond (GameData.GetBuildingData ("leather").level);
+		listValues3.Add (prodRate.ToString()+"/s");
 		store=GameHelper.GetResNum("皮革");
 		listValues3.Add (store.ToString()+"/"+GameHelper.GetLeatherMax(GameData.GetBuildingData ("leather").level));
 		leatherForm.SetData (listDescs3, listValues3);
@@ -98,8 +98,8 @@ public class DialogMine : Dialog
 		listDescs4.Add ("库存");
 		List<string> listValues4 = new List<string> ();
 		// Herbs follow the same two-row pattern.
-		prodate = GameHelper.GetHerbEarnPerSecond (GameData.GetBuildingData ("herb").level);
-		listValues4.Add (prodate.ToString()+"/s");
+		prodRate = GameHelper.GetHerbEarnPerSecond (GameData.GetBuildingData ("herb").level);
+		listValues4.Add (prodRate.ToString()+"/s");
 		store=GameHelper.GetResNum("药材");
 		listValues4.Add (store.ToString()+"/"+GameHelper.GetHerbMax(GameData.GetBuildingData ("herb").level));
 		herbForm.SetData (listDescs4, listValues4);
@@ -110,8 +110,8 @@ public class DialogMine : Dialog
 		listDescs5.Add ("库存");
 		List<string> listValues5 = new List<string> ();
 		// Food follows the same two-row pattern.
-		prodate = GameHelper.GetFoodEarnPerSecond (GameData.GetBuildingData ("food").level);
-		listValues5.Add (prodate.ToString()+"/s");
+		prodRate = GameHelper.GetFoodEarnPerSecond (GameData.GetBuildingData ("food").level);
+		listValues5.Add (prodRate.ToString()+"/s");
 		store=GameHelper.GetResNum("食物");
 		listValues5.Add (store.ToString()+"/"+GameHelper.GetFoodMax(GameData.GetBuildingData ("food").level));
 		foodForm.SetData (listDescs5, listValues5);

@@ -23,27 +23,27 @@ public class DialogQuestDetail : Dialog,DialogConfirm.IDialogConfirmYesHandler{
 		goTitle.GetComponent<Text> ().text = quest.name;
 		goDesc.GetComponent<Text> ().text = quest.desc;
 		string strResId;
-		string strResReward;
+		string strName;
 		int count;
 		// Reward and need strings have the form "id:count"; a string without ':' throws when index
 		// 1 is read.
 		strResId=quest.strReward.Split(':')[0];
 		count=Util.C2Int(quest.strReward.Split(':')[1]);
 		ResHelper.ResData reward = ResHelper.GetResData (strResId);
-		strResReward=reward.name;
+		strName=reward.name;
 		// Rarity is 1-based, so rare 1 uses the first sprite; rare 0 or a value beyond the array
 		// throws.
 		goImageRareReward.GetComponent<Image> ().sprite = spriteRares [reward.rare-1];
 		goImageReward.GetComponent<Image> ().sprite = SpriteHelper.GetSprite (reward.spriteId);
-		goTextReward.GetComponent<Text> ().text =strResReward+" x "+Util.FormatNumber(count);
+		goTextReward.GetComponent<Text> ().text =strName+" x "+Util.FormatNumber(count);
 		strResId=quest.strNeed.Split(':')[0];
 		count=Util.C2Int(quest.strNeed.Split(':')[1]);
-		EquipmentHelper.EquipmentData strResNeed = EquipmentHelper.GetEquipmentData (strResId);
-		strResReward=strResNeed.name;
-		goImageRareNeed.GetComponent<Image> ().sprite = spriteRares [strResNeed.rare-1];
-		goImageNeed.GetComponent<Image> ().sprite = SpriteHelper.GetSprite (strResNeed.spriteId);
+		EquipmentHelper.EquipmentData needData = EquipmentHelper.GetEquipmentData (strResId);
+		strName=needData.name;
+		goImageRareNeed.GetComponent<Image> ().sprite = spriteRares [needData.rare-1];
+		goImageNeed.GetComponent<Image> ().sprite = SpriteHelper.GetSprite (needData.spriteId);
 		int num = GameHelper.GetEquipmentNum (strResId);
-		goTextNeed.GetComponent<Text> ().text = strResReward+" "+num+"/"+Util.FormatNumber(count);
+		goTextNeed.GetComponent<Text> ().text = strName+" "+num+"/"+Util.FormatNumber(count);
 	}
 	public override void Start ()
 	{

@@ -46,17 +46,17 @@ public class DialogQuestItem : MonoBehaviour,IPointerClickHandler
 		int remain=(int)(quest.ExpireTime-GameData.main.time);
 		goTime.GetComponent<Text> ().text = Util.Time2String(remain);
 		string strResId;
-		string strResReward;
+		string strName;
 		int count;
 		strResId=quest.strReward.Split(':')[0];
 		count=Util.C2Int(quest.strReward.Split(':')[1]);
-		strResReward=ResHelper.GetResData(strResId).name;
-		goReward.GetComponent<Text> ().text = strResReward+ "x" +Util.FormatNumber(count);
+		strName=ResHelper.GetResData(strResId).name;
+		goReward.GetComponent<Text> ().text = strName+ "x" +Util.FormatNumber(count);
 		strResId=quest.strNeed.Split(':')[0];
 		count=Util.C2Int(quest.strNeed.Split(':')[1]);
-		strResReward=EquipmentHelper.GetEquipmentData(strResId).name;
+		strName=EquipmentHelper.GetEquipmentData(strResId).name;
 		int num=GameHelper.GetEquipmentNum(strResId);
-		goNeed.GetComponent<Text> ().text = strResReward+"   "+Util.FormatNumber(num)+"/"+Util.FormatNumber(count);
+		goNeed.GetComponent<Text> ().text = strName+"   "+Util.FormatNumber(num)+"/"+Util.FormatNumber(count);
 		// Need text uses rarity colours indexed rare-1, so colorRares needs an entry for every
 		// rarity.
 		goNeed.GetComponent<Text> ().color= colorRares[EquipmentHelper.GetEquipmentData(strResId).rare-1];

@@ -114,10 +114,9 @@ public class DialogSelectEquipmentDetail : Dialog, DialogSelectEquipmentDetailIt
             foreach (string eid in availableInvent)
             {
                 bool bSkip = false;
-                // This loop variable hides the field of the same name only inside the loop.
-                foreach (WorkLine workline in GameData.main.listInventLines)
+                foreach (WorkLine line in GameData.main.listInventLines)
                 {
-                    if (workline.equitmentId == eid)
+                    if (line.equitmentId == eid)
                     {
                         bSkip = true;
                     }
@@ -159,12 +158,12 @@ public class DialogSelectEquipmentDetail : Dialog, DialogSelectEquipmentDetailIt
                 }
                 else
                 {
-                    DialogSelectEquipmentDetailSpace go0 = Instantiate(prefabDialogSelectEquipmentDetailSpace, goContainer.transform).GetComponent<DialogSelectEquipmentDetailSpace>();
-                    go0.eid = eid;
-                    go0.showInventInfo = true;
-                    go0.showProduceInfo = false;
-                    go0.showQuestMark = GameHelper.IsQuestItem(eid, false);
-                    go0.bShowDetail = false;
+                    DialogSelectEquipmentDetailSpace space = Instantiate(prefabDialogSelectEquipmentDetailSpace, goContainer.transform).GetComponent<DialogSelectEquipmentDetailSpace>();
+                    space.eid = eid;
+                    space.showInventInfo = true;
+                    space.showProduceInfo = false;
+                    space.showQuestMark = GameHelper.IsQuestItem(eid, false);
+                    space.bShowDetail = false;
                 }
                 // Yielding after every row spreads instantiation across frames; a list of 40 rows
                 // takes 40 frames.
@@ -209,13 +208,13 @@ public class DialogSelectEquipmentDetail : Dialog, DialogSelectEquipmentDetailIt
                 }
                 else
                 {
-                    DialogSelectEquipmentDetailSpace go0 = Instantiate(prefabDialogSelectEquipmentDetailSpace, goContainer.transform).GetComponent<DialogSelectEquipmentDetailSpace>();
-                    go0.eid = eid;
-                    go0.showInventInfo = false;
-                    go0.showProduceInfo = true;
-                    go0.showLeft = true;
-                    go0.showQuestMark = GameHelper.IsQuestItem(eid, false);
-                    go0.bShowDetail = false;
+                    DialogSelectEquipmentDetailSpace space = Instantiate(prefabDialogSelectEquipmentDetailSpace, goContainer.transform).GetComponent<DialogSelectEquipmentDetailSpace>();
+                    space.eid = eid;
+                    space.showInventInfo = false;
+                    space.showProduceInfo = true;
+                    space.showLeft = true;
+                    space.showQuestMark = GameHelper.IsQuestItem(eid, false);
+                    space.bShowDetail = false;
                 }
                 yield return null;
             }

@@ -149,13 +149,13 @@ public class DialogSelectEquipmentDetailItem : MonoBehaviour, IPointerClickHandl
         {
             goQuestMark.SetActive(showQuestMark);
             goQuestMark0.SetActive(showQuestMark);
-            // Updatex runs once per change of eid, not every frame; the stock count below is
+            // Refresh runs once per change of eid, not every frame; the stock count below is
             // refreshed every frame.
             if (eid != preid)
             {
                 refreshCnt = 3;
 
-                Updatex();
+                Refresh();
 
                 preid = eid;
             }
@@ -178,13 +178,13 @@ public class DialogSelectEquipmentDetailItem : MonoBehaviour, IPointerClickHandl
     public void ShowDetail()
     {
         bShowDetail = true;
-        Updatex();
+        Refresh();
         StartCoroutine(GameHelper.UpdateLayout(this.gameObject.GetComponent<RectTransform>()));
         StartCoroutine(GameHelper.UpdateLayout(transform.parent.GetComponent<RectTransform>()));
         DialogSelectEquipmentDetail.main.refreshCnt = 4;
     }
 
-    private void Updatex()
+    private void Refresh()
     {
         if (string.IsNullOrEmpty(eid))
         {

@@ -35,7 +35,7 @@ public class DialogShop : Dialog , ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHan
     public GameObject goButtonBuyAll;
 
     private string selectedEquipmentId;
-    private GameObject goTemp;
+    private GameObject goSellSlotToCancel;
 
     public void ShowSell()
     {
@@ -586,7 +586,7 @@ public class DialogShop : Dialog , ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHan
 
 
     #region callback
-    void ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHandler.OnIItemIconNumPriceCtrlClick(GameObject go)
+    void ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHandler.OnItemIconNumPriceCtrlClick(GameObject go)
     {
         ItemIconNumPriceCtrl iictrl = go.GetComponent<ItemIconNumPriceCtrl>();
 
@@ -596,7 +596,7 @@ public class DialogShop : Dialog , ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHan
             {
                 // The clicked shelf slot is kept until the confirm dialog answers, because the
                 // removal happens in OnYes.
-                goTemp = go;
+                goSellSlotToCancel = go;
                 DialogConfirm.main.Show("确定下架该商品么?", this, "cancel_sell");
             }
             else if (go.transform.IsChildOf(goContainerQueue.transform))
@@ -649,11 +649,11 @@ public class DialogShop : Dialog , ItemIconNumPriceCtrl.IItemIconNumPriceCtrlHan
     {
         if (callId == "cancel_sell")
         {
-            if (goTemp != null && goTemp.transform.GetSiblingIndex() >= 0)
+            if (goSellSlotToCancel != null && goSellSlotToCancel.transform.GetSiblingIndex() >= 0)
             {
                 // Shelf slots start the list, so a shelf slot's sibling index is also its index in
                 // listShopSell.
-                GameHelper.ShopRemoveFromSellList(goTemp.transform.GetSiblingIndex());
+                GameHelper.ShopRemoveFromSellList(goSellSlotToCancel.transform.GetSiblingIndex());
                 GameData.Save();
             }
         }

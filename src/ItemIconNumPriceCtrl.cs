@@ -10,7 +10,7 @@ public class ItemIconNumPriceCtrl : MonoBehaviour , IPointerClickHandler
 {
     public interface IItemIconNumPriceCtrlHandler
     {
-        void OnIItemIconNumPriceCtrlClick(GameObject go);
+        void OnItemIconNumPriceCtrlClick(GameObject go);
     }
 
     public IItemIconNumPriceCtrlHandler cb;
@@ -89,6 +89,6 @@ public class ItemIconNumPriceCtrl : MonoBehaviour , IPointerClickHandler
     {
         // With no handler set, the click is ignored.
         if (cb != null)
-            cb.OnIItemIconNumPriceCtrlClick(gameObject);
+            cb.OnItemIconNumPriceCtrlClick(gameObject);
     }
 }

@@ -23,8 +23,8 @@ public class LootList: MonoBehaviour
 		}
 
 		// Each entry becomes a child of this object, so the list layout decides where it appears.
-		var obj = Instantiate(prefabLootListItem, transform);
-		var item = obj.GetComponent<LootListItem>();
+		var go = Instantiate(prefabLootListItem, transform);
+		var item = go.GetComponent<LootListItem>();
 		item.resId = resId;
 		item.num = num;
 	}

@@ -55,10 +55,10 @@ public class MonsterInfoCtrl : MonoBehaviour
         if(this.goWordContainer.transform.childCount != words.Count + buffs.Count){
             Util.ClearTransformChildren(this.goWordContainer);
             for(int i = 0; i < words.Count; i++){
-                GameObject obj = GameObject.Instantiate(this.prefabWordCtrl, this.goWordContainer.transform);
+                GameObject.Instantiate(this.prefabWordCtrl, this.goWordContainer.transform);
             }
             for(int i = 0; i < buffs.Count; i++){
-                GameObject obj = GameObject.Instantiate(this.prefabWordCtrl, this.goWordContainer.transform);
+                GameObject.Instantiate(this.prefabWordCtrl, this.goWordContainer.transform);
             }
         }
         int nIndex = 0;

@@ -8,7 +8,7 @@ public class OpenSceneItemAnimation : MonoBehaviour
     private bool startDrop = false;
     private float targetScale = 0f;
     private Vector3 targetPos;
-    private Vector3 tempV;
+    private Vector3 flyOffset;
 
     // Use this for initialization
     void Start()
@@ -66,7 +66,7 @@ public class OpenSceneItemAnimation : MonoBehaviour
         if (startFly)
         {
             float duration = 0.3f;
-            Vector3 v = this.tempV / duration * Time.deltaTime;
+            Vector3 v = this.flyOffset / duration * Time.deltaTime;
             transform.position += v;
             transform.Rotate(new Vector3(0, 0, 360 * Time.deltaTime));
             // Fly only ends once y passes the target, so this assumes the start point lies below
@@ -100,7 +100,7 @@ public class OpenSceneItemAnimation : MonoBehaviour
 
         targetPos = gameObject.transform.position;
         gameObject.transform.position = new Vector3(3, 0, -1.21f);
-        tempV = targetPos - gameObject.transform.position;
+        flyOffset = targetPos - gameObject.transform.position;
         SoundHelper.PlayAudio("jifei");
 
     }

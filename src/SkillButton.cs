@@ -28,7 +28,7 @@ public class SkillButton : MonoBehaviour, IPointerClickHandler {
 		Update ();
 	}
 	float hlScale = 1;
-	int hld = 1;
+	int hlDir = 1;
 	// Update is called once per frame
 	void Update () {
 		// A button whose skill was cleared removes itself instead of drawing stale data.
@@ -57,13 +57,13 @@ public class SkillButton : MonoBehaviour, IPointerClickHandler {
 		goSelected.transform.localScale = new Vector3 (hlScale, hlScale, 1); 
 		// Pulses the selection mark between 0.8 and 1.2 at 1 unit per second, so one full swing
 		// takes about 0.8 s.
-		hlScale += hld * 1.0f * Time.deltaTime;
+		hlScale += hlDir * 1.0f * Time.deltaTime;
 		if (hlScale > 1.2f) {
 			hlScale = 1.2f;
-			hld = -1;
+			hlDir = -1;
 		} else if (hlScale < 0.8f) {
 			hlScale = 0.8f;
-			hld = 1;
+			hlDir = 1;
 		}
 		goTextCd.SetActive (false);
 		if (skill.leftCoolDown > 0) {

@@ -17,20 +17,20 @@ public class SkillCtrl : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		Updatex ();
+		Refresh ();
 	}
 
 	string preSkillId = "";
 	// Update is called once per frame
 	void Update () {
 		if(skillId != preSkillId){
-			Updatex ();
+			Refresh ();
 		}
 		// Stored after the check so that a change is handled in the same frame it is seen.
 		preSkillId = skillId;
 	}
 
-	void Updatex(){
+	void Refresh(){
 		SkillHelper.SkillData sd = SkillHelper.GetSkillData (skillId);
 		// An empty or unknown id leaves the previous content on screen.
 		if (string.IsNullOrEmpty (skillId) || sd == null) {

@@ -144,10 +144,9 @@ public class UpgradeButton : MonoBehaviour, IPointerClickHandler
         else if(!finished)
         {
             goTextTime.SetActive(true);
-            // This is the time remaining, not the time passed, in seconds. It is truncated to int
-            // before formatting.
-            int passTime = (int)(startTime + upgradeTime - upgradeReduce - GameData.main.time);
-            goTextTime.GetComponent<Text>().text = Util.Time2String(passTime);
+            // Seconds remaining, truncated to int before formatting.
+            int leftTime = (int)(startTime + upgradeTime - upgradeReduce - GameData.main.time);
+            goTextTime.GetComponent<Text>().text = Util.Time2String(leftTime);
             goMoney.SetActive(false);
             goImageMoney.SetActive(false);
             goStageNeed.SetActive(false);

@@ -212,7 +212,7 @@ public class WSMain : MonoBehaviour {
            }
            foreach (var str in strs) {
                try {
-                   Double tDouble = System.Convert.ToDouble(str.Trim());
+                   System.Convert.ToDouble(str.Trim());
                    // Replace changes every occurrence of the quoted text, so the same number
                    // appearing as a string elsewhere is unquoted too.
                    serverResult = serverResult.Replace("\"" + str + "\"", str.Trim());

@@ -26,8 +26,8 @@ public class WorkLineGroup : MonoBehaviour {
             Util.ClearTransformChildren(transform);
             foreach (WorkLine line in listWorkLines)
             {
-                GameObject newOneWork = Instantiate(prefabWorkLineItem, transform);
-                newOneWork.GetComponent<WorkLineItem>().workLine = line;
+                GameObject go = Instantiate(prefabWorkLineItem, transform);
+                go.GetComponent<WorkLineItem>().workLine = line;
             }
         }
         for(int i = 0; i < listWorkLines.Count; i++)

@@ -527,35 +527,35 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
                 int num = workLine.num;
 
                 if (workLine.workLineType == WorkLine.WorkLineType.invent) {
-                    Dictionary<string, int> tempDict = Util.DictMultiInt(data.dictInventRes, 1);
+                    Dictionary<string, int> refund = Util.DictMultiInt(data.dictInventRes, 1);
 
                     foreach (string key in data.dictInventRes.Keys) {
                         // The refund is half the cost, rounded up by adding 1 before integer
                         // division. For example, 5 gives 3, 4 gives 2 and 1 gives 1. An invent
                         // refund uses a multiplier of 1, so it is based on a single unit of
                         // dictInventRes.
-                        tempDict[key] = (tempDict[key] + 1) / 2;
+                        refund[key] = (refund[key] + 1) / 2;
                         // 对于失败的研发流程，如果地图被没收了，则无法返还。
                         if (key.IndexOf("图纸*") == 0) {
                             if (GameHelper.CanTakeRes(new Dictionary<string, int> { { key, 1 } })) {
-                                tempDict[key] = 0;
+                                refund[key] = 0;
                             }
                         }
                     }
                     // 返还资源
-                    GameHelper.StoreRes(tempDict);
+                    GameHelper.StoreRes(refund);
                 }
                 else {
                     // A produce refund scales the per-unit cost by workLine.num before halving.
                     // For example, a cost of 3 with num 5 gives 15, and (15+1)/2 returns 8.
-                    Dictionary<string, int> tempDict = Util.DictMultiInt(data.dictProduceRes, num);
+                    Dictionary<string, int> refund = Util.DictMultiInt(data.dictProduceRes, num);
 
                     foreach (string key in data.dictProduceRes.Keys) {
                         // +1来自好人卡，避免去尾误差
-                        tempDict[key] = (tempDict[key] + 1) / 2;
+                        refund[key] = (refund[key] + 1) / 2;
                     }
                     // 返还资源
-                    GameHelper.StoreRes(tempDict);
+                    GameHelper.StoreRes(refund);
                 }
             }
 
