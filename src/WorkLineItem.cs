@@ -194,7 +194,7 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
                         buttonUpgrade.SetActive(false);
                     }
 
-                    // ISSUE: 升级按钮置灰
+                    // 升级按钮置灰
                     buttonUpgrade.GetComponent<Image>().color = (GameData.main.money >= GameHelper.GetWorkLineUpgradeCost(workLine)) ? colorUpgradeButtonEnable : colorUpgradeButtonDisable;
                     goTextUpgradeMoney.SetActive(true);
                     goTextUpgradeMoney.GetComponent<Text>().text = Util.FormatNumber(GameHelper.GetWorkLineUpgradeCost(workLine));
@@ -515,7 +515,7 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
     }
 
     public void Cancel() {
-        // ISSUE: 本来是selected的，取消的时候先将器材id置零
+        // 本来是selected的，取消的时候先将器材id置零
         if (status.IndexOf("selected", System.StringComparison.Ordinal) >= 0) {
             workLine.equitmentId = "";
         }
@@ -688,7 +688,7 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
         }
     }
 
-    // ISSUE: 确认升级
+    // 确认升级
     void DialogUpgradeConfirm.IDialogUpgradeConfirmYesHandler.OnYes(string callId) {
         if (callId == "upgradeWorkline") {
             // Setting startTime makes Update show "upgrading" from the next frame onward.
@@ -704,7 +704,7 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
         GameData.Save();
     }
 
-    // ISSUE: 确认取消
+    // 确认取消
     void DialogConfirm.IDialogConfirmYesHandler.OnYes(string callId) {
         if (callId == "cancel_confirm") {
             Cancel();
@@ -712,7 +712,7 @@ public class WorkLineItem : MonoBehaviour, IPointerClickHandler, DialogUpgradeCo
     }
 
     public void OnSelectedEquipment(string id, int num) {
-        // ISSUE: 保证数量大于0
+        // 保证数量大于0
         if (num <= 0) {
             return;
         }
