@@ -641,7 +641,7 @@ public class WSMain : MonoBehaviour {
         // Only the first instance registers the socket and its handlers, which prevents duplicate
         // "message" and "kicked" logs.
         if (instance == null) {
-            var go = new GameObject("SockeIO");
+            var go = new GameObject("SocketIO");
             DontDestroyOnLoad(go);
             instance = go.AddComponent<SocketIOComponent>();
             instance.On("message", actionMessage);
